@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using DalraVan.Modules.AutoUpdate.Classes;
 using DalraVan.Modules.BackUp.Classes;
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Classes;

@@ -75,7 +75,7 @@ namespace Modules.Core
                     // The assembly containing the migrations
                     Modules(rb);
                 })
-                .AddScoped<IVersionTableMetaData, DefaultVersionTableMetaData>()
+                .AddScoped<IVersionTableMetaData, DalraVan.Modules.Core.Database.DefaultVersionTableMetaData>()
                 .AddScoped<IVersionInfo,VersionInfo>()
                 // Enable logging to console in the FluentMigrator way
                 .AddLogging(lb => lb.AddFluentMigratorConsole())

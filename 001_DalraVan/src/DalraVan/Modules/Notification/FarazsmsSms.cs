@@ -2,7 +2,6 @@ using DalraVan.Modules.Core;
 using DalraVan.Modules.Notification.Classes;
 using DalraVan.Modules.Notification.Model;
 using DalraVan.Modules.Setting.Model;
-using DalraVan.Modules.User.Model;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;

@@ -1,5 +1,4 @@
 using DalraVan.Modules.Core;
-using DalraVan.Modules.License.Model;
 using DalraVan.Modules.Login.Model;
 using DalraVan.Modules.Setting.Model;
 using FluentMigrator;

@@ -1,6 +1,5 @@
 using DalraVan.Modules.Core.Database;
 using DalraVan.Modules.Core.TreeView;
-using DalraVan.Modules.Member.Model;
 using DalraVan.Modules.Partner.Model;
 using HandyControl.Tools.Extension;
 using SqlKata;

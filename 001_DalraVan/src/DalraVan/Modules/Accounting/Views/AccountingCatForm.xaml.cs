@@ -1,6 +1,5 @@
 using DalraVan.Modules.Accounting.Model;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Core.Services;
 using HandyControl.Interactivity;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Text.Json.Serialization;
-using static DalraVan.Modules.Store.Model.ProductModel;
 
 namespace DalraVan.Modules.Core.Classes
 {

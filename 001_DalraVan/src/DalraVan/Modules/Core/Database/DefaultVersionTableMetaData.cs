@@ -68,6 +68,14 @@ namespace DalraVan.Modules.Core.Database
                 return false;
             }
         }
+
+        public bool CreateWithPrimaryKey
+        {
+            get
+            {
+                return false;
+            }
+        }
     }
 
 }

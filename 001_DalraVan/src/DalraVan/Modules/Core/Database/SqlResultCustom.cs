@@ -23,9 +23,9 @@ namespace DalraVan.Modules.Core.Database
         	};
         public override string ToString()
         {
-            var deepParameters = Bindings.Flatten().ToList();
+            var deepParameters = Helper.Flatten(Bindings).ToList();
             // Bindings are flattened so array bindings line up with each "?" in order.
-            return RawSql.ReplaceAll("?", i =>
+            return Helper.ReplaceAll(RawSql, "?", i =>
             {
                 if (i >= deepParameters.Count)
                 {

@@ -15,7 +15,6 @@ using DalraVan.Modules.Login.Model;
 using System.ComponentModel;
 using DalraVan.Modules.License.Helper;
 using DalraVan.Modules.Estate.Views.Estate;
-using DalraVan.Modules.Developer.Views.DeveloperProject;
 using DalraVan.Modules.Permission.Classes;
 using Modules.Login;
 namespace DalraVan.Modules.CustomerCommunication.Views

@@ -1,11 +1,8 @@
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Core.Database;
-using DalraVan.Modules.Core.Models;
 using DalraVan.Modules.CustomerCommunication.Model;
 using DalraVan.Modules.CustomerCommunication.Views;
-using DalraVan.Modules.Estate.Models;
-using DalraVan.Modules.Estate.Models.Classes;
 using DalraVan.Modules.Permission.Classes;
 using DalraVan.Modules.Setting.Model;
 using Modules.Login;

@@ -1,5 +1,4 @@
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Core.Interface;
 using DalraVan.Modules.Estate.Model.Estate;
 using DalraVan.Modules.Zone.Model;
 using MD.PersianDateTime.Standard;

@@ -1,6 +1,4 @@
-using DalraVan.Modules.Core.Helper;
 using DalraVan.Modules.Estate.Model.Estate;
-using DalraVan.Modules.Region.Model;
 
 namespace DalraVan.Modules.Estate.ModelView
 {

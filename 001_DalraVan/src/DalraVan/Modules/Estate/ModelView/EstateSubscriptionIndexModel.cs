@@ -1,7 +1,5 @@
-using DalraVan.Modules.Core.Helper;
 using DalraVan.Modules.Estate.Classes;
 using DalraVan.Modules.Estate.Model.Estate;
-using DalraVan.Modules.Region.Model;
 using System.Collections.Generic;
 using System.Security.Policy;
 

@@ -14,7 +14,6 @@ using DalraVan.Modules.Estate.Views.Owner;
 using DalraVan.Modules.Zone.Views;
 using DalraVan.Modules.Zone.Model;
 using Modules.Login;
-using DalraVan.Scripts.DB;
 using DalraVan.Modules.Core.Database;
 using DalraVan.Modules.Estate.Views.Estate;
 using DalraVan.Modules.CustomerCommunication.Views;

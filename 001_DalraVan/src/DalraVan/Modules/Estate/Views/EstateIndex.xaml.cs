@@ -1,6 +1,5 @@
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Core.Database;
-using DalraVan.Modules.Core.Helpers;
 using DalraVan.Modules.Estate.Classes;
 using DalraVan.Modules.Estate.Model.Estate;
 using DalraVan.Modules.Estate.Views.EstateCat;

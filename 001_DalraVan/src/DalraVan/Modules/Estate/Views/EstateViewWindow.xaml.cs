@@ -1,8 +1,4 @@
-using DalraVan.Modules.CargoAPIs.Model;
-using DalraVan.Modules.CargoAPIs.Views;
 using DalraVan.Modules.Estate.Model.Estate;
-using DalraVan.modules.globalModel;
-using DalraVan.Utils;
 using HandyControl.Controls;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,9 +1,5 @@
 using DalraVan.Modules.Core;
-using DalraVan.Modules.Core.Collection;
-using DalraVan.Modules.Core.Common;
-using DalraVan.Modules.Core.Helpers;
 using DalraVan.Modules.CustomerCommunication.Model;
-using DalraVan.Modules.CustomerManagement.Model;
 using DalraVan.Modules.EstateSubscription.Model;
 using DalraVan.Modules.Zone.Model;
 using HandyControl.Data;

@@ -1,6 +1,4 @@
 using DalraVan.Modules.Core;
-using DalraVan.Modules.Core.Collection;
-using DalraVan.Modules.Core.Control;
 using System;
 using static DalraVan.Modules.Core.Classes.CoreHelper;
 

@@ -1,6 +1,4 @@
 using DalraVan.Modules.Core.Database;
-using DalraVan.Modules.Customer.Interface;
-using DalraVan.Modules.Estate.Interface;
 using DalraVan.Modules.ExcelTransfer.Classes;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,10 @@
 using System.Collections.Generic;
-using Model = DalraVan.Modules.Tutorial.Model;
 using static DalraVan.Modules.Tutorial.Classes.TutorialBuilder;
 
 namespace DalraVan.Modules.ExcelTransfer.Tutorial
 {
+    using Model = DalraVan.Modules.Tutorial.Model;
+
     /// <summary>
     /// آموزشِ وارد کردن و خروجی گرفتنِ اکسل، ساخته\u200cشده با سازنده\u200cی استانداردِ آموزش\u200cها
     /// (Modules/Tutorial): کلید این فایل با نام پنجرهٔ ExcelTransferPage و هدف\u200Cها با

@@ -3,7 +3,6 @@ using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.License.Views;
 using DalraVan.Modules.Network.Classes;
-using DalraVan.Modules.Node.Views;
 using DalraVan.Modules.Setting.Model;
 using HandyControl.Controls;
 using SqlKata.Execution;

@@ -1,7 +1,6 @@
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Core.Database;
 using DalraVan.Modules.License.Helper;
-using DalraVan.Modules.Sync.Model;
 using DalraVan.Modules.Setting.Model;
 using HandyControl.Controls;
 using HandyControl.Interactivity;

@@ -1,7 +1,6 @@
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Notification.Classes;
 using DalraVan.Modules.Notification.Model;
-using DalraVan.Modules.Translation;
 using HandyControl.Controls;
 using HandyControl.Interactivity;
 using SqlKata.Execution;

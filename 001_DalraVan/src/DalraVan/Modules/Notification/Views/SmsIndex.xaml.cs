@@ -1,13 +1,11 @@
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Notification.Model;
-using DalraVan.Modules.Translation;
 using SqlKata;
 using SqlKata.Execution;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using static DalraVan.API.AllController;
 
 namespace DalraVan.Modules.Notification.Views
 {

@@ -4,6 +4,7 @@ using System.Windows;
 using System;
 using System.Windows.Controls;
 using DalraVan.Modules.Permission.Model;
+using DalraVan.Modules.Permission.Classes;
 using HandyControl.Tools.Extension;
 using System.Windows.Media;
 using DalraVan.Modules.Setting.Model;

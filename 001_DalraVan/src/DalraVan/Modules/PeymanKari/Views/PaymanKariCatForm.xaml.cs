@@ -3,7 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Mvvm.Classes;
 using DalraVan.Modules.PeymanKari.Model;
 using SqlKata.Execution;
 using WinForms = System.Windows.Forms;

@@ -2,7 +2,6 @@ using HandyControl.Interactivity;
 using System.Windows;
 using System.Windows.Controls;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Mvvm.Classes;
 using DalraVan.Modules.PeymanKari.Model;
 using SqlKata.Execution;
 using WinForms = System.Windows.Forms;

@@ -1,7 +1,6 @@
 using DalraVan.Modules.Accounting.Model;
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Core.Tools;
 using DalraVan.Modules.PeymanKari.Model;
 using DalraVan.Modules.PeymanKari.Views.Pepole;
 using Microsoft.Win32;
@@ -18,7 +17,6 @@ using DalraVan.Modules.BankAccount.Views;
 using DalraVan.Modules.HandyCenter.Controls;
 using HandyControl.Interactivity;
 using HandyControl.Controls;
-using DalraVan.Modules.Core.Models;
 using HandyControl.Tools.Extension;
 
 namespace DalraVan.Modules.PeymanKari.Views

@@ -9,7 +9,6 @@ using DalraVan.Modules.Core.TreeView.ViewModel;
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.HandyCenter.Controls;
 using Modules.Login;
-using DalraVan.Views.Main;
 using Microsoft.Win32;
 using Modules.PhoneBook.Model;
 

@@ -8,9 +8,6 @@ using HandyControl.Interactivity;
 using Modules.Login;
 using SqlKata.Execution;
 using Dapper;
-using GridExtra.Library;
-using DalraVan.Modules.Payment.Model;
-using DalraVan.Modules.Repair.Model;
 using System.Web;
 
 namespace DalraVan.Modules.Reminder.Views

@@ -1,6 +1,5 @@
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Database;
-using DalraVan.Modules.Core.Database.Extensions;
 using FluentMigrator;
 using SqlKata.Execution;
 using System;

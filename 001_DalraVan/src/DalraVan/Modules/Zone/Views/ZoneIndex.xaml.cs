@@ -1,4 +1,3 @@
-using DalraVan.Modules.Core.ApiControllers;
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Zone.Model;
 using HandyControl.Controls;

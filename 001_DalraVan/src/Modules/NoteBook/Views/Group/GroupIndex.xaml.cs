@@ -1,6 +1,5 @@
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Login;
-using DalraVan.Utils;
 using HandyControl.Controls;
 using Microsoft.Win32;
 using System.Windows;

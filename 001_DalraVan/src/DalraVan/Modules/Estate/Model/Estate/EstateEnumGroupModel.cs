@@ -1,5 +1,4 @@
 using DalraVan.Modules.Core.Database;
-using DalraVan.Modules.Core.Debug;
 using SqlKata;
 using SqlKata.Execution;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using DalraVan.Modules.Core.Crypt;
 using DalraVan.Modules.Core.Database;
 using DalraVan.Modules.Login.Model;
 using SqlKata;

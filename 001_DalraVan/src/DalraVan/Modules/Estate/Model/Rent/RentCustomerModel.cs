@@ -1,5 +1,4 @@
 using DalraVan.Modules.Core.Database;
-using DalraVan.Modules.Estate.Widget;
 using SqlKata;
 
 namespace DalraVan.Modules.Estate.Model.Rent

@@ -2,7 +2,6 @@ using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Database;
 using DalraVan.Modules.EmailTemplate.Model;
 using DalraVan.Modules.Estate.Classes;
-using DalraVan.Modules.Estate.Widget;
 using HandyControl.Tools.Extension;
 using System;
 using System.Collections.Generic;

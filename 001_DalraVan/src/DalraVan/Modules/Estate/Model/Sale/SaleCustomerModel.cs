@@ -1,5 +1,4 @@
 using DalraVan.Modules.Core.Database;
-using DalraVan.Modules.Estate.Widget;
 using SqlKata;
 using DalraVan.Modules.Estate.Model.Estate;
 using DalraVan.Modules.Login.Model;

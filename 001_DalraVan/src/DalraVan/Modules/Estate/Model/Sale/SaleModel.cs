@@ -1,7 +1,6 @@
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Database;
 using DalraVan.Modules.EmailTemplate.Model;
-using DalraVan.Modules.Estate.Widget;
 using Humanizer;
 using SqlKata;
 using System;

@@ -1,5 +1,4 @@
 using DalraVan.Modules.Core;
-using DalraVan.Modules.Core.Attributes;
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Estate.Classes;
 using DalraVan.Modules.Estate.Model.Estate;

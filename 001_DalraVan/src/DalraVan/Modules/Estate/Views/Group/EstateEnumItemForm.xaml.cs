@@ -7,7 +7,6 @@ using HandyControl.Interactivity;
 using DalraVan.Modules.Core.Classes;
 using static DalraVan.Modules.Estate.Classes.EstateClasses;
 using DalraVan.Modules.Estate.Model.Estate;
-using DalraVan.Modules.Estate.Connection;
 
 namespace DalraVan.Modules.Estate.Views.Group {
     /// <summary>

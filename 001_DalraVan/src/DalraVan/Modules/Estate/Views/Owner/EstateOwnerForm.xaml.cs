@@ -3,7 +3,6 @@ using SqlKata.Execution;
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Estate.Classes;
 using DalraVan.Modules.Estate.Model.Estate;
-using DalraVan.Modules.Estate.Connection;
 using Modules.Login;
 using HandyControl.Interactivity;
 using HandyControl.Controls;

@@ -1,10 +1,8 @@
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Core.view.Base.List;
 using DalraVan.Modules.EmailTemplate.Classes;
 using DalraVan.Modules.EmailTemplate.Model;
 using DalraVan.Modules.Estate.Classes;
-using DalraVan.Modules.Estate.Connection;
 using DalraVan.Modules.Estate.Model.Rent;
 using HandyControl.Controls;
 using HandyControl.Data;

@@ -7,7 +7,6 @@ using HandyControl.Controls;
 using HandyControl.Interactivity;
 using DalraVan.Modules.Estate.Model.Sale;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Core.Classes.Wpf;
 namespace DalraVan.Modules.Estate.Views.Sale;
 public partial class SaleCustomerForm: Border
 {

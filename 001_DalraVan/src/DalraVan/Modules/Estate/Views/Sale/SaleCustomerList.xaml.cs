@@ -1,5 +1,4 @@
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Core.Classes.Wpf;
 using DalraVan.Modules.Estate.Model.Sale;
 using HandyControl.Controls;
 using HandyControl.Data;

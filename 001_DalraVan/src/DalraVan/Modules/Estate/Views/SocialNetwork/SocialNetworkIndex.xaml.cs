@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using DalraVan.Modules.Estate.Views.Sale;
 using HandyControl.Controls;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Core.Classes.Wpf;
 using DalraVan.Modules.Setting.Model;
 
 namespace DalraVan.Modules.Estate.Views.SocialNetwork;

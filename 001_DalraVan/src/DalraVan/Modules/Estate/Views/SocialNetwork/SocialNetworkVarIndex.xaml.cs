@@ -1,4 +1,3 @@
-using DalraVan.Modules.Core.Classes.Wpf;
 using DalraVan.Modules.Estate.Classes;
 using DalraVan.Modules.Estate.Model.Estate;
 using DalraVan.Modules.Estate.Model.Sale;

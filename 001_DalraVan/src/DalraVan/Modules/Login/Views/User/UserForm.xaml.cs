@@ -1,6 +1,5 @@
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Login.Model;
-using DalraVan.Modules.Main.Model;
 using DalraVan.Modules.Permission.Model;
 using HandyControl.Interactivity;
 using SqlKata.Execution;

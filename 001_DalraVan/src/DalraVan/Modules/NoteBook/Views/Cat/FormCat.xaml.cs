@@ -1,6 +1,5 @@
 using Modules.NoteBook.Model;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.NoteBook.Views.Group;
 using SqlKata.Execution;
 using System;
 using System.Linq;

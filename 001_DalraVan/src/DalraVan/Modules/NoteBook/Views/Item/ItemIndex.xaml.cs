@@ -1,8 +1,6 @@
-using Modules.Mobile.Model;
 using Modules.NoteBook.Model;
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.HandyCenter.Events;
 using DalraVan.Modules.NoteBook.Views.Cat;
 using SqlKata.Execution;
 using System;
