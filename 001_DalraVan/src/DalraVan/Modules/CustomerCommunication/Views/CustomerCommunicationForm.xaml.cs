@@ -251,7 +251,7 @@ namespace DalraVan.Modules.CustomerCommunication.Views
             foreach (CustomerCommunicationShareModel item in shareItems)
             {
                 item.customer_communiction_id = formData.id;
-                item.save<CustomerCommunicationModel>();
+                item.save<CustomerCommunicationShareModel>();
             }
         }
 
