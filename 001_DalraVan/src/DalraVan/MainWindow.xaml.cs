@@ -64,7 +64,7 @@ public partial class MainWindow : System.Windows.Window
     private void win_load(object sender, RoutedEventArgs e)
     {
         Router.setWindow(this);
-        Router.Navigate(new DashboardIndex(), animate: true);
+        Router.Navigate(new DashboardIndex());
 
         checkArgCommandLine();
 

@@ -253,7 +253,7 @@ namespace DalraVan.Modules.Core
         /// Round-trips the value through a string, so anything the format leaves out is lost; with
         /// the default format milliseconds go. Null gives the current time, not MinValue.
         /// </summary>
-        public static DateTime convertObject(DateTime? date, string format = "yyyy-MM-dd HH:mm:ss")
+        public static DateTime convertObject(this DateTime? date, string format = "yyyy-MM-dd HH:mm:ss")
         {
 
      

@@ -60,7 +60,7 @@ namespace Modules.Teammate.Model
                 return null;
             }
 
-            return belongsTo<ReminderModel>((int)reminder_id, foreignKey: "id");
+            return belongsTo<ReminderModel>((int)reminder_id, modelKey: "id");
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace Modules.TeammateIncome.Model
 
         public TeammateModel teammate()
         {
-            return belongsTo<TeammateModel>(teammate_id, foreignKey: "id");
+            return belongsTo<TeammateModel>(teammate_id, modelKey: "id");
         }
 
     }

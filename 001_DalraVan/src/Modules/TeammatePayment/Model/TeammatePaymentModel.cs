@@ -39,12 +39,12 @@ namespace Modules.TeammatePayment.Model
 
         public TeammateModel teammate()
         {
-            return belongsTo<TeammateModel>(teammate_id, foreignKey: "id");
+            return belongsTo<TeammateModel>(teammate_id, modelKey: "id");
         }
 
         public BankAccountModel account()
         {
-            return belongsTo<BankAccountModel>(account_id, foreignKey: "id");
+            return belongsTo<BankAccountModel>(account_id, modelKey: "id");
         }
     }
 }

@@ -141,7 +141,7 @@ namespace DalraVan.Modules.BackUp.Views
             // failed download and for an empty archive.
             if (!System.IO.File.Exists(status))
             {
-                _ = MessageBoxC.Show("فایل بکاپ صحیح نمی باشد");
+                MessageBoxC.Show("فایل بکاپ صحیح نمی باشد");
             }else
             {
                 BackupHelper.restore(status);

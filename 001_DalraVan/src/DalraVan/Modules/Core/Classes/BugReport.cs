@@ -179,7 +179,7 @@ namespace DalraVan.Modules.Core.Classes
                 body.Add("message", errorMessage);
                 // The post result is never checked; only an exception sends control to the
                 // fallback dialog.
-                var result = Api.Api.post<ApiStatus>("/app/debug", body);
+                var result = Classes.Api.post<ApiStatus>("/app/debug", body);
 
                 CoreHelper.ui(() => { MessageBox.Show(ex.Message + "\n" + ex.ToString(), "..خطا..", MessageBoxButton.OK, MessageBoxImage.Error); });
             }

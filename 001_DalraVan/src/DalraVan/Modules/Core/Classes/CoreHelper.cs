@@ -16,7 +16,7 @@ using System.Windows.Media;
 
 namespace DalraVan.Modules.Core.Classes
 {
-    public class CoreHelper
+    public static class CoreHelper
     {
         // شمارنده جهانی (اتمیک)
         private static long _counter = DateTime.UtcNow.Ticks;
@@ -83,7 +83,7 @@ namespace DalraVan.Modules.Core.Classes
             return  DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         }
 
-        public static string convertToEnglishNumbers(string input)
+        public static string convertToEnglishNumbers(this string input)
         {
             if (string.IsNullOrEmpty(input))
                 return input;

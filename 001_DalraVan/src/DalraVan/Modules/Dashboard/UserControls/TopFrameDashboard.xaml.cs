@@ -10,6 +10,8 @@ namespace DalraVan.Modules.Dashboard.UserControls
     /// </summary>
     public partial class TopFrameDashboard : UserControl
     {
+        public EstateSubscription.Views.EstateSubscriptionLog subscriptionLog;
+
         public TopFrameDashboard()
         {
             InitializeComponent();

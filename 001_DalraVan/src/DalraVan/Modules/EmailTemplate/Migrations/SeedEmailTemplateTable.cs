@@ -213,7 +213,7 @@ public class SeedEmailTemplateTable : Migration
         {
             // The clause row is inserted before its body is rewritten, because each variable
             // stores the new row's id as group_id.
-            var group = new EmailTemplateItemModel().InsertGet<EmailTemplateItemModel>(new()
+            var group = new EmailTemplateItemModel().InsertGet<EmailTemplateItemModel>(new
             {
                 name = temp.name,
                 email_template_id = item.id

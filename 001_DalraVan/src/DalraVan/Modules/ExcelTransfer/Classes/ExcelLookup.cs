@@ -73,7 +73,7 @@ namespace DalraVan.Modules.ExcelTransfer.Classes {
             };
             // An id still 0 after save is taken as a failed insert; null is returned and nothing
             // is cached.
-            item.save();
+            item.save<EstateEnumItemModel>();
             if (item.id == 0) {
                 return null;
             }
@@ -159,7 +159,7 @@ namespace DalraVan.Modules.ExcelTransfer.Classes {
                 name = name.Trim(),
                 is_custom = true
             };
-            item.save();
+            item.save<ZoneModel>();
             if (item.id == 0) {
                 return null;
             }
@@ -198,7 +198,7 @@ namespace DalraVan.Modules.ExcelTransfer.Classes {
                 name = name.Trim(),
                 color = "#DCF1F8"
             };
-            item.save();
+            item.save<EstateCatModel>();
             if (item.id == 0) {
                 return null;
             }
@@ -259,7 +259,7 @@ namespace DalraVan.Modules.ExcelTransfer.Classes {
             // Name is already set, so null is passed; save happens below, because fillOwner saves
             // only records that have an id.
             fillOwner(item, null, mobile, tel, nationalCode, address);
-            item.save();
+            item.save<EstateOwnerModel>();
             if (item.id == 0) {
                 return null;
             }
@@ -291,7 +291,7 @@ namespace DalraVan.Modules.ExcelTransfer.Classes {
             }
             // A new record (id 0) is not saved here; the caller saves it.
             if (dirty && item.id != 0) {
-                item.save();
+                item.save<EstateOwnerModel>();
             }
         }
         // feature ids cache: table => (estate id => item ids)

@@ -7,4 +7,6 @@ public class ItemRole
     public string label { get; set; }
     
     public bool is_active { get; set; }
+
+    public List<DalraVan.Modules.Permission.Views.ActionRole> actions { get; set; }
 }

@@ -32,7 +32,7 @@ namespace DalraVan.Modules.Core.TreeView.ViewModel
             foreach (var item in items)
             {
                 oldCatItems.Add(item);
-                buildBefore(item.items);
+                buildBefore(item.items.Cast<TreeViewCatBaseModel>());
             }
         }
 
@@ -64,7 +64,7 @@ namespace DalraVan.Modules.Core.TreeView.ViewModel
                     return true;
                 }
 
-                var status = this.buildAfter(item.items);
+                var status = this.buildAfter(item.items.Cast<TreeViewCatBaseModel>());
                 if (status == true)
                 {
                     // Each ancestor of the found node is expanded on the way back up so it is
@@ -83,7 +83,7 @@ namespace DalraVan.Modules.Core.TreeView.ViewModel
 
                 // Sets the backing field, not the property, so no change notification is raised.
                 item._IsExpanded = true;
-                this.expandedAll(item.items);
+                this.expandedAll(item.items.Cast<TreeViewCatBaseModel>());
             }
         }
     }

@@ -325,7 +325,7 @@ public partial class RentForm : Border
             formData.vars = JsonSerializer.Serialize(vars);
             // save returns the stored record; formData is replaced so the customer rows, reminder
             // and accounting entries below get the new id on a first save.
-            formData = formData.save<RentModel>()!;
+            formData = (RentModel)formData.save<RentModel>()!;
 
 
             // customers

@@ -30,7 +30,7 @@ namespace DalraVan.Modules.NoteBook.Views.Item
         {
             // Each call starts a new repeating 30-second timer that is never stopped here, so
             // calling this twice saves twice per period.
-            Timer timer = new Timer(TimeSpan.FromSeconds(30).TotalMilliseconds);
+            System.Timers.Timer timer = new System.Timers.Timer(TimeSpan.FromSeconds(30).TotalMilliseconds);
             timer.AutoReset = true;
             
             void executionAutoSave(object sender, ElapsedEventArgs e)

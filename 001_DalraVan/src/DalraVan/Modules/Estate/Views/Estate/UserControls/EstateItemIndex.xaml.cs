@@ -210,7 +210,7 @@ namespace DalraVan.Modules.Estate.Views.Estate.UserControls
                         // action returns true before the second window tab exists.
                         Task.Run(() => CoreHelper.ui(() =>
                         {
-                            Router.AddTab(typeof(EstateViewWindow), model);
+                            EstateViewWindow.AddTab(model);
                         }));
 
                         return true;
