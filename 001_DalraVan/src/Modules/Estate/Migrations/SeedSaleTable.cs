@@ -51,7 +51,7 @@ namespace Modules.Estate.Migrations
                 catch
                 {
                 }
-                mod.save<RentModel>();
+                mod.save<SaleModel>();
             }
         }
 

@@ -547,7 +547,7 @@ namespace DalraVan.Modules.Estate.Views
         protected void syncFloorNumber()
         {
             var number = input_floor.SelectedItem as EstateEnumItemModel;
-            if (number != null && double.TryParse(number.name.convertToEnglishNumbers(), out double f))
+            if (number != null && double.TryParse(CoreHelper.convertToEnglishNumbers(number.name), out double f))
             {
                 formData.estate_floor = f;
             }
@@ -590,7 +590,7 @@ namespace DalraVan.Modules.Estate.Views
                 return true;
             }
 
-            formData.code = formData.code.convertToEnglishNumbers();
+            formData.code = CoreHelper.convertToEnglishNumbers(formData.code);
 
             syncFloorNumber();
             formData.save<EstateModel>();
@@ -764,7 +764,7 @@ namespace DalraVan.Modules.Estate.Views
                 item.tel_id = item.tel?.id;
                 item.commercial_id = item.commercial?.id;
                 item.commercial_id = item.commercial?.id;
-                item.save<EstateFileModel>();
+                item.save<EstateFloorModel>();
             }
         }
 

@@ -51,7 +51,7 @@ namespace DalraVan.Modules.Estate.Model.Estate
         /// Resolves the stored path without checking that it is a full path.
         /// </summary>
         [SqlKata.Ignore]
-        public string full_path { get => FileSystem.path(path, checkFullPath: false); }
+        public string full_path { get => FileSystem.path(path, false); }
 
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace DalraVan.Modules.Estate.Views.Group {
                 // item ends up as the only default.
                 formData.Query().Where("group_id", formData.group_id).Update(new { is_default = false });
             }
-            formData.save();
+            formData.save<EstateEnumItemModel>();
             callbackClose?.Invoke();
             ControlCommands.Close.Execute(this, this);
             return false;

@@ -48,7 +48,7 @@ namespace DalraVan.Modules.Estate.Views.Owner {
             if (formData.id == 0) {
                 // The row that InsertGet returns replaces formData, so the callback receives it
                 // with its new id. DataContext still points to the old object.
-                formData = formData.InsertGet(param);
+                formData = formData.InsertGet<EstateOwnerModel>(param);
             } else {
                 // Updates overwrite every field, including user_id, which is set to the current
                 // user.

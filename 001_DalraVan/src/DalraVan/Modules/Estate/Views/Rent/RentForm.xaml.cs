@@ -319,13 +319,13 @@ public partial class RentForm : Border
             {
                 foreach (var itemVar in item.items)
                 {
-                    vars.Add(new { label = itemVar.key, value = itemVar.value });
+                    vars.Add(new { key = itemVar.key, value = itemVar.value });
                 }
             }
             formData.vars = JsonSerializer.Serialize(vars);
             // save returns the stored record; formData is replaced so the customer rows, reminder
             // and accounting entries below get the new id on a first save.
-            formData = formData.save<RentModel>()!;
+            formData = (RentModel)formData.save<RentModel>()!;
 
 
             // customers
@@ -396,15 +396,14 @@ public partial class RentForm : Border
             {
                 user_id = Auth.userId,
                 cat_id = catId,
-                bank_account_id = bank.id,
-                title = "کمیسیون موجر (" + string.Join(" - ", lessorItems.Select(c => c.full_name)) + ")",
-                count = 1,
-                price = formData.commission_lessor,
-                total_price = formData.commission_lessor,
-                payment_type = "cash",
-                type = "in",
+                account_id = bank.id,
+                name = "کمیسیون موجر (" + string.Join(" - ", lessorItems.Select(c => c.full_name)) + ")",
+                qty = 1,
+                amount = formData.commission_lessor,
+                final_amount = formData.commission_lessor,
+                pay_type = "cash",
+                type_accounting = "in",
                 date = Carbon.Now(),
-                status = 0,
                 description = "ثبت سیستمی",
                 morph_type = "rent",
                 morph_id = formData.id
@@ -418,15 +417,14 @@ public partial class RentForm : Border
             {
                 user_id = Auth.userId,
                 cat_id = catId,
-                bank_account_id = bank.id,
-                title = "کمیسیون مستاجر (" + string.Join(" - ", tenantItems.Select(c => c.full_name)) + ")",
-                count = 1,
-                price = formData.commission_tenant,
-                total_price = formData.commission_tenant,
-                payment_type = "cash",
-                type = "in",
+                account_id = bank.id,
+                name = "کمیسیون مستاجر (" + string.Join(" - ", tenantItems.Select(c => c.full_name)) + ")",
+                qty = 1,
+                amount = formData.commission_tenant,
+                final_amount = formData.commission_tenant,
+                pay_type = "cash",
+                type_accounting = "in",
                 date = Carbon.Now(),
-                status = 0,
                 description = "ثبت سیستمی",
                 morph_type = "rent",
                 morph_id = formData.id

@@ -134,7 +134,7 @@ public partial class SaleCustomerForm: Border
 
         if (canSave)
         {
-            formData.save();
+            formData.save<SaleCustomerModel>();
         }
         // The callback runs before the close so the caller can read this form's data.
         callbackClose?.Invoke(this);

@@ -367,18 +367,17 @@ namespace DalraVan.Modules.Estate.Views.Sale
             {
                 new AccountingItemModel().Insert(new
                 {
-                    protected_account_id = Auth.userId,
+                    user_id = Auth.userId,
                     cat_id = cat_id,
-                    bank_account_id = bank.id,
+                    account_id = bank.id,
                     name = "کمیسیون فروشنده (" + string.Join(" - ", this.sellerItems.Select(c => c.full_name)) + ")",
-                    number = 1,
-                    price = this.formData.commission_seller,
+                    qty = 1,
                     amount = this.formData.commission_seller,
+                    final_amount = this.formData.commission_seller,
                     pay_type = "cash",
-                    how = "in",
-                    paid_at = Carbon.Now(),
-                    active = 0,
-                    reason = "ثبت سیستمی",
+                    type_accounting = "in",
+                    date = Carbon.Now(),
+                    description = "ثبت سیستمی",
                     morph_type = "sale",
                     morph_id = this.formData.id
                 });
@@ -387,18 +386,17 @@ namespace DalraVan.Modules.Estate.Views.Sale
             {
                 new AccountingItemModel().Insert(new
                 {
-                    protected_account_id = Auth.userId,
+                    user_id = Auth.userId,
                     cat_id = cat_id,
-                    bank_account_id = bank.id,
+                    account_id = bank.id,
                     name = "کمیسیون خریدار (" + string.Join(" - ", this.buyerItems.Select(c => c.full_name)) + ")",
-                    number = 1,
-                    price = this.formData.commission_buyer,
+                    qty = 1,
                     amount = this.formData.commission_buyer,
+                    final_amount = this.formData.commission_buyer,
                     pay_type = "cash",
-                    how = "in",
-                    paid_at = Carbon.Now(),
-                    active = 0,
-                    reason = "ثبت سیستمی",
+                    type_accounting = "in",
+                    date = Carbon.Now(),
+                    description = "ثبت سیستمی",
                     morph_type = "sale",
                     morph_id = this.formData.id
                 });

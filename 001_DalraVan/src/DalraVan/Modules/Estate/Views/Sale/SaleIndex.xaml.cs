@@ -99,7 +99,7 @@ public partial class SaleIndex : Page
         if (PermissionHelper.canMessage("EstateSale.Create"))
             return;
 
-        SaleForm form = new(canSave: true);
+        SaleForm form = new(initComponent: true);
 
         form.callBackClose = refreshGrid;
 

@@ -34,7 +34,7 @@ namespace DalraVan.Modules.Estate.Views.SocialNetwork
 
             if (item == null)
             {
-                formData = new EstateSocialNetworkModel();
+                formData = new EstateSocialNetworkModel() { by = "sms", type = "text" };
             }
             else
             {

@@ -102,7 +102,7 @@ namespace DalraVan.Modules.Estate.Views.Estate.UserControls
             CoreHelper.closePopup(sender as Button);
             var btn = sender as Button;
             dynamic id = btn.DataContext;
-            EstateModel model = new EstateModel().find(id.id);
+            EstateModel model = new EstateModel().find<EstateModel>(id.id);
 
 
             // A true result from canMessage ends the handler before anything is deleted. The
@@ -126,7 +126,7 @@ namespace DalraVan.Modules.Estate.Views.Estate.UserControls
             CoreHelper.closePopup(sender as Button);
             var btn = sender as Button;
             dynamic id = btn.DataContext;
-            EstateModel model = new EstateModel().find(id.id);
+            EstateModel model = new EstateModel().find<EstateModel>(id.id);
 
             var estateForm = new EstateForm(model);
             estateForm.callBackClose = () =>
@@ -143,7 +143,7 @@ namespace DalraVan.Modules.Estate.Views.Estate.UserControls
             CoreHelper.closePopup(sender as Button);
             var btn = sender as Button;
             dynamic id = btn.DataContext;
-            EstateModel model = new EstateModel().find(id.id);
+            EstateModel model = new EstateModel().find<EstateModel>(id.id);
 
             // The licence check comes first, so a user without "pro" sees the upgrade message and
             // the permission check never runs.
@@ -166,7 +166,7 @@ namespace DalraVan.Modules.Estate.Views.Estate.UserControls
             CoreHelper.closePopup(sender as Button);
             var btn = sender as Button;
             dynamic id = btn.DataContext;
-            EstateModel model = new EstateModel().find(id.id);
+            EstateModel model = new EstateModel().find<EstateModel>(id.id);
 
             if (!LicenseHelper.canAccess("pro"))
             {
@@ -187,7 +187,7 @@ namespace DalraVan.Modules.Estate.Views.Estate.UserControls
             var btn = sender as Button;
             CoreHelper.closePopup(btn);
             dynamic id = btn.DataContext;
-            dynamic model = new EstateModel().find(id.id);
+            dynamic model = new EstateModel().find<EstateModel>(id.id);
             var buttons = new List<MessageBoxCustomButton>()
             {
                 new MessageBoxCustomButton()
@@ -210,7 +210,7 @@ namespace DalraVan.Modules.Estate.Views.Estate.UserControls
                         // action returns true before the second window tab exists.
                         Task.Run(() => CoreHelper.ui(() =>
                         {
-                            Router.AddTab(typeof(EstateViewWindow), model);
+                            EstateViewWindow.AddTab(model);
                         }));
 
                         return true;

@@ -273,7 +273,7 @@ public partial class SubscribeItem : UserControl
                 bool stat = FileSystem.putContentsByte(fileModel.path, bytes);
                 if (stat)
                 {
-                    fileModel.save();
+                    fileModel.save<EstateFileModel>();
                 }
 
             }

@@ -26,7 +26,7 @@ public partial class RentItemIndex : System.Windows.Controls.UserControl
 
         // The row is looked up again by id before the owner permission check, so the check uses
         // stored data, not the row as displayed.
-        RentModel item = new RentModel().find(data.id);
+        RentModel item = new RentModel().find<RentModel>(data.id);
         
         // Passing the owner's user_id lets the permission check take ownership of the record into
         // account.
@@ -50,7 +50,7 @@ public partial class RentItemIndex : System.Windows.Controls.UserControl
         var button = sender as Button;
         dynamic data = button.DataContext;
         
-        RentModel item = new RentModel().find(data.id);
+        RentModel item = new RentModel().find<RentModel>(data.id);
         
         if(PermissionHelper.canMessage("EstateRent.Edit", item.user_id))
             return;
@@ -67,7 +67,7 @@ public partial class RentItemIndex : System.Windows.Controls.UserControl
         var button = sender as Button;
         dynamic data = button.DataContext;
         
-        var item = new RentModel().find(data.id);
+        var item = new RentModel().find<RentModel>(data.id);
         // The form is built without the second flag and is never shown; it is used only to fill
         // the template and print.
         var rentForm = new RentForm(item);

@@ -52,7 +52,7 @@ public partial class SaleItemIndex : UserControl
         if (PermissionHelper.canMessage("EstateSale.Edit", model.user_id))
             return;
 
-        SaleForm form = new(model, canSave: true);
+        SaleForm form = new(model, initComponent: true);
 
         form.callBackClose = () => SaleIndex.selfPage.refreshGrid();
 
