@@ -61,7 +61,7 @@ namespace Modules.Estate.Migrations
         {
             List<object> sections = new()
             {
-                v("", address), v("", area), v("ماده_2#تعداد_اتاق", "۲"), v("ماده_2#دانگ_سند", "شش"), v("ماده_2#نوع_دانگ_سند", "آپارتمان مسکونی"),
+                v("ماده_2#ادرس", address), v("ماده_2#مساحت_(متر)", area), v("ماده_2#تعداد_اتاق", "۲"), v("ماده_2#دانگ_سند", "شش"), v("ماده_2#نوع_دانگ_سند", "آپارتمان مسکونی"),
                 v("ماده_2#سند_بنام", lessorName + " " + lessorFamily), v("ماده_2#پلاک_ثبتی", "۴۵۲۱"), v("ماده_2#پلاک_ثبتی_(اصلی)", "۴۵۲۱"),
                 v("ماده_2#پلاک_ثبتی_(فرعی)", "۱۸"), v("ماده_2#پلاک_ثبتی_(بخش)", "۱۱"), v("ماده_2#وضعیت_پارکینگ#YesNo", "1"), v("ماده_2#وضعیت_انباری#YesNo", "0"),
                 v("ماده_2#وضعیت_تلفن#YesNo", "1"), v("ماده_2#وضعیت_شوفاژ#YesNo", "1"), v("ماده_2#وضعیت_کولر#YesNo", "1"), v("ماده_2#وضعیت_برق/آب/گاز#YesNo", "1"), v("ماده_3#تاریخ_شروع#date", Carbon.getDateTimeFormat(startDate)),
@@ -74,11 +74,11 @@ namespace Modules.Estate.Migrations
             RentModel row = model.InsertGet<RentModel>(new
             {
                 uuid = nextUuid("estate_rents"), user_id = Auth.userId, template_id = templateId, estate_id = estate.id, type_estate_id = estate.estate_type_estate_id,
-                full_name = tenantName + " " + tenantFamily, meterage = area, address = address, mortgage = mortgage, rent = rentAmount,
-                commission_lessor = commissionLessor, commission_tenant = commissionTenant, commission_all = commissionLessor + commissionTenant,
-                create_date = Carbon.Now(), create_date_persian = Carbon.convertToPersionFormat(Carbon.Now()),
-                expiration_date = endDate, expiration_date_persian = Carbon.convertToPersionOnlyDate(endDate),
-                sections = JsonSerializer.Serialize(sections)
+                tenant_name = tenantName + " " + tenantFamily, estate_area = area, estate_address = address, mortgagerent_mortgage_amount = mortgage, mortgagerent_rent_amount = rentAmount,
+                commission_lessor = commissionLessor, commission_tenant = commissionTenant, final_amount = commissionLessor + commissionTenant,
+                created_at = Carbon.Now(), created_at_persian = Carbon.convertToPersionFormat(Carbon.Now()),
+                rent_date = endDate, rent_date_persian = Carbon.convertToPersionOnlyDate(endDate),
+                vars = JsonSerializer.Serialize(sections)
             });
             customer(new RentCustomerModel(), "rent_id", row.id, "lessor", lessorName, lessorFamily, lessorMobile, lessorNationalCode, address);
             customer(new RentCustomerModel(), "rent_id", row.id, "tenant", tenantName, tenantFamily, tenantMobile, tenantNationalCode, address);
@@ -89,7 +89,7 @@ namespace Modules.Estate.Migrations
         {
             List<object> sections = new()
             {
-                v("", address), v("", area), v("ماده_2#دانگ_سند", "شش"), v("ماده_2#نوع_دانگ_سند", "آپارتمان مسکونی"), v("ماده_2#پلاک_ثبتی", "۴۵۲۱"),
+                v("ماده_2#ادرس", address), v("ماده_2#مساحت_(مترمربع)", area), v("ماده_2#دانگ_سند", "شش"), v("ماده_2#نوع_دانگ_سند", "آپارتمان مسکونی"), v("ماده_2#پلاک_ثبتی", "۴۵۲۱"),
                 v("ماده_2#قطعه", "۳"), v("ماده_2#واقع_در_بخش", "۱۱"), v("ماده_2#حوزه_ثبتی", "تهران"), v("ماده_2#وضعیت_پارکینگ#YesNo", "1"), v("ماده_2#وضعیت_انباری#YesNo", "1"),
                 v("ماده_2#دارای_حق_اشتراک#YesNo", "1"), v("ماده_3#ثمن_مورد_معامله_به_طور_مقطوع_(ریال)#price", amount.ToString("0")), v("ماده_3#مبلغ_چک_(ریال)#price", paid.ToString("0")),
                 v("ماده_3#مبلغ_چک_(تومان)#price", (paid / 10).ToString("0")), v("ماده_3#باقیمانده_ثمن_(ریال)#price", (amount - paid).ToString("0")), v("ماده_3#شماره_چک", "۷۴۵۸۹۶"),
@@ -102,9 +102,9 @@ namespace Modules.Estate.Migrations
             SaleModel row = model.InsertGet<SaleModel>(new
             {
                 uuid = nextUuid("estate_sales"), user_id = Auth.userId, template_id = templateId, estate_id = estate.id, type_estate_id = estate.estate_type_estate_id,
-                full_name = buyerName + " " + buyerFamily, meterage = area, address = address, amount = amount,
-                commission_seller = commissionSeller, commission_buyer = commissionBuyer, commission_all = commissionSeller + commissionBuyer,
-                create_date = Carbon.Now(), create_date_persian = Carbon.convertToPersionFormat(Carbon.Now()), sections = JsonSerializer.Serialize(sections)
+                buyer_name = buyerName + " " + buyerFamily, estate_area = area, estate_address = address, sale_amount = amount,
+                commission_seller = commissionSeller, commission_buyer = commissionBuyer, final_amount = commissionSeller + commissionBuyer,
+                created_at = Carbon.Now(), created_at_persian = Carbon.convertToPersionFormat(Carbon.Now()), vars = JsonSerializer.Serialize(sections)
             });
             customer(new SaleCustomerModel(), "sale_id", row.id, "seller", sellerName, sellerFamily, sellerMobile, sellerNationalCode, address);
             customer(new SaleCustomerModel(), "sale_id", row.id, "buyer", buyerName, buyerFamily, buyerMobile, buyerNationalCode, address);
@@ -116,7 +116,7 @@ namespace Modules.Estate.Migrations
                 { "father", "علی" }, { "code", nationalCode }, { "place_issue", "تهران" }, { "national_code", nationalCode }, { "address", address }, { "phone", "02188223344" }, { "mobile", mobile }, { "is_national", true } });
         }
 
-        protected object v(string key, string value) => new { Key = key, Value = value };
+        protected object v(string key, string value) => new { key = key, value = value };
 
         protected int templateId(string name)
         {

@@ -9,7 +9,7 @@ namespace Modules.Estate.Migrations
     /// The option groups EstateForm, EstateIndex, EstateSearch and EstateFloorForm look up by key,
     /// with their starting items. A group whose key already exists is left as it is.
     /// </summary>
-    [Migration(20261020100002)]
+    [Migration(20260907100000)]
     public class SeedEstateEnumTable : Migration
     {
         public override void Up()

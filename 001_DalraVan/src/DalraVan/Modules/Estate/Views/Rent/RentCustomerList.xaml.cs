@@ -68,7 +68,7 @@ namespace DalraVan.Modules.Estate.Views.Rent
             // A customer with no linked rent opens nothing.
             if(rentModel != null)
             {
-                Dialog.Show(new RentForm(rentModel, true), "");
+                Dialog.Show(new RentForm(rentModel, true) { callBackClose = refreshGrid }, "");
             }
         }
     }

@@ -10,13 +10,9 @@ namespace DalraVan.Modules.Estate.Views.Rent;
 
 public partial class RentSetting : Border
 {
-    /// <summary>
-    /// InitializeComponent is never called, so the XAML content and its named controls are never
-    /// built.
-    /// </summary>
     public RentSetting()
     {
-
+        InitializeComponent();
     }
     
     private void Button_Click(object sender, RoutedEventArgs e)

@@ -69,7 +69,7 @@ public partial class SaleCustomerList : Border
         var rent = item.sale();
         if (rent != null)
         {
-            Dialog.Show(new SaleForm(rent,true));
+            Dialog.Show(new SaleForm(rent,true) { callBackClose = refreshGrid });
         }
     }
 }
