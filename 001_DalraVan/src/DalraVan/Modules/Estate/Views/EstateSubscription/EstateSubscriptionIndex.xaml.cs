@@ -28,7 +28,8 @@ namespace DalraVan.Modules.Estate.Views.EstateSubscription
     {
         public Thread taskRenderItems;
         public CustomerCommunicationModel request=null;
-        public string apiUrl = "http://10.37.129.2:8000";
+        // Address of the subscription API; the setting points it elsewhere (e.g. a stand-in on this machine).
+        public string apiUrl = SettingModel.get("subscription_api_url", "http://10.37.129.2:8000");
         public List<string> statusOk = new List<string>();
         public bool flagTab = false;
 
