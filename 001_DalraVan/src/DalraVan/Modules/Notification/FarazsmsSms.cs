@@ -45,8 +45,8 @@ namespace DalraVan.Modules.Notification
                 { "Api-Key", SettingModel.@get("farazsms_token") }
 
             };
-            var str = Core.Classes.Api.postJson<ApiSmsStatus>("https://api.iranpayamak.com/ws/v1/sms/sample", json, headers);
-            lastMessage= str.res;
+            var str = Core.Classes.Api.postJson<ApiSmsStatus>(SettingModel.@get("sms_gateway_url", "https://api.iranpayamak.com/ws/v1/sms/sample"), json, headers);
+            lastMessage= str.res?.ToString() ?? "";
             // Any status other than "success", including a missing one, counts as failure for
             // every recipient.
             var ok = str.status == "success";
@@ -72,6 +72,25 @@ namespace DalraVan.Modules.Notification
             }
 
             return ok;
+        }
+    }
+
+    /// <summary>
+    /// Request body sent to the SMS gateway; the property names are the JSON field names it reads.
+    /// </summary>
+    public class dl<T1, T2, T3, T4>
+    {
+        public T1 line_number { get; }
+        public T2 number_format { get; }
+        public T3 text { get; }
+        public T4 mobiles { get; }
+
+        public dl(T1 line_number, T2 number_format, T3 text, T4 mobiles)
+        {
+            this.line_number = line_number;
+            this.number_format = number_format;
+            this.text = text;
+            this.mobiles = mobiles;
         }
     }
 }

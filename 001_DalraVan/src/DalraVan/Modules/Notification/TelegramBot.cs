@@ -22,7 +22,7 @@ namespace DalraVan.Modules.Notification
 
     public class TelegramBot
     {
-        String botUrl = "https://api.telegram.org/bot";
+        String botUrl = SettingModel.@get("telegram_api_url", "https://api.telegram.org/bot");
         string _botToken;
         string _channelId;
 
