@@ -111,6 +111,7 @@ namespace DalraVan.Modules.PeymanKari.Views
                 selectedTypeItem = input_type.Items.Cast<ComboBoxItem>().First();
             }
             input_type.SelectedItem = selectedTypeItem;
+            input_pepole.SelectedItem = input_pepole.Items.Cast<PaymanKariPepoleModel>().FirstOrDefault(q => q.id == formData.peyman_kari_pepole_id);
 
             // id 0 marks an unsaved item; only saved items have a date and files to load.
             if (formData.id == 0)
@@ -162,6 +163,7 @@ namespace DalraVan.Modules.PeymanKari.Views
             formData.type = int.Parse(selectedType.Tag.ToString());
             formData.action = int.Parse(selectedAction.Tag.ToString());
             formData.peyman_kari_id = currentPaymanKari.id;
+            formData.peyman_kari_pepole_id = (input_pepole.SelectedItem as PaymanKariPepoleModel)?.id ?? 0;
 
             // The picker's value is turned into "yyyy-MM-dd HH:mm:ss" text before storing.
             formData.created_at = Carbon.convertObject(input_date.SelectedDateTime, "yyyy-MM-dd HH:mm:ss");

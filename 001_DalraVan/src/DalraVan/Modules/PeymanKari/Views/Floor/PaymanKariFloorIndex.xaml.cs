@@ -5,12 +5,24 @@ using HandyControl.Controls;
 using SqlKata;
 using SqlKata.Execution;
 using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
+using System.Windows.Controls;
+using Dialog = HandyControl.Controls.Dialog;
+using MessageBox = HandyControl.Controls.MessageBox;
 
 namespace DalraVan.Modules.PeymanKari.Views.Floor
 {
-    public partial class PaymanKariFloorIndex
+    /// <summary>
+    /// Interaction logic for PaymanKariFloorIndex.xaml
+    /// </summary>
+    public partial class PaymanKariFloorIndex : Border
     {
+        /// <summary>
+        /// The project whose units are listed. Its id filters the grid and is copied onto every new
+        /// unit.
+        /// </summary>
         PaymanKariModel formData;
         public Action callbackClose;
         /// <summary>
@@ -26,58 +38,57 @@ namespace DalraVan.Modules.PeymanKari.Views.Floor
 
 
         // ITEMS
+        /// <summary>
+        /// Runs a fresh query on every call and replaces ItemsSource, so the grid shows rows as
+        /// stored, newest id first.
+        /// </summary>
         public void refreshItemsGrid()
         {
             // The first load happens in the constructor, before callbackClose can be set, so the
             // parent is not called then.
-            var query = new PaymanKariFloorModel().Query().OrderByDesc("id")
-                .Where("peyman_kari_id", this.formData.id)
-                .Get<PaymanKariFloorModel>();
-            itemsGrid.ItemsSource = query;
+            itemsGrid.ItemsSource = new PaymanKariFloorModel().Query().OrderByDesc("id").Where("peyman_kari_id", formData.id).Get<PaymanKariFloorModel>();
 
             // Refresh parent floor info
             if (callbackClose != null)
                 callbackClose();
         }
+
+        /// <summary>
+        /// Nothing is deleted unless the user answers Yes. The row is the grid item bound to the
+        /// clicked button's DataContext.
+        /// </summary>
         private void btn_item_del_click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult result = HandyControl.Controls.MessageBox.Show("آیا از حذف این منزل مطمئن هستید", "حذف منزل", MessageBoxButton.YesNo, MessageBoxImage.Question);
-
-            if (result != MessageBoxResult.Yes)
-                return;
-
-
-            System.Windows.Controls.Button button = sender as System.Windows.Controls.Button;
-            // The row's DataContext is the PaymanKariFloorModel shown in that row.
-            PaymanKariFloorModel item = button.DataContext as PaymanKariFloorModel;
-
-            item.delete();
+            var res = MessageBox.Show("آیا از حذف این واحد مطمئن هستید", "حذف واحد", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            if(res != MessageBoxResult.Yes) return;
+            Button btn = (Button)sender;
+            PaymanKariFloorModel row = (PaymanKariFloorModel)btn.DataContext;
+            row.delete();
             refreshItemsGrid();
         }
 
         private void btn_item_edit_click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Controls.Button button = sender as System.Windows.Controls.Button;
-            PaymanKariFloorModel item = button.DataContext as PaymanKariFloorModel;
-
+            Button btn = (Button)sender;
+            PaymanKariFloorModel row = (PaymanKariFloorModel)btn.DataContext;
             // The same model instance that the grid shows is edited. Typed changes reach the row
             // before saving.
-            PaymanKariFloorForm form = new PaymanKariFloorForm(item);
-
-            form.DataContext = item;
+            var form = new PaymanKariFloorForm(row);
+            form.DataContext = row;
+            // Refreshes when the dialog closes, so saved edits appear without reopening this view.
             form.callbackClose = () => refreshItemsGrid();
-            Dialog.Show(form, "");
+            Dialog.Show(form);
         }
 
         private void btn_new_click(object sender, RoutedEventArgs e)
         {
-            // The new floor is tied to this contract before the form opens. "Save and new" copies
-            // peyman_kari_id forward from it.
-            PaymanKariFloorModel Floor = new PaymanKariFloorModel();
-            Floor.peyman_kari_id = formData.id;
-            PaymanKariFloorForm form = new PaymanKariFloorForm(Floor);
+            var row = new PaymanKariFloorModel();
+            // Without this id the new unit would not match the peyman_kari_id filter and would
+            // never show in this list. "Save and new" copies peyman_kari_id forward from it.
+            row.peyman_kari_id = formData.id;
+            var form = new PaymanKariFloorForm(row);
             form.callbackClose = () => refreshItemsGrid();
-            Dialog.Show(form, "");
+            Dialog.Show(form);
         }
     }
 }

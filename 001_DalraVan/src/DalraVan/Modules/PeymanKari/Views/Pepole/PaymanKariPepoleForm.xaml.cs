@@ -22,6 +22,7 @@ namespace DalraVan.Modules.PeymanKari.Views.Pepole
             formData = item;
             this.DataContext = formData;
             refreshFloor();
+            input_floor.SelectedValue = formData.peyman_kari_floor_id;
         }
 
         private void btn_insert_Click(object sender, RoutedEventArgs e)
@@ -49,6 +50,7 @@ namespace DalraVan.Modules.PeymanKari.Views.Pepole
                 return true;
             }
 
+            formData.peyman_kari_floor_id = input_floor.SelectedValue is int floorId ? floorId : 0;
             formData.save<PaymanKariPepoleModel>();
 
             if (callbackClose != null)
