@@ -110,7 +110,7 @@ public class SeedEmailTemplateTable : Migration
         saleItem.update(new
         {
             type = "sale",
-            content = FileSystem.readAllBytesToString("Modules\\EmailTemplate\\Assets\\temps\\sale_1.docx"),
+            body = FileSystem.readAllBytesToString("Modules\\EmailTemplate\\Assets\\temps\\sale_1.docx"),
         });
 
         build(saleItem, saleItems);
@@ -193,7 +193,7 @@ public class SeedEmailTemplateTable : Migration
         rentItem.update(new
         {
             type = "rent",
-            content = FileSystem.readAllBytesToString("Modules\\EmailTemplate\\Assets\\temps\\rent_1.docx"),
+            body = FileSystem.readAllBytesToString("Modules\\EmailTemplate\\Assets\\temps\\rent_1.docx"),
         });
 
         build(rentItem, rentItems);
@@ -289,7 +289,7 @@ public class SeedEmailTemplateTable : Migration
                 id = -1,
                 name = "اجاره نامه (پیشفرض)",
                 user_id = Auth.userId,
-                content = FileSystem.readAllBytesToString("Modules\\EmailTemplate\\Assets\\temps\\rent_1.docx")
+                body = FileSystem.readAllBytesToString("Modules\\EmailTemplate\\Assets\\temps\\rent_1.docx")
             });
 
 
@@ -304,7 +304,7 @@ public class SeedEmailTemplateTable : Migration
                 id = -1,
                 name = "مبایعه نامه (پیشفرض)",
                 user_id = Auth.userId,
-                content = FileSystem.readAllBytesToString("Modules\\EmailTemplate\\Assets\\temps\\sale_1.docx")
+                body = FileSystem.readAllBytesToString("Modules\\EmailTemplate\\Assets\\temps\\sale_1.docx")
            });
     }
 

@@ -17,7 +17,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Xceed.Words.NET;
-using static DalraVan.Modules.EmailTemplate.EmailTemplateiModule;
 using static System.Net.WebRequestMethods;
 
 namespace DalraVan.Modules.EmailTemplate.Views.Template
