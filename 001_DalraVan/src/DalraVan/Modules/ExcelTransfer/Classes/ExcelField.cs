@@ -8,8 +8,6 @@ using System.Linq;
 
 namespace DalraVan.Modules.ExcelTransfer.Classes
 {
-    public enum ExcelFieldKind { Text, Number, Bool, Date, Enum, Zone, Cat, Owner, Features, DirectionType, RequestType, RequestType2 }
-
     /// <summary>
     /// Describes one spreadsheet column: its header, the model property behind it, and how its
     /// value is formatted.

@@ -172,7 +172,7 @@ namespace DalraVan.Modules.TeammateIncome.Views
             var currency = SettingModel.getCurrency();
             var html = FileSystem.getContents("Modules\\TeammateIncome\\Print\\print.html");
             html = Scriban.Template.Parse(html).Render(new { currency = currency, items = items, title = "گزارش درآمد", title_desc = "کارمند: " + selectTeammate?.full_name + " | گزارش از تاریخ: " + txtFromDate + " تا " + txtToDate, sum = items.Sum(x => x.amount).ToString("N0") });
-            var print = new Core.Views.PrintHtml(html);
+            var print = new Core.Views.PrintHtml(html, "string");
             print.render();
             HandyControl.Controls.Dialog.Show(print);
         }
