@@ -51,7 +51,7 @@ namespace DalraVan.Modules.BackUp.Classes
 
             // utf8mb4 keeps Persian text whole in the dump. The password flag is left out when it
             // is empty, and each value is quoted with quoteArg.
-            string dumpArgs = $"--default-character-set=utf8mb4 -u {quoteArg(user)} {(string.IsNullOrWhiteSpace(password) ? "" : "-p" + quoteArg(password))} {quoteArg(database)}";
+            string dumpArgs = $"--protocol=tcp --default-character-set=utf8mb4 -u {quoteArg(user)} {(string.IsNullOrWhiteSpace(password) ? "" : "-p" + quoteArg(password))} {quoteArg(database)}";
 
             var process = new Process
             {
@@ -110,7 +110,7 @@ namespace DalraVan.Modules.BackUp.Classes
                 StartInfo = new ProcessStartInfo
                 {
                     FileName = pathFileMysql,
-                    Arguments = $"-u {quoteArg(user)} {(string.IsNullOrWhiteSpace(password) ? "" : "-p" + quoteArg(password))} {quoteArg(database)}",
+                    Arguments = $"--protocol=tcp -u {quoteArg(user)} {(string.IsNullOrWhiteSpace(password) ? "" : "-p" + quoteArg(password))} {quoteArg(database)}",
                     RedirectStandardInput = true,
                     RedirectStandardOutput = true,
                     RedirectStandardError = true,

@@ -10,7 +10,8 @@ namespace DalraVan.Modules.BackUp.Classes
 {
     public class BackupInBrilatra
     {
-        public string domain = "https://cloud-backup.example";
+        // The service address comes from the backup_cloud_url setting; by default the vendor host.
+        public string domain = SettingModel.get("backup_cloud_url", "https://cloud-backup.example");
         public Dictionary<string, string> args = new Dictionary<string, string>();
         public BackupInBrilatra()
         {

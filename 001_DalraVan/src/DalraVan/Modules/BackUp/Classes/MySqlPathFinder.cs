@@ -19,7 +19,8 @@ namespace DalraVan.Modules.BackUp.Classes
             if (path != null) return path;
 
             // ۲. روش قدیمی: رجیستری سیستم‌عامل
-            path = FindViaRegistry(appName);
+            // Where there is no Windows registry the lookup throws; it then counts as not found.
+            try { path = FindViaRegistry(appName); } catch { path = null; }
             if (path != null) return path;
 
             // ۳. جستجو در متغیر PATH سیستم (روش جدید – اضافه‌شده)
@@ -180,16 +181,23 @@ namespace DalraVan.Modules.BackUp.Classes
                 // Each PATH entry is trimmed and tried separately; an entry with invalid path
                 // characters throws inside the inner try and is skipped without stopping the
                 // search.
-                string[] directories = pathEnv.Split(';', '\u0001');
+                string[] directories = pathEnv.Split(';', Path.PathSeparator, '\u0001');
+                // Outside Windows the tools have no ".exe", and MariaDB also names them
+                // mariadb-dump and mariadb.
+                string bare = Path.GetFileNameWithoutExtension(appName);
+                string[] names = { appName, bare, bare == "mysqldump" ? "mariadb-dump" : bare == "mysql" ? "mariadb" : bare };
                 foreach (string dir in directories)
                 {
-                    try
+                    foreach (string name in names)
                     {
-                        string candidate = Path.Combine(dir.Trim(), appName);
-                        if (File.Exists(candidate))
-                            return candidate;
+                        try
+                        {
+                            string candidate = Path.Combine(dir.Trim(), name);
+                            if (File.Exists(candidate))
+                                return candidate;
+                        }
+                        catch { }
                     }
-                    catch { }
                 }
             }
             catch { }

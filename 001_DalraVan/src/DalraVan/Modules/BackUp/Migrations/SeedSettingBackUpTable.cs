@@ -8,9 +8,9 @@ namespace DalraVan.Modules.BackUp.Migrations
     {
         public override void Up()
         {
-             // Seeds the backup_auto setting once, when the migration runs; Down does not remove
-             // it.
-             SettingModel.set("backup_auto", "1");
+             // Seeds the automatic backup period once, when the migration runs; Down does not
+             // remove it. BackupHelper.startAuto and BackUpPage read backup_type.
+             SettingModel.set("backup_type", "day");
 
         }
 
