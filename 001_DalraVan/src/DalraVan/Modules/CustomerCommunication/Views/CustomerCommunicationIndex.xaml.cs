@@ -23,7 +23,7 @@ namespace DalraVan.Modules.CustomerCommunication.Views
     /// <summary>
     /// Interaction logic for CustomerCommunicationIndex.xaml
     /// </summary>
-    public partial class CustomerCommunicationIndex : Page
+    public partial class CustomerCommunicationIndex : Page, INotifyPropertyChanged
     {
         private bool _isNetwork;
         private bool _isProUp;
