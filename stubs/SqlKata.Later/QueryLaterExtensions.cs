@@ -1,0 +1,23 @@
+// Stand-in for two members of a later SqlKata than the served 2.2.0: only the ones DalraVan calls
+// (Query.Exists() and Query.Select(List<string>)). In SqlKata.Execution, the one namespace all callers import.
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+
+namespace SqlKata.Execution
+{
+    public static class QueryLaterExtensions
+    {
+        /// <summary>True when the query matches at least one row; runs "select 1 ... limit 1" through the query's QueryFactory.</summary>
+        public static bool Exists(this Query query, IDbTransaction transaction = null, int? timeout = null)
+        {
+            var probe = query.Clone().ClearComponent("select").SelectRaw("1").Limit(1);
+            return ((XQuery)query).QueryFactory.Get<int>(probe, transaction, timeout).Any();
+        }
+
+        public static Query Select(this Query query, IEnumerable<string> columns)
+        {
+            return query.Select(columns.ToArray());
+        }
+    }
+}
