@@ -51,7 +51,7 @@ namespace DalraVan.Modules.Zone.Classes
 
             try
             {
-                var response = await _httpClient.GetAsync($"https://api.divar.ir/v8/places/cities/{cityId}/districts", cancellationToken)
+                var response = await _httpClient.GetAsync($"{EstateSubscription.Classes.DivarCrawl.apiUrl}/v8/places/cities/{cityId}/districts", cancellationToken)
                     .ConfigureAwait(false);
                 if (!response.IsSuccessStatusCode)
                 {
@@ -136,7 +136,7 @@ namespace DalraVan.Modules.Zone.Classes
             {
                 new DivarModel().disableCacheConnection().Query()
                     .Where("zone_id", item.Key)
-                    .Update(new { zone_name = item.Value });
+                    .Update(new { zone_label = item.Value });
             }
 
             if (movedIds.Count == 0) return;
@@ -147,15 +147,15 @@ namespace DalraVan.Modules.Zone.Classes
             new EstateModel().disableCacheConnection().Query()
                 .WhereIn("estate_zone_id", movedIds)
                 .Where(q => q.WhereNot("estate_city_id", cityId).OrWhereNull("estate_city_id"))
-                .Update(new { estate_city_id = cityId, estate_province_id = city.parent_id });
+                .Update(new { estate_city_id = cityId, estate_state_id = city.parent_id });
             new CustomerCommunicationModel().disableCacheConnection().Query()
                 .WhereIn("estate_zone_id", movedIds)
                 .Where(q => q.WhereNot("estate_city_id", cityId).OrWhereNull("estate_city_id"))
-                .Update(new { estate_city_id = cityId, estate_province_id = city.parent_id });
+                .Update(new { estate_city_id = cityId, estate_state_id = city.parent_id });
             new DivarModel().disableCacheConnection().Query()
                 .WhereIn("zone_id", movedIds)
                 .Where(q => q.WhereNot("city_id", cityId).OrWhereNull("city_id"))
-                .Update(new { city_id = cityId, province_id = city.parent_id, city_name = city.name });
+                .Update(new { city_id = cityId, state_id = city.parent_id, city_label = city.name });
         }
 
         private static void forget(int cityId)
