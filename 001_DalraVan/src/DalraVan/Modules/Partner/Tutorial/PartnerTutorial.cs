@@ -36,24 +36,24 @@ namespace DalraVan.Modules.Partner.Tutorial
                         TutorialBuilder.step(
                             "فهرست شرکاء",
                             "هر ردیف یک شریک است. دکمه‌ی مداد نامش را برای ویرایش باز می‌کند و دکمه‌ی سطل زباله با یک تأیید حذفش می‌کند.",
-                            elementName: "itemsGrid"
+                            target: "itemsGrid"
                         ),
                         TutorialBuilder.step(
                             "افزودن شریک",
                             "با این دکمه فرم ثبت باز می‌شود؛ فقط یک فیلد دارد: نام و نام خانوادگی. این فیلد اجباری است و اگر خالی بماند پیام «نام را پر کنید» می‌گیرید.",
-                            elementName: "btn_new_partner"
+                            target: "btn_new_partner"
                         ),
                         TutorialBuilder.step(
                             "نام را دقیق بنویسید",
                             "نامی بنویسید که در گزارش‌های مالی هم گویا باشد؛ اگر دو نفر نام مشابه دارند، چیزی به آن اضافه کنید تا موقع ثبت هزینه اشتباه انتخاب نکنید.",
-                            elementName: "input_name",
-                            relativeToElementName: "btn_new_partner"
+                            target: "input_name",
+                            openTarget: "btn_new_partner"
                         ),
                         TutorialBuilder.step(
                             "دو دکمه‌ی ذخیره",
                             "«ذخیره + بازگشت» ثبت می‌کند و فرم را می‌بندد؛ «ذخیره + جدید» ثبت می‌کند و فرم خالی بعدی را باز می‌کند که برای وارد کردن چند نفر پشت سر هم مناسب است.",
-                            elementName: "btn_save_partner",
-                            relativeToElementName: "btn_new_partner"
+                            target: "btn_save_partner",
+                            openTarget: "btn_new_partner"
                         ),
                         TutorialBuilder.step(
                             "جستجو",
@@ -63,7 +63,7 @@ namespace DalraVan.Modules.Partner.Tutorial
                         TutorialBuilder.step(
                             "شریکی که در حساب‌ها استفاده شده حذف نمی‌شود",
                             "اگر نام کسی را در بخش درآمد یا هزینه به کار برده باشید، حذف نمی‌شود و پیام «شما در بخش درآمد از این شریک استفاده کرده اید» یا «شما در بخش هزینه از این شریک استفاده کرده اید» می‌گیرید. این محافظ است تا سابقه‌ی مالی دفتر بدون طرف حساب نماند؛ در این حالت به‌جای حذف، نامش را ویرایش کنید.",
-                            elementName: "itemsGrid"
+                            target: "itemsGrid"
                         ),
                         TutorialBuilder.step(
                             "پیشنهاد",

@@ -38,32 +38,32 @@ namespace DalraVan.Modules.PeymanKari.Tutorial
                             TutorialBuilder.step(
                                 "افزودن پروژه جدید",
                                 "هر کار از ساختن یک پروژه شروع می‌شود؛ بدون پروژه جایی برای ثبت دریافت و پرداخت ندارید.",
-                                control: "btn_new_project"
+                                target: "btn_new_project"
                             ),
                             TutorialBuilder.step(
                                 "دسته بندی",
                                 "دسته‌ها (مثلاً «مصالح»، «دستمزد»، «تأسیسات») یک بار ساخته می‌شوند و بعد در همه‌ی پروژه‌ها استفاده می‌شوند؛ گزارش‌هایتان بر اساس همین دسته‌ها معنی پیدا می‌کند.",
-                                control: "btn_project_cats"
+                                target: "btn_project_cats"
                             ),
                             TutorialBuilder.step(
                                 "فهرست پروژه‌ها",
                                 "هر سطر یک پروژه است با نام، توضیح، تلفن و موبایل. ستون «وضعیت کلی» مانده‌ی حساب کل پروژه را نشان می‌دهد.",
-                                control: "itemsGrid"
+                                target: "itemsGrid"
                             ),
                             TutorialBuilder.step(
                                 "سه آیکن هر سطر",
                                 "آیکن چشم مهم‌ترین‌شان است: ریز حساب همان پروژه را باز می‌کند. آیکن مداد برای ویرایش مشخصات پروژه و سطل زباله برای حذف آن است.",
-                                control: "itemsGrid"
+                                target: "itemsGrid"
                             ),
                             TutorialBuilder.step(
                                 "جستجو",
                                 "برای پیدا کردن سریع یک پروژه، نامش را در این کادر بنویسید؛ فهرست هم‌زمان با تایپ فیلتر می‌شود.",
-                                control: "input_search"
+                                target: "input_search"
                             ),
                             TutorialBuilder.step(
                                 "جمع‌های پایین صفحه",
                                 "پایین صفحه سه عدد دارید: جمع بدهکار، جمع بستانکار و مانده‌ی حساب‌ها. این‌ها خلاصه‌ی وضعیت همه‌ی پروژه‌هاست، نه یک پروژه.",
-                                control: "label_status_final"
+                                target: "label_status_final"
                             )
                         )
                     ),
@@ -75,43 +75,43 @@ namespace DalraVan.Modules.PeymanKari.Tutorial
                             TutorialBuilder.step(
                                 "۱- شروع",
                                 "برای هر ساختمان یا کارگاه، یک پروژه‌ی جدا بسازید. «بعدی» را بزنید تا آموزش فرم را باز کند.",
-                                control: "btn_new_project"
+                                target: "btn_new_project"
                             ),
                             TutorialBuilder.step(
                                 "۲- نام پروژه",
                                 "نام پروژه اجباری است و همان چیزی است که در فهرست می‌بینید؛ نامی بگذارید که خودتان زود بشناسید، مثل «برج آفتاب - فاز ۲».",
-                                control: "input_project_name",
-                                parentControl: "btn_new_project"
+                                target: "input_project_name",
+                                openTarget: "btn_new_project"
                             ),
                             TutorialBuilder.step(
                                 "۳- توضیحات",
                                 "یک توضیح کوتاه درباره‌ی پروژه بنویسید؛ مثلاً «۸ واحدی، شروع از فروردین».",
-                                control: "input_project_dic",
-                                parentControl: "btn_new_project"
+                                target: "input_project_dic",
+                                openTarget: "btn_new_project"
                             ),
                             TutorialBuilder.step(
                                 "۴- تلفن و موبایل",
                                 "شماره‌ی تماس مسئول یا مالک پروژه را ثبت کنید تا در فهرست جلوی چشمتان باشد و برای تماس دنبال دفترچه نگردید.",
-                                control: "input_project_mobile",
-                                parentControl: "btn_new_project"
+                                target: "input_project_mobile",
+                                openTarget: "btn_new_project"
                             ),
                             TutorialBuilder.step(
                                 "۵- آدرس",
                                 "آدرس کارگاه یا ساختمان را اینجا بنویسید.",
-                                control: "input_project_address",
-                                parentControl: "btn_new_project"
+                                target: "input_project_address",
+                                openTarget: "btn_new_project"
                             ),
                             TutorialBuilder.step(
                                 "۶- ذخیره",
                                 "«ذخیره + بازگشت» پروژه را ثبت می‌کند. اگر چند پروژه پشت‌سرهم دارید، «ذخیره + جدید» فرم را خالی و آماده‌ی پروژه‌ی بعدی نگه می‌دارد.",
-                                control: "btn_save_project",
-                                parentControl: "btn_new_project"
+                                target: "btn_save_project",
+                                openTarget: "btn_new_project"
                             ),
                             TutorialBuilder.step(
                                 "۷- قدم بعد",
                                 "حالا در فهرست، روی آیکن چشمِ همان پروژه بزنید تا ریز حساب باز شود و دریافت و پرداخت‌ها را ثبت کنید. آموزش «ریز حساب پروژه» توضیح می‌دهد آنجا چه خبر است.",
-                                control: "itemsGrid",
-                                goNext: true
+                                target: "itemsGrid",
+                                closeTop: true
                             )
                         )
                     ),
@@ -123,12 +123,12 @@ namespace DalraVan.Modules.PeymanKari.Tutorial
                             TutorialBuilder.step(
                                 "آیکن چشم",
                                 "قلب پیمانکاری همین است: با آیکن چشمِ هر سطر، ریز حساب همان پروژه باز می‌شود و همه‌ی دریافت‌ها و پرداخت‌ها آنجا ثبت می‌شوند.",
-                                control: "itemsGrid"
+                                target: "itemsGrid"
                             ),
                             TutorialBuilder.step(
                                 "آموزش همان پنجره",
                                 "آن پنجره آموزش جداگانه‌ی خودش را دارد: بعد از باز شدنش، روی دکمه‌ی «آموزش» بالای همان پنجره (کنار عنوان) کلیک کنید تا گام‌به‌گام توضیح داده شود.",
-                                control: "itemsGrid"
+                                target: "itemsGrid"
                             ),
                             TutorialBuilder.step(
                                 "ترتیب پیشنهادی",
@@ -148,38 +148,38 @@ namespace DalraVan.Modules.PeymanKari.Tutorial
                             TutorialBuilder.step(
                                 "فقط بدهکارها",
                                 "با گذاشتن این کشو روی «بدهکار»، فقط پروژه‌هایی می‌مانند که طلب دارید؛ برای پیگیری وصول از همین فهرست شروع کنید.",
-                                control: "input_status",
-                                willClick: "input_status",
-                                willClickValue: "2"
+                                target: "input_status",
+                                prepareTarget: "input_status",
+                                prepareValue: "2"
                             ),
                             TutorialBuilder.step(
                                 "فقط بستانکارها",
                                 "و با «بستانکار»، پروژه‌هایی که خودتان باید پرداخت کنید. قبل از پایان ماه یک بار همین فهرست را ببینید.",
-                                control: "input_status",
-                                willClick: "input_status",
-                                willClickValue: "1"
+                                target: "input_status",
+                                prepareTarget: "input_status",
+                                prepareValue: "1"
                             ),
                             TutorialBuilder.step(
                                 "تسویه‌شده‌ها",
                                 "«تسویه شده» پروژه‌هایی را نشان می‌دهد که حسابشان صاف است؛ برای برگشتن به همه، «تمام حساب ها» را انتخاب کنید.",
-                                control: "input_status",
-                                willClick: "input_status",
-                                willClickValue: "0"
+                                target: "input_status",
+                                prepareTarget: "input_status",
+                                prepareValue: "0"
                             ),
                             TutorialBuilder.step(
                                 "جمع بدهکار",
                                 "جمع کل طلب شما از همه‌ی پروژه‌های فیلترشده.",
-                                control: "label_debtor"
+                                target: "label_debtor"
                             ),
                             TutorialBuilder.step(
                                 "جمع بستانکار",
                                 "جمع کل بدهی شما به دیگران.",
-                                control: "label_creditor"
+                                target: "label_creditor"
                             ),
                             TutorialBuilder.step(
                                 "مانده حساب ها",
                                 "اختلاف این دو؛ اگر منفی بود یعنی روی هم بدهکارید. این عدد سریع‌ترین نمای وضعیت مالی پیمانکاری شماست.",
-                                control: "label_status_final"
+                                target: "label_status_final"
                             )
                         )
                     ),
@@ -191,12 +191,12 @@ namespace DalraVan.Modules.PeymanKari.Tutorial
                             TutorialBuilder.step(
                                 "اول فیلتر، بعد پرینت",
                                 "گزارش دقیقاً همان چیزی را چاپ می‌کند که در جدول می‌بینید؛ پس اول با کشوی وضعیت و جستجو فهرست را همان‌طور که می‌خواهید دربیاورید.",
-                                control: "input_status"
+                                target: "input_status"
                             ),
                             TutorialBuilder.step(
                                 "پرینت گزارش",
                                 "این دکمه فهرست پروژه‌ها را با وضعیت حساب هرکدام چاپ می‌کند؛ برای جلسه با شریک یا مالک همین را بگیرید.",
-                                control: "btn_print_list"
+                                target: "btn_print_list"
                             ),
                             TutorialBuilder.step(
                                 "پیش‌نمایش",
@@ -205,7 +205,7 @@ namespace DalraVan.Modules.PeymanKari.Tutorial
                             TutorialBuilder.step(
                                 "گزارش یک پروژه",
                                 "این گزارش کلی است. اگر ریز حساب یک پروژه‌ی خاص را می‌خواهید، پروژه را با آیکن چشم باز کنید و از دکمه‌ی «پرینت گزارش» همان پنجره استفاده کنید.",
-                                control: "itemsGrid"
+                                target: "itemsGrid"
                             )
                         )
                     )
@@ -236,22 +236,22 @@ namespace DalraVan.Modules.PeymanKari.Tutorial
                             TutorialBuilder.step(
                                 "اول افراد را بسازید",
                                 "هر ثبت باید به یک فرد وصل باشد، پس اول با این دکمه افراد پروژه (بنّا، برقکار، مالک، خریدار واحد) را تعریف کنید.",
-                                control: "btn_people"
+                                target: "btn_people"
                             ),
                             TutorialBuilder.step(
                                 "واحدها",
                                 "اگر ساختمان چند واحد دارد، واحدها را اینجا تعریف کنید تا بتوانید حساب هر واحد را جدا دنبال کنید.",
-                                control: "btn_floors"
+                                target: "btn_floors"
                             ),
                             TutorialBuilder.step(
                                 "دریافت / پرداخت جدید",
                                 "دکمه‌ی اصلی این پنجره؛ هر پرداخت یا دریافت با همین ثبت می‌شود. فرم آن آموزش جداگانه‌ی خودش را دارد (دکمه‌ی «آموزش» بالای همان فرم).",
-                                control: "btn_new_payment"
+                                target: "btn_new_payment"
                             ),
                             TutorialBuilder.step(
                                 "جدول ریز حساب",
                                 "هر سطر یک ثبت است: فرد، شرح، تاریخ، نوع پرداخت، حالت (پرداخت/دریافت)، دسته‌بندی و دو ستون بدهکار و بستانکار.",
-                                control: "itemsGrid"
+                                target: "itemsGrid"
                             )
                         )
                     ),
@@ -263,24 +263,24 @@ namespace DalraVan.Modules.PeymanKari.Tutorial
                             TutorialBuilder.step(
                                 "فیلتر فرد",
                                 "برای دیدن حساب یک نفر (مثلاً فقط بنّا)، نامش را از این کشو انتخاب کنید؛ جمع‌های پایین پنجره هم بر همان اساس دوباره حساب می‌شوند.",
-                                control: "input_pepole"
+                                target: "input_pepole"
                             ),
                             TutorialBuilder.step(
                                 "فیلتر حالت",
                                 "با «پرداخت» فقط پول‌های خارج‌شده و با «دریافت» فقط پول‌های وارد‌شده را می‌بینید؛ «هر دو حالت» یعنی همه.",
-                                control: "input_action",
-                                willClick: "input_action",
-                                willClickValue: "1"
+                                target: "input_action",
+                                prepareTarget: "input_action",
+                                prepareValue: "1"
                             ),
                             TutorialBuilder.step(
                                 "فیلتر دسته‌بندی",
                                 "برای دیدن هزینه‌های یک دسته (مثلاً فقط «مصالح») از این کشو استفاده کنید.",
-                                control: "input_cat"
+                                target: "input_cat"
                             ),
                             TutorialBuilder.step(
                                 "جستجو",
                                 "اگر دنبال یک ثبت مشخص می‌گردید، بخشی از شرح آن را در کادر جستجوی بالای همین پنجره بنویسید.",
-                                control: "itemsGrid"
+                                target: "itemsGrid"
                             )
                         )
                     ),
@@ -292,22 +292,22 @@ namespace DalraVan.Modules.PeymanKari.Tutorial
                             TutorialBuilder.step(
                                 "جمع پرداخت‌ها",
                                 "جمع پولی که در این پروژه (با فیلترهای فعلی) پرداخت کرده‌اید.",
-                                control: "label_action_status_pay"
+                                target: "label_action_status_pay"
                             ),
                             TutorialBuilder.step(
                                 "جمع دریافت‌ها",
                                 "جمع پولی که در همین پروژه دریافت کرده‌اید.",
-                                control: "label_action_status_get"
+                                target: "label_action_status_get"
                             ),
                             TutorialBuilder.step(
                                 "وضعیت کلی",
                                 "اختلاف این دو، یعنی مانده‌ی حساب پروژه. همین عدد در ستون «وضعیت کلی» فهرست پروژه‌ها هم دیده می‌شود.",
-                                control: "label_action_status_final"
+                                target: "label_action_status_final"
                             ),
                             TutorialBuilder.step(
                                 "پرینت گزارش",
                                 "ریز حساب این پروژه را با همان فیلترهای انتخابی چاپ می‌کند. اول فیلترها را تنظیم کنید، بعد این دکمه را بزنید؛ پیش‌نمایش باز می‌شود و از دکمه‌ی «پرینت» بالای آن به چاپگر یا PDF می‌فرستید.",
-                                control: "btn_print_project"
+                                target: "btn_print_project"
                             )
                         )
                     )
@@ -333,64 +333,64 @@ namespace DalraVan.Modules.PeymanKari.Tutorial
                         TutorialBuilder.step(
                             "حالت: پرداخت یا دریافت",
                             "مهم‌ترین فیلد همین است. «پرداخت» یعنی پول از شما رفته و «دریافت» یعنی پول به شما رسیده. با تغییر آن، عنوان فیلد حساب هم بین «برداشت از حساب» و «واریز به حساب» عوض می‌شود.",
-                            control: "input_action",
-                            willClick: "input_action",
-                            willClickValue: "1"
+                            target: "input_action",
+                            prepareTarget: "input_action",
+                            prepareValue: "1"
                         ),
                         TutorialBuilder.step(
                             "دسته بندی",
                             "دسته‌ی این ثبت (مصالح، دستمزد، تأسیسات و...). اجباری است و گزارش‌های شما بر اساس همین ساخته می‌شوند.",
-                            control: "input_cat"
+                            target: "input_cat"
                         ),
                         TutorialBuilder.step(
                             "ساخت دسته‌ی تازه",
                             "اگر دسته‌ی مناسب در فهرست نبود، لازم نیست فرم را ببندید؛ با این دکمه همان‌جا بسازید.",
-                            control: "btn_new_cat_item"
+                            target: "btn_new_cat_item"
                         ),
                         TutorialBuilder.step(
                             "شرح",
                             "این پول بابت چه بوده؛ مثلاً «خرید سیمان ۵۰ کیسه». اجباری است و در جدول و گزارش دیده می‌شود.",
-                            control: "input_item_name"
+                            target: "input_item_name"
                         ),
                         TutorialBuilder.step(
                             "مبلغ",
                             "همان عددی که در ستون بدهکار یا بستانکار می‌نشیند. اجباری است.",
-                            control: "input_item_amount"
+                            target: "input_item_amount"
                         ),
                         TutorialBuilder.step(
                             "نوع پرداخت",
                             "نقد، چک یا کارت‌خوان. برای پیگیری بعدی چک‌ها این فیلد را درست پر کنید.",
-                            control: "input_type"
+                            target: "input_type"
                         ),
                         TutorialBuilder.step(
                             "تاریخ",
                             "روزی که پول جابه‌جا شده، نه روز ثبت؛ ترتیب ریز حساب بر همین اساس است.",
-                            control: "input_date"
+                            target: "input_date"
                         ),
                         TutorialBuilder.step(
                             "توسط فرد",
                             "این پول با چه کسی جابه‌جا شده. حساب هر فرد از همین فیلد ساخته می‌شود، پس اگر اشتباه انتخاب شود مانده‌ی افراد غلط درمی‌آید.",
-                            control: "input_pepole"
+                            target: "input_pepole"
                         ),
                         TutorialBuilder.step(
                             "افزودن فرد",
                             "اگر طرف حساب هنوز در فهرست نیست، با این دکمه همین‌جا ثبتش کنید.",
-                            control: "btn_new_pepole"
+                            target: "btn_new_pepole"
                         ),
                         TutorialBuilder.step(
                             "حساب",
                             "حساب بانکی یا صندوقی که پول از آن خارج یا به آن وارد شده. اگر حسابی تعریف نکرده‌اید، با دکمه‌ی کنارش بسازید.",
-                            control: "input_bank_account"
+                            target: "input_bank_account"
                         ),
                         TutorialBuilder.step(
                             "تصویر سند",
                             "عکس فیش، رسید یا فاکتور را به همین ثبت پیوست کنید؛ بعداً با «نمایش اطلاعات» بازش می‌کنید. برای اختلاف‌های بعدی خیلی به کارتان می‌آید.",
-                            control: "btn_new_file"
+                            target: "btn_new_file"
                         ),
                         TutorialBuilder.step(
                             "ذخیره",
                             "با «ذخیره + بازگشت» ثبت انجام می‌شود و جمع‌های پایین پنجره فوری به‌روز می‌شوند؛ برای ثبت پشت‌سرهم از «ذخیره + جدید» استفاده کنید.",
-                            control: "btn_save_item"
+                            target: "btn_save_item"
                         )
                     )
                 )
