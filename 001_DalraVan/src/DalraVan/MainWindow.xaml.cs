@@ -44,6 +44,8 @@ public partial class MainWindow : System.Windows.Window
         isRunWin = true;
 
         InitializeComponent();
+        // The start window that opened this one is closed next; this becomes the application's main window.
+        Application.Current.MainWindow = this;
         SizeChanged += MainWindow_SizeChanged;
         // Background work starts 5 seconds after construction so it does not delay the first
         // render.

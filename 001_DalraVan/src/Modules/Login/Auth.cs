@@ -1,4 +1,6 @@
 using DalraVan.Modules.Login.Model;
+using SqlKata.Execution;
+using System.Linq;
 using System.Threading;
 
 namespace Modules.Login
@@ -24,6 +26,33 @@ namespace Modules.Login
         }
 
         public static void setApiUserId(int? id) => apiUserId.Value = id;
+
+        /// <summary>
+        /// The user whose username (the mobile) and stored password match, or null. On a match he
+        /// becomes the desktop user and the permissions are read again for him.
+        /// </summary>
+        public static UserModel login(string username, string password)
+        {
+            if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(password)) return null;
+            // The password is compared here, not in SQL, where the collation ignores letter case.
+            var found = new UserModel().disableCacheConnection().Query().Where("username", username).Get<UserModel>().FirstOrDefault(u => u.password == password);
+            if (found == null) return null;
+            userId = found.id;
+            DalraVan.Modules.Permission.Classes.PermissionHelper.reset();
+            return found;
+        }
+
+        /// <summary>
+        /// First-run registration: saves the user with his mobile as username, queues the
+        /// "user_register" job (ScheduleJob reads its userId) and makes him the desktop user.
+        /// </summary>
+        public static void register(UserModel user)
+        {
+            user.username = user.mobile;
+            user.save<UserModel>();
+            DalraVan.Modules.Job.Model.JobModel.job("user_register", new { userId = user.id });
+            userId = user.id;
+        }
 
         public static UserModel user()
         {

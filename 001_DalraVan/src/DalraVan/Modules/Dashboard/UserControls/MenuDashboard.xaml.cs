@@ -11,6 +11,12 @@ using DalraVan.Modules.Core;
 using DalraVan.Modules.Dashboard.Views;
 using DalraVan.Modules.Estate.Views;
 using DalraVan.Modules.Estate.Views.Rent;
+using DalraVan.Modules.Estate.Views.Sale;
+using DalraVan.Modules.CustomerCommunication.Model;
+using DalraVan.Modules.CustomerCommunication.Views;
+using DalraVan.Modules.EmailTemplate.Views.Template;
+using DalraVan.Modules.EstateSubscription.Views;
+using DalraVan.Modules.Reminder.Views;
 using DalraVan.Modules.ExcelTransfer.Views;
 using DalraVan.Modules.Login.Views.User;
 using DalraVan.Modules.Notification.Views;
@@ -52,13 +58,19 @@ namespace DalraVan.Modules.Dashboard.UserControls
                 new() { label = "داشبورد", open = () => new DashboardIndex() },
                 new() { label = "ملک ها", permission = "Estate", open = () => new EstateIndex() },
                 new() { label = "رهن و اجاره", permission = "EstateRent", open = () => new RentIndex() },
+                new() { label = "فروش", permission = "EstateSale", open = () => new SaleIndex() },
+                new() { label = "درخواست های مشتریان", permission = "CustomerCommunication", open = () => new CustomerCommunicationIndex() },
+                new() { label = "جستجو در دیوار", permission = "DivarSearch", open = () => DivarSearchIndex.getInstance() },
+                new() { label = "فایلینگ", permission = "EstateSubscription", open = () => new EstateSubscriptionItems(new CustomerCommunicationModel()) },
                 new() { label = "محاسبه کمیسیون", permission = "CommissionCalculator", open = () => new CommissionCalculatorForm() },
                 new() { label = "محله ها", permission = "Estate", open = () => new ZoneIndex() },
                 new() { label = "دفترچه یادداشت", permission = "NoteBook", open = () => new global::Modules.NoteBook.Views.Group.GroupIndex() },
                 new() { label = "دفترچه تلفن", permission = "PhoneBook", open = () => new PhoneBookItemIndex() },
+                new() { label = "یادآوری ها", permission = "Reminder", open = () => new IndexReminder() },
                 new() { label = "حسابداری", permission = "Accounting", open = () => new AccountingIndex() },
                 new() { label = "بانک‌ها", permission = "Bank", open = () => new BankIndex() },
                 new() { label = "معرفی حساب‌ ها", permission = "BankAccount", open = () => new BankAccountIndex() },
+                new() { label = "نمونه قالب ها", permission = "EmailTemplate", open = () => new EmailTemplateIndex() },
                 new() { label = "چک‌ها", permission = "Check", open = () => new CheckIndex() },
                 new() { label = "حساب کارکنان", permission = "Teammate", open = () => new TeammateTransactionIndex() },
                 new() { label = "درآمد کارکنان", permission = "Teammate", open = () => new TeammateIncomeIndex() },

@@ -55,15 +55,7 @@ namespace DalraVan.Modules.Login.Views.User
 
 
             // register user as client
-            formData.username = formData.mobile;
-            formData.save<UserModel>();
-
-
-
-            JobModel.job("user_register", new { uid = formData.id });
-
-
-            global::Modules.Login.Auth.userId = formData.id;
+            global::Modules.Login.Auth.register(formData);
             new MainWindow().Show();
             this.Close();
         }
