@@ -119,7 +119,7 @@ namespace DalraVan.Modules.Accounting
             var data = new
             {
                 type_accounting = formData.type_accounting,
-                admin_id = global::Modules.Login.Auth.userId,
+                user_id = global::Modules.Login.Auth.userId,
                 cat_id = catSelect.id,
                 account_id = account.id,
                 partner_id = partner?.id,
@@ -152,7 +152,7 @@ namespace DalraVan.Modules.Accounting
 
         private void btn_new_cat_click(object sender, RoutedEventArgs e)
         {
-            var formCat = new AccountingForm(null);
+            var formCat = new Views.AccountingCatForm();
             formCat.callbackClose = refreshCat;
             Dialog.Show(formCat);
 

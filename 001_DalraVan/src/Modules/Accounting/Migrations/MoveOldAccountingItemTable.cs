@@ -20,13 +20,13 @@ public class MoveOldAccountingItemTable : Migration
         new InComeModel().Query().Get<InComeModel>().ForEach(item =>
         {
             new AccountingItemModel().Insert(
-        new { item.user_id, item.cat_id, item.account_id, item.name, item.qty, item.amount, item.final_amount, item.pay_type, type = "in", item.date, item.wage, item.description });
+        new { item.user_id, item.cat_id, item.account_id, item.name, item.qty, item.amount, item.final_amount, item.pay_type, type_accounting = "in", item.date, item.wage, item.description });
 
         });
         new OutComeModel().Query().Get<OutComeModel>().ForEach(item =>
         {
             new AccountingItemModel().Insert(
-      new { item.user_id, item.cat_id, item.account_id, item.name, item.qty, item.amount, item.final_amount, item.pay_type, type = "out", item.date, item.wage, item.description });
+      new { item.user_id, item.cat_id, item.account_id, item.name, item.qty, item.amount, item.final_amount, item.pay_type, type_accounting = "out", item.date, item.wage, item.description });
 
         });
     }

@@ -23,7 +23,7 @@ public class SeedAccountingTable : Migration
             new
             {
                 user_id = Auth.userId,
-                title = "خانه",
+                name = "خانه",
             });
 
         accountingCatModel.InsertGetId<AccountingCatModel>(
@@ -31,7 +31,7 @@ public class SeedAccountingTable : Migration
           {
               user_id = Auth.userId,
               parent_id = parentId,
-              title = "اجاره",
+              name = "اجاره",
           });
 
         accountingCatModel.InsertGetId<AccountingCatModel>(
@@ -39,7 +39,7 @@ public class SeedAccountingTable : Migration
           {
               user_id = Auth.userId,
               parent_id = parentId,
-              title = "خدمات مورد استفاده",
+              name = "خدمات مورد استفاده",
           });
 
         accountingCatModel.InsertGetId<AccountingCatModel>(
@@ -47,7 +47,7 @@ public class SeedAccountingTable : Migration
           {
               user_id = Auth.userId,
               parent_id = parentId,
-              title = "شارژ ساختمان",
+              name = "شارژ ساختمان",
           });
 
         accountingCatModel.InsertGetId<AccountingCatModel>(
@@ -55,7 +55,7 @@ public class SeedAccountingTable : Migration
           {
               user_id = Auth.userId,
               parent_id = parentId,
-              title = "قبوض",
+              name = "قبوض",
           });
 
         accountingCatModel.InsertGetId<AccountingCatModel>(
@@ -63,7 +63,7 @@ public class SeedAccountingTable : Migration
           {
               user_id = Auth.userId,
               parent_id = parentId,
-              title = "لوازم و اثاثیه",
+              name = "لوازم و اثاثیه",
           });
     }
 

@@ -37,7 +37,7 @@ public class SeedDemoAccountingItemTable : Migration
             amount = 250000000,
             final_amount = 250000000,
             pay_type = "cash",
-            type = "in",
+            type_accounting = "in",
             date = Carbon.Now().AddDays(-10),
             wage = 0,
             description = "نمونه‌ی آموزشی: کمیسیون دریافتی بابت فایل کد ۱۰۰۱."
@@ -54,7 +54,7 @@ public class SeedDemoAccountingItemTable : Migration
             amount = 45000000,
             final_amount = 45000000,
             pay_type = "card_to_card",
-            type = "out",
+            type_accounting = "out",
             date = Carbon.Now().AddDays(-5),
             wage = 0,
             description = "نمونه‌ی آموزشی: هزینه‌ی ماهانه‌ی اجاره‌ی دفتر."

@@ -33,7 +33,7 @@ namespace Modules.Partner.Migrations {
             }
 
             model.Insert(new {
-                Login.Auth.userId,
+                user_id = Login.Auth.userId,
                 title = "صندوق"
             });
         }

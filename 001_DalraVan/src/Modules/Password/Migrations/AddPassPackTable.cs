@@ -39,13 +39,13 @@ namespace Modules.Password.Migrations {
             // Both entries take the logged-in user id, so a user must be signed in before
             // migrations run.
             model.Insert(new {
-                Login.Auth.userId,
+                user_id = Login.Auth.userId,
                 name = "پنل آگهی دفتر (نمونه)",
                 password = "Demo-1234",
                 description = "نمونه\u200cی آموزشی: نام کاربری office@example.com — رمز واقعی خود را جایگزین کنید."
             });
             model.Insert(new {
-                Login.Auth.userId,
+                user_id = Login.Auth.userId,
                 name = "ایمیل دفتر (نمونه)",
                 password = "Demo-5678",
                 description = "نمونه\u200cی آموزشی: این رکورد را حذف کنید و رمزهای واقعی خود را ثبت کنید."

@@ -43,20 +43,20 @@ namespace Modules.TeammateIncome.Migrations
             {
                 user_id = Auth.userId,
                 teammate_id = TeammateA.id,
-                transaction_type = "property_sale",
-                percentage = 30,
+                income_type = "property_sale",
+                percent = 30,
                 amount = 75000000,
-                date = Carbon.Now().AddDays(-10),
+                income_date = Carbon.Now().AddDays(-10),
                 description = "نمونه‌ی آموزشی: سهم پورسانت از فروش آپارتمان سعادت‌آباد (کد ۱۰۰۱).",
             });
             TeammateIncome.Insert(new
             {
                 user_id = Auth.userId,
                 teammate_id = TeammateB.id,
-                transaction_type = "property_rental",
-                percentage = 20,
+                income_type = "property_rental",
+                percent = 20,
                 amount = 12000000,
-                date = Carbon.Now().AddDays(-3),
+                income_date = Carbon.Now().AddDays(-3),
                 description = "نمونه‌ی آموزشی: سهم پورسانت از قرارداد اجاره تهرانپارس (کد ۱۰۰۲).",
             });
         }

@@ -77,7 +77,7 @@ namespace DalraVan.Modules.Accounting.Views
             var cat = input_cat.SelectedItem as OutComeCatModel;
             var data = new
             {
-                created_by = global::Modules.Login.Auth.userId,
+                user_id = global::Modules.Login.Auth.userId,
                 parent_id = catSelect?.id,
                 name = input_name.Text,
             };

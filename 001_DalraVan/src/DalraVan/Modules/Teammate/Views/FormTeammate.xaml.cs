@@ -47,7 +47,7 @@ namespace DalraVan.Modules.Teammate.Views
         {
             //پیدا کردن یادآور مرتبط با این شخص
             this.reminderData = model.reminder();
-            this.handleBtnReminder(model.id);
+            this.handleBtnReminder(model.reminder_id ?? 0);
 
             input_name.Text = model.name;
             input_fmaily.Text = model.fmaily;
@@ -130,13 +130,14 @@ namespace DalraVan.Modules.Teammate.Views
                 reminder_id = this.reminderData?.id,
                 name = input_name.Text,
                 fmaily = input_fmaily.Text,
-                fullname = input_name.Text + " " + input_fmaily.Text,
+                full_name = input_name.Text + " " + input_fmaily.Text,
                 national_code = input_national_code.Text,
                 mobile = input_mobile.Text,
                 phone = input_phone.Text,
                 address = input_address.Text,
                 employe_date = input_employ_date.SelectedDate.HasValue ? Core.Carbon.convertObjectStr(input_employ_date.SelectedDate, "yyyy-MM-dd HH:mm:ss") : null,
                 status = selectedItem.Tag,
+                employee_type = (input_employee_type.SelectedItem as ComboBoxItem)?.Tag,
                 description = input_description.Text
             };
 
@@ -158,8 +159,8 @@ namespace DalraVan.Modules.Teammate.Views
             {
                 this.reminderData.update(new
                 {
-                    table = this.formData.table,
-                    model_id = this.formData.id
+                    table_name = this.formData.table,
+                    table_id = this.formData.id
                 });
             }
 

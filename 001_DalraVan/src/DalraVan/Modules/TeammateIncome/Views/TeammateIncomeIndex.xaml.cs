@@ -137,7 +137,6 @@ namespace DalraVan.Modules.TeammateIncome.Views
         {
             var data = new TeammateModel()
                    .Query()
-                   .Limit(2)
                    .OrderByDesc("id")
                    .Get<TeammateModel>();
             // The "all" entry always comes first, ahead of the database rows.
