@@ -75,7 +75,7 @@ public partial class FormBank : Window
         var item = new
         {
             title = this.input_title.Text,
-            createUserId = Auth.userId,
+            user_id = Auth.userId,
         };
 
         // The same anonymous object feeds both the insert and the update, so both write the title

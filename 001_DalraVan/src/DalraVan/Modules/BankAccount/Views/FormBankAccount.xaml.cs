@@ -84,7 +84,7 @@ public partial class FormBankAccount : Border
             title = this.input_title.Text,
             description = this.input_description.Text,
             cash = this.input_cash.Value,
-            createUserId = Auth.userId,
+            user_id = Auth.userId,
         };
 
         if (this.bankItem is null)

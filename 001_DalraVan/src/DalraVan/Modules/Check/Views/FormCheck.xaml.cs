@@ -83,7 +83,7 @@ namespace DalraVan.Modules.Check.Views
                 user_id = global::Modules.Login.Auth.userId, 
                 sender = this.input_sender.Text,
                 reciver = this.input_reciver.Text,
-                bank_info_id = bank.id,
+                bank_id = bank.id,
                 type = input_type.SelectedIndex,
                 amount = input_amount.Value,
                 code = input_code.Text,
@@ -152,7 +152,7 @@ namespace DalraVan.Modules.Check.Views
             
             this.input_sender.Text = item.sender;
             this.input_reciver.Text = item.reciver;
-            this.input_bank.SelectedItem = item.bank();
+            this.input_bank.SelectedItem = input_bank.ItemsSource.Cast<BankModel>().FirstOrDefault(b => b.id == item.bank_id);
             this.input_type.SelectedIndex = item.type == null ? 0 : int.Parse(item.type);
             this.input_amount.Text = item.amount.ToString();
             this.input_code.Text = item.code;

@@ -19,6 +19,11 @@ namespace DalraVan.Modules.Partner.Views
     {
         string InterfaceHelpUrl.helpUrl { get; set; }
         public string search;
+        public PartnerIndex()
+        {
+            InitializeComponent();
+            refreshItemsGrid();
+        }
         public void refreshItemsGrid()
         {
             // An empty search shows all rows; a null search is not equal to "" and still adds the
@@ -44,13 +49,13 @@ namespace DalraVan.Modules.Partner.Views
 
             // A partner referenced by any income row cannot be deleted; this check runs before the
             // expense check, so its message wins when both apply.
-            var inComeCount=new InComeModel().Query().Where("partner_id", item.id).Count<int>();
+            var inComeCount=new InComeModel().Query().Where("partner_id", item.id).Count<int>() + new AccountingItemModel().Query().Where("partner_id", item.id).Where("type_accounting", "in").Count<int>();
             if (inComeCount > 0)
             {
                 MessageBox.Show("شما در بخش درآمد از این شریک استفاده کرده اید");
                 return;
             }
-            var outComeCount = new OutComeModel().Query().Where("partner_id", item.id).Count<int>();
+            var outComeCount = new OutComeModel().Query().Where("partner_id", item.id).Count<int>() + new AccountingItemModel().Query().Where("partner_id", item.id).Where("type_accounting", "out").Count<int>();
             if (outComeCount > 0)
             {
                 MessageBox.Show("شما در بخش هزینه از این شریک استفاده کرده اید");

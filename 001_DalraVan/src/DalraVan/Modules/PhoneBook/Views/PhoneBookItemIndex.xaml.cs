@@ -69,7 +69,7 @@ public partial class PhoneBookItemIndex : Page
         {
             // The category's own id and its descendants' ids come back joined by backslashes.
             // Empty pieces are dropped in the query.
-            catIds = getCat.First().findAllCatIdItems().Split('\\');
+            catIds = getCat.First().findAllCatIdItems().Split(',');
         }
         var hasCat = false;
         // When there is search text and the first search mode ("all categories") is active, the

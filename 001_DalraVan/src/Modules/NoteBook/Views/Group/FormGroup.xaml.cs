@@ -46,7 +46,7 @@ namespace Modules.NoteBook.Views.Group
                 new NoteBookGroup().Insert(
                new
                {
-                   Login.Auth.userId,
+                   user_id = Login.Auth.userId,
                    title = input_title.Text,
                    dic = input_dic.Text
                }
