@@ -84,7 +84,7 @@ namespace DalraVan.Modules.Core
         {
             // Uploads under a temporary name and then moves it into place, so readers never see
             // half a file.
-            client.UploadFile(path + ".notcomplate", txt, FtpRemoteExists.Overwrite, true, FtpVerify.None, callbackProcessMain);
+            client.UploadBytes(System.Text.Encoding.UTF8.GetBytes(txt), path + ".notcomplate", FtpRemoteExists.Overwrite, true, callbackProcessMain);
 
 
             client.MoveFile(path + ".notcomplate", path, FtpRemoteExists.Overwrite);

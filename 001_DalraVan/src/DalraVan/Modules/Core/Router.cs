@@ -24,7 +24,7 @@ namespace DalraVan.Modules.Core
         public static void setWindow(MainWindow win)
         {
             Instance = win;
-            setImageBg(SettingModel.get("Setting_bg"));
+            setImageBg(SettingLocalModel.get("Setting_bg"));
 
             setEventFrame();
 

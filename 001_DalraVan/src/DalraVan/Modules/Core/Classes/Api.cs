@@ -26,7 +26,7 @@ namespace DalraVan.Modules.Core.Classes
             {
                 return url;
             }
-            return baseUrlApi + url;
+            return Setting.Model.SettingLocalModel.get("vendor_api_url", baseUrlApi) + url;
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace DalraVan.Modules.Job.Helper
             
 
         }
-        protected async void backupInServer(JobModel job)
+        protected void backupInServer(JobModel job)
         {
             string? databaseIp = DalraVan.Modules.Setting.Model.SettingLocalModel.get("network_db_ip");
             if (!DalraVan.Modules.Network.Classes.NetworkHelper.isLoopback(databaseIp)
@@ -91,9 +91,9 @@ namespace DalraVan.Modules.Job.Helper
                 .Get<JobModel>();
         }
 
-        protected async void user_register(JobModel job)
+        protected void user_register(JobModel job)
         {
-            string userId = job.dataJson().Where(q => q.Key == "userId").First().Value.ToString()!;
+            string userId = job.dataJson().Where(q => q.Key == "uid").First().Value.ToString()!;
             var user = new UserModel().find<UserModel>(int.Parse(userId));
 
             if (user == null)
