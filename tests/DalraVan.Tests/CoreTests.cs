@@ -116,7 +116,7 @@ public class CoreTests : IClassFixture<VendorApiFixture>
     {
         new JobModel().Query().Delete();
         var u = user("سارا", "09121230002");
-        JobModel.job("user_register", new { uid = u.id });
+        JobModel.job("user_register", new { userId = u.id });
         int before = api.Registered.Count;
 
         new ScheduleJob().onRun();
@@ -185,8 +185,8 @@ public class CoreTests : IClassFixture<VendorApiFixture>
     public void Failed_or_broken_jobs_stay_queued_and_stuck_jobs_are_retried()
     {
         new JobModel().Query().Delete();
-        JobModel.job("user_register", new { uid = user("بی موبایل", "").id });   // the vendor refuses it
-        JobModel.job("user_register", new { other = 1 });                        // no uid: throws inside the job
+        JobModel.job("user_register", new { userId = user("بی موبایل", "").id });   // the vendor refuses it
+        JobModel.job("user_register", new { other = 1 });                        // no userId: throws inside the job
         long hourAgo = long.Parse(Carbon.Now().AddHours(-1).ToString("yyyyMMddHHmmss"));
         int stuck = new JobModel().InsertGetId<JobModel>(new { type = "unknown", date_start = Carbon.Now().AddHours(-7).ToString("yyyyMMddHHmmss") });
         int recent = new JobModel().InsertGetId<JobModel>(new { type = "unknown", date_start = hourAgo });

@@ -93,7 +93,7 @@ namespace DalraVan.Modules.Job.Helper
 
         protected void user_register(JobModel job)
         {
-            string userId = job.dataJson().Where(q => q.Key == "uid").First().Value.ToString()!;
+            string userId = job.dataJson().Where(q => q.Key == "userId").First().Value.ToString()!;
             var user = new UserModel().find<UserModel>(int.Parse(userId));
 
             if (user == null)
