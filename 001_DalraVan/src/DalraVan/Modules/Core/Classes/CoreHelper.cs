@@ -21,7 +21,7 @@ namespace DalraVan.Modules.Core.Classes
         // شمارنده جهانی (اتمیک)
         private static long _counter = DateTime.UtcNow.Ticks;
 
-        public static object? loading; // typed object so CoreHelper loads where WPF is absent (tests under Mono)
+        public static BoxLoading? loading;
         public static string? getVersion()
         {
             Version version = Assembly.GetExecutingAssembly().GetName().Version;
@@ -57,7 +57,7 @@ namespace DalraVan.Modules.Core.Classes
             }
             CoreHelper.ui(() =>
             {
-                ((BoxLoading)loading).close();
+                loading.close();
                 // Cleared on the UI thread together with close, so a loadingShow queued after it
                 // sees null.
                 loading = null;
