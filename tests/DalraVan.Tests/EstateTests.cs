@@ -1,0 +1,239 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using DalraVan.Modules.Core.Classes;
+using DalraVan.Modules.Estate.Classes;
+using DalraVan.Modules.Estate.Model.Estate;
+using DalraVan.Modules.Estate.Model.Rent;
+using DalraVan.Modules.Estate.Model.Sale;
+using DalraVan.Modules.Estate.Model.Traits;
+using DalraVan.Modules.Setting.Model;
+using Newtonsoft.Json.Linq;
+using SubscriptionApi;
+
+namespace DalraVan.Tests;
+
+[Collection("db")]
+public class EstateTests
+{
+    static int enumId(string key, string name) =>
+        new EstateEnumGroupModel().findByKey(key).items().First(i => i.name == name).id;
+
+    static EstateModel newEstate(string code, string type = "sale", double price = 0)
+    {
+        // As EstateOwnerForm and EstateForm store them.
+        var owner = new EstateOwnerModel().InsertGet<EstateOwnerModel>(new { user_id = 1, name = "مالک " + code, mobile = "0912" + code });
+        var estate = new EstateModel
+        {
+            user_id = 1, created_at = DateTime.Now, code = code, owner_id = owner.id, estate_direction_type = type,
+            estate_type_estate_id = enumId("type_estate", "آپارتمان"), sale_selling_price = price,
+        };
+        estate.save<EstateModel>();
+        return estate;
+    }
+
+    // Job 1: an estate with its owner, features, floors, files and rent-transfer rows; delete removes them all.
+    [Fact]
+    public void Estate_saves_with_its_rows_and_delete_cascades()
+    {
+        var estate = newEstate("T-1");
+        var feature = new EstateEnumGroupModel().findByKey("estate_features").items().First();
+        new CheckBoxFeatures(feature) { value = true }.save(estate);
+        new EstateFloorModel { estate_id = estate.id, floor_id = enumId("floor", "اول"), has_store = true }.save<EstateFloorModel>();
+        new EstateFileModel { estate_id = estate.id, name = "a.jpg", type = "jpg", path = "assets\\estate\\none\\a.jpg" }.save<EstateFileModel>();
+        new EstateMortgagerentRentTransferModel { estate_id = estate.id, item_id = enumId("mortgagerent_rent_transfer", "خانواده") }.save<EstateMortgagerentRentTransferModel>();
+
+        var back = new EstateModel().find<EstateModel>(estate.id);
+        Assert.Equal("مالک T-1", back.owner.name);
+        Assert.Equal("آپارتمان", back.estate_type_estate.name);
+        Assert.Equal(feature.id, back.features().Single().item_id);
+        Assert.Equal("اول", back.floors().Single().floor.name);
+        Assert.Single(back.files());
+        Assert.Single(back.mortgagerentRentTransferModel());
+
+        back.delete();
+        Assert.Null(new EstateModel().find<EstateModel>(estate.id));
+        foreach (var table in new[] { "estate_features", "estate_floors", "estate_files", "estate_mortgagerent_rent_transfer" })
+            Assert.Equal(0, new DalraVan.Modules.Core.Database.DB().Query(table).Where("estate_id", estate.id).Count<int>());
+    }
+
+    static List<string> search(EstateSearchModel form)
+    {
+        // The query EstateIndex.refreshGrid builds (owner joined) with the search model applied.
+        var e = new EstateModel();
+        var o = new EstateOwnerModel();
+        var q = e.Query().LeftJoin(o.table, j => j.On(o.table + ".id", e.table + ".owner_id")).Select(e.table + ".*");
+        return form.query(q).Get<EstateModel>().Select(i => i.code).ToList();
+    }
+
+    // Job 2: search by deal type, archived state, advanced fields, owner and id.
+    [Fact]
+    public void Search_filters_estates_by_tab()
+    {
+        newEstate("S-100", "sale", 500);
+        newEstate("S-200", "mortgage_rent");
+        var archived = newEstate("S-300", "sale", 900);
+        archived.is_archived = true;
+        archived.save<EstateModel>();
+
+        var sale = search(new EstateSearchModel { searchByTab = "advanced", estate_direction_type = "sale", sale_selling_price_min = 100 });
+        Assert.Contains("S-100", sale);
+        Assert.DoesNotContain("S-200", sale);
+        Assert.DoesNotContain("S-300", sale);
+        Assert.Equal(new[] { "S-300" }, search(new EstateSearchModel { searchByTab = "id", estate_id = "S-3", archived = "only_archived" }));
+        Assert.Equal(new[] { "S-200" }, search(new EstateSearchModel { searchByTab = "owner", owner_full = "مالک S-200" }));
+        // "all" (the list's first choice) adds no deal-type condition.
+        var all = search(new EstateSearchModel { searchByTab = "advanced", estate_direction_type = "all", archived = "" });
+        Assert.Contains("S-200", all);
+        Assert.Contains("S-300", all);
+    }
+
+    // Job 3: the grid columns chooser.
+    [Fact]
+    public void Grid_fields_save_the_checked_columns()
+    {
+        var fields = EstateGridFields.itemsWithState();
+        fields.ForEach(f => f.isChecked = f.key == "owner_mobile");
+        EstateGridFields.save(fields);
+        Assert.True(EstateGridFields.isVisible("owner_mobile"));
+        Assert.False(EstateGridFields.isVisible("owner_name"));
+        Assert.Equal("owner_mobile", SettingLocalModel.get(EstateGridFields.SETTING_KEY));
+        fields.ForEach(f => f.isChecked = f.isDefault);
+        EstateGridFields.save(fields);
+    }
+
+    // Job 5: a category shared with a user, and an estate shared with a user.
+    [Fact]
+    public void Category_and_estate_share_rows()
+    {
+        var cat = (EstateCatModel)new EstateCatModel { name = "زونکن آزمون", color = "#000" }.save<EstateCatModel>();
+        new EstateCatShareModel().Insert(new { cat_id = cat.id, user_id = 7 });
+        Assert.Equal(7, cat.share().Single().user_id);
+        var estate = newEstate("SH-1");
+        new EstateShareModel().Insert(new { user_id = 7, estate_id = estate.id });
+        Assert.Equal(7, estate.share().Single().user_id);
+    }
+
+    // Job 6: every group the forms look up by key exists on a fresh database, with items.
+    [Fact]
+    public void Option_groups_are_seeded()
+    {
+        foreach (var key in new[] { "estate_features", "type_estate", "condition_building", "direction", "view", "floor_covering", "kitchen_service",
+                     "water", "power", "gas", "tel", "wall", "total_area_type", "floor", "density", "selling_price_per_meter_based_on",
+                     "selling_type_document", "mortgagerent_rent_transfer", "commercial", "key_location" })
+            Assert.NotEmpty(new EstateEnumGroupModel().findByKey(key).items());
+        // The demo estates find their options.
+        var demo = new EstateModel().Query().Where("code", "1001").First<EstateModel>();
+        Assert.Equal("آپارتمان", demo.estate_type_estate.name);
+        Assert.Equal("sale", demo.estate_direction_type);
+    }
+
+    // Job 9: a template rendered with the estate's values, as EstateSms / EstateTelegram do.
+    [Fact]
+    public void Social_network_template_renders_estate_values()
+    {
+        var estate = newEstate("SN-1", "sale", 1500);
+        string v(string key) => "[[" + JsonSerializer.Serialize(new ListSocialNetworkVar { name = "x", key = key }) + "]]";
+        var temp = new EstateSocialNetworkModel { name = "قالب", type = "text", by = "telegram", body = "کد " + v("code") + " مالک " + v("owner.name") };
+        temp.save<EstateSocialNetworkModel>();
+
+        var item = new EstateSocialNetworkModel().Query().Where("by", "telegram").Get<EstateSocialNetworkModel>().Last();
+        SocialNetworkVars.render();
+        var text = TempSocialNetworkRender.render(item.body, var => (SocialNetworkVars.find(var.key) ?? var).renderValue(estate));
+        Assert.Equal("کد SN-1 مالک مالک SN-1", text);
+    }
+
+    // Job 10: a rent contract saved with its parties and template fields, reopened intact, deleted.
+    [Fact]
+    public void Rent_contract_reopens_with_customers_and_vars()
+    {
+        var rent = new RentModel { user_id = 1, template_id = 1, created_at = DateTime.Now };
+        // RentForm stores its template fields as {key, value}.
+        rent.vars = JsonSerializer.Serialize(new List<object> { new { key = "ماده_2#ادرس", value = "تهران" } });
+        rent = (RentModel)rent.save<RentModel>();
+        new RentCustomerModel { rent_id = rent.id, user_id = 1, type = "tenant", name = "علی", family = "نوری", full_name = "علی نوری",
+            father = "", code = "", place_issue = "", national_code = "1", address = "", phone = "", mobile = "" }.save<RentCustomerModel>();
+
+        var back = new RentModel().find<RentModel>(rent.id);
+        Assert.Equal("تهران", back.getVars().Single(i => i.key == "ماده_2#ادرس").value);
+        Assert.Equal("علی نوری", back.customers().Single().full_name);
+        back.delete();
+        Assert.Empty(back.customers());
+    }
+
+    [Fact]
+    public void Sale_contract_reopens_with_customers_and_vars()
+    {
+        var sale = new SaleModel { user_id = 1, template_id = 1, created_at = DateTime.Now };
+        sale.vars = JsonSerializer.Serialize(new List<object> { new { key = "ماده_2#مساحت_(مترمربع)", value = "120" } });
+        sale = (SaleModel)sale.save<SaleModel>();
+        new SaleCustomerModel { sale_id = sale.id, user_id = 1, type = "buyer", name = "سعید", family = "رستمی", full_name = "سعید رستمی",
+            father = "", code = "", place_issue = "", national_code = "2", address = "", phone = "", mobile = "" }.save<SaleCustomerModel>();
+
+        var back = new SaleModel().find<SaleModel>(sale.id);
+        Assert.Equal("120", back.getVars().Single().value);
+        Assert.Equal("سعید رستمی", back.customers().Single().full_name);
+        back.delete();
+        Assert.Empty(back.customers());
+    }
+
+    // Job 10: the demo contracts carry their fields under the keys the forms read.
+    [Fact]
+    public void Demo_contracts_carry_their_fields()
+    {
+        foreach (var rent in new RentModel().Query().Get<RentModel>())
+            Assert.Equal(rent.estate_address, rent.getVars().Single(i => i.key == "ماده_2#ادرس").value);
+        foreach (var sale in new SaleModel().Query().Get<SaleModel>().Where(s => s.estate_address != null))
+            Assert.Equal(sale.estate_area, sale.getVars().Single(i => i.key == "ماده_2#مساحت_(مترمربع)").value);
+    }
+
+    // Job 13: the subscription API address comes from a setting; the stand-in answers the client.
+    [Fact]
+    public void Subscription_api_served_by_the_stand_in()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        var url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        var data = JObject.Parse("""
+            {"zones":[{"id":1,"name":"تهران","parent_id":null},{"id":2,"name":"تهران","parent_id":1}],
+             "items":[{"id":5,"token":"T5","type":"sale-residential","city_id":2,"moterazh":80,"parking":true},
+                      {"id":6,"token":"T6","type":"rent-residential","city_id":2,"moterazh":60}]}
+            """);
+        using var server = new SubscriptionApiServer(url + "/", data);
+        server.Start();
+        SettingModel.set("subscription_api_url", url);
+        var api = SettingModel.get("subscription_api_url", "http://10.37.129.2:8000");
+
+        var zones = Api.get<ApiZone>(api + "/api/zone-all");
+        Assert.Equal(2, zones.items.Count);
+        var res = Api.get<ApiEstateSubscriptionItem>(api + "/api/search", new() { { "city_id", "2" }, { "moterazh_min", "70" }, { "parking", "True" } });
+        Assert.Equal("sale", res.items.Single().type_final);
+        Api.post<DalraVan.Modules.Core.Api.ApiStatus>(api + "/api/callback-400", new() { { "tokens", "T5" } });
+        Assert.Equal("T6", Api.get<ApiEstateSubscriptionItem>(api + "/api/search").items.Single().token);
+    }
+
+    // Rules the jobs rest on.
+    [Fact]
+    public void Direction_type_label_names_the_compensation_tab()
+    {
+        Assert.Equal("معاوضه", new EstateModel { estate_direction_type = "compensation" }.direction_type_label);
+        Assert.Equal("-", new EstateModel { estate_direction_type = "exchange" }.direction_type_label);
+    }
+
+    [Fact]
+    public void Template_variable_unknown_to_the_catalog_keeps_its_own_text()
+    {
+        SocialNetworkVars.render();
+        var body = "[[" + JsonSerializer.Serialize(new ListSocialNetworkVar { key = "nope", text = "ثابت" }) + "]]";
+        Assert.Equal("ثابت", TempSocialNetworkRender.render(body, var => (SocialNetworkVars.find(var.key) ?? var).renderValue(new EstateModel())));
+        Assert.ThrowsAny<JsonException>(() => TempSocialNetworkRender.render("[[{bad]]", var => ""));
+    }
+
+    [Fact]
+    public void Contract_with_no_vars_reopens_with_no_fields()
+    {
+        Assert.Empty(new RentModel().getVars());
+        Assert.Empty(new SaleModel { vars = "" }.getVars());
+    }
+}
