@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using DalraVan.Modules.AutoUpdate.Classes;
 using DalraVan.Modules.BackUp.Classes;
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Classes;
@@ -65,7 +64,7 @@ public partial class MainWindow : System.Windows.Window
     private void win_load(object sender, RoutedEventArgs e)
     {
         Router.setWindow(this);
-        Router.Navigate(new DashboardIndex(), animate: true);
+        Router.Navigate(new DashboardIndex());
 
         checkArgCommandLine();
 

@@ -1,6 +1,4 @@
 using DalraVan.Modules.Core.Database;
-using DalraVan.Modules.Customer.Interface;
-using DalraVan.Modules.Estate.Interface;
 using DalraVan.Modules.ExcelTransfer.Classes;
 using System;
 using System.Collections.Generic;
@@ -8,8 +6,6 @@ using System.Linq;
 
 namespace DalraVan.Modules.ExcelTransfer.Classes
 {
-    public enum ExcelFieldKind { Text, Number, Bool, Date, Enum, Zone, Cat, Owner, Features, DirectionType, RequestType, RequestType2 }
-
     /// <summary>
     /// Describes one spreadsheet column: its header, the model property behind it, and how its
     /// value is formatted.
