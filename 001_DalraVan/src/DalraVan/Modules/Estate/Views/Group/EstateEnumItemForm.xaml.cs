@@ -7,7 +7,6 @@ using HandyControl.Interactivity;
 using DalraVan.Modules.Core.Classes;
 using static DalraVan.Modules.Estate.Classes.EstateClasses;
 using DalraVan.Modules.Estate.Model.Estate;
-using DalraVan.Modules.Estate.Connection;
 
 namespace DalraVan.Modules.Estate.Views.Group {
     /// <summary>
@@ -53,7 +52,7 @@ namespace DalraVan.Modules.Estate.Views.Group {
                 // item ends up as the only default.
                 formData.Query().Where("group_id", formData.group_id).Update(new { is_default = false });
             }
-            formData.save();
+            formData.save<EstateEnumItemModel>();
             callbackClose?.Invoke();
             ControlCommands.Close.Execute(this, this);
             return false;

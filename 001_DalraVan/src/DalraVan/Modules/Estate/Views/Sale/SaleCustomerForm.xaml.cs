@@ -7,7 +7,6 @@ using HandyControl.Controls;
 using HandyControl.Interactivity;
 using DalraVan.Modules.Estate.Model.Sale;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Core.Classes.Wpf;
 namespace DalraVan.Modules.Estate.Views.Sale;
 public partial class SaleCustomerForm: Border
 {
@@ -134,7 +133,7 @@ public partial class SaleCustomerForm: Border
 
         if (canSave)
         {
-            formData.save();
+            formData.save<SaleCustomerModel>();
         }
         // The callback runs before the close so the caller can read this form's data.
         callbackClose?.Invoke(this);

@@ -1,5 +1,4 @@
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Core.Classes.Wpf;
 using DalraVan.Modules.Estate.Model.Sale;
 using HandyControl.Controls;
 using HandyControl.Data;
@@ -69,7 +68,7 @@ public partial class SaleCustomerList : Border
         var rent = item.sale();
         if (rent != null)
         {
-            Dialog.Show(new SaleForm(rent,true));
+            Dialog.Show(new SaleForm(rent,true) { callBackClose = refreshGrid });
         }
     }
 }
