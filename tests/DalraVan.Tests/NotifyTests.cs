@@ -209,13 +209,9 @@ public class NotifyTests : IClassFixture<NotifyServersFixture>
 
     // ---- rules ----
 
-    static List<ReminderModel> dueReminders()
-    {
-        var type = typeof(ReminderModel).Assembly.GetType("DalraVan.Modules.Reminder.Helper.ScheduleReminder");
-        var items = type.GetMethod("getItems", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-            .Invoke(Activator.CreateInstance(type, true), null);
-        return ((IEnumerable<ReminderModel>)items).ToList();
-    }
+    /// <summary>The reminders ScheduleReminder would show now.</summary>
+    class Due : DalraVan.Modules.Reminder.Helper.ScheduleReminder { public List<ReminderModel> items() => getItems().ToList(); }
+    static List<ReminderModel> dueReminders() => new Due().items();
 
     [Fact]
     public void Shared_text_goes_in_batches_of_100()
