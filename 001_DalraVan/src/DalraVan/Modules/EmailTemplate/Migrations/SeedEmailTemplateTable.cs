@@ -286,7 +286,6 @@ public class SeedEmailTemplateTable : Migration
             },
             new
             {
-                id = -1,
                 name = "اجاره نامه (پیشفرض)",
                 user_id = Auth.userId,
                 body = FileSystem.readAllBytesToString("Modules\\EmailTemplate\\Assets\\temps\\rent_1.docx")
@@ -301,7 +300,6 @@ public class SeedEmailTemplateTable : Migration
            },
            new
            {
-                id = -1,
                 name = "مبایعه نامه (پیشفرض)",
                 user_id = Auth.userId,
                 body = FileSystem.readAllBytesToString("Modules\\EmailTemplate\\Assets\\temps\\sale_1.docx")
