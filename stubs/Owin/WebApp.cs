@@ -138,6 +138,11 @@ namespace Microsoft.Owin.Hosting
             }
             // Read by Web API's request context (IsLocal, e.g. for error detail).
             request.Properties[HttpPropertyKeys.IsLocalKey] = new Lazy<bool>(() => source.IsLocal);
+            // The OWIN environment Web API's Owin glue puts on the request (GetOwinEnvironment), with the caller's address.
+            request.Properties["MS_OwinEnvironment"] = new Dictionary<string, object>
+            {
+                ["server.RemoteIpAddress"] = source.RemoteEndPoint?.Address.ToString()
+            };
             return request;
         }
 

@@ -104,8 +104,8 @@ namespace DalraVan.Modules.RestApi.Controllers
                 new EstateFeatureModel().disableCacheConnection().Insert(new
                 {
                     estate_id = id,
-                    feature_item_id = itemId,
-                    user_status = true,
+                    item_id = itemId,
+                    is_checked = true,
                 });
 
             return ApiOk(estate.features(99999), "امکانات ملک ذخیره شد");

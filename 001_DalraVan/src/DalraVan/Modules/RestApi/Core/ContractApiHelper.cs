@@ -109,16 +109,15 @@ namespace DalraVan.Modules.RestApi.Core
             {
                 user_id = userId,
                 cat_id = catId.ToString(),
-                date_type = ReminderModel.TYPE_ONE,
+                type = ReminderModel.TYPE_ONE,
                 title = title,
-                value = description,
-                date = (string)null,
+                description = description,
+                start_date = (string)null,
                 end_date = Carbon.convertObjectStr(dt, "yyyy-MM-dd HH:mm:ss"),
-                remind_at = (DateTime?)null,
-                notify = true,
+                repeat_date = (DateTime?)null,
+                status = true,
                 table_name = item.table,
                 table_id = item.getId(),
-                done = 0,
             };
 
             // At most one reminder per table and row is kept: an existing one is overwritten in
@@ -164,21 +163,20 @@ namespace DalraVan.Modules.RestApi.Core
             foreach (var entry in entries)
             {
                 // Zero-amount rows are skipped; each other row becomes its own income entry, e.g.
-                // label "Commission" with names "A, B" gives action "Commission (A, B)".
+                // label "Commission" with names "A, B" gives name "Commission (A, B)".
                 if (entry.amount == 0) continue;
                 new AccountingItemModel().disableCacheConnection().Insert(new
                 {
                     user_id = userId,
                     cat_id = catId,
-                    bank_id = bank.id,
-                    action = entry.label + (string.IsNullOrEmpty(entry.names) ? "" : " (" + entry.names + ")"),
-                    handle = 1,
+                    account_id = bank.id,
+                    name = entry.label + (string.IsNullOrEmpty(entry.names) ? "" : " (" + entry.names + ")"),
+                    qty = 1,
                     amount = entry.amount,
-                    amount_payable = entry.amount,
+                    final_amount = entry.amount,
                     pay_type = "cash",
-                    type = "in",
+                    type_accounting = "in",
                     date = Carbon.Now(),
-                    pay_id = 0,
                     description = "ثبت سیستمی",
                     morph_type = morphType,
                     morph_id = morphId,
@@ -201,7 +199,7 @@ namespace DalraVan.Modules.RestApi.Core
             {
                 user_id = userId,
                 key = tableName,
-                name = catName,
+                title = catName,
                 is_default = true,
             });
             return newCat.id;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -27,6 +28,10 @@ namespace DalraVan.Modules.RestApi.Debug
             entry.method = request.Method.Method;
             entry.path = request.RequestUri.AbsolutePath;
             entry.query = request.RequestUri.Query;
+            // The OWIN host hands the caller's address over in its environment.
+            if (request.Properties.TryGetValue("MS_OwinEnvironment", out var env) && env is IDictionary<string, object> owin
+                && owin.TryGetValue("server.RemoteIpAddress", out var ip))
+                entry.ip = ip as string;
 
             if (request.Content != null)
             {
