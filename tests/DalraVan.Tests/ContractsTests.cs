@@ -1,7 +1,5 @@
 using System.Collections.ObjectModel;
-using DocumentFormat.OpenXml;
-using DocumentFormat.OpenXml.Packaging;
-using S = DocumentFormat.OpenXml.Spreadsheet;
+using System.IO.Compression;
 using DalraVan.Modules.BackUp.Classes;
 using DalraVan.Modules.CustomerCommunication.Model;
 using DalraVan.Modules.EmailTemplate.Classes;
@@ -143,18 +141,15 @@ public class ContractsTests
     public void ReadPlacesCellsByReferenceAndResolvesSharedStrings()
     {
         string path = Temp("shared.xlsx");
-        using (var file = SpreadsheetDocument.Create(path, SpreadsheetDocumentType.Workbook))
+        const string ns = "http://schemas.openxmlformats.org/spreadsheetml/2006/main", rels = "http://schemas.openxmlformats.org/package/2006/relationships", type = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/";
+        using (var zip = new ZipArchive(File.Create(path), ZipArchiveMode.Create))
         {
-            var book = file.AddWorkbookPart();
-            book.AddNewPart<SharedStringTablePart>().SharedStringTable = new S.SharedStringTable(
-                new S.SharedStringItem(new S.Text("کد")), new S.SharedStringItem(new S.Run(new S.Text("آپار")), new S.Run(new S.Text("تمان"))));
-            var part = book.AddNewPart<WorksheetPart>();
-            part.Worksheet = new S.Worksheet(new S.SheetData(
-                new S.Row(new S.Cell { CellReference = "B1", DataType = S.CellValues.SharedString, CellValue = new S.CellValue("0") }) { RowIndex = 1 },
-                new S.Row(new S.Cell { CellReference = "C3", DataType = S.CellValues.SharedString, CellValue = new S.CellValue("1") },
-                    new S.Cell { CellReference = "D3", CellValue = new S.CellValue("120") },
-                    new S.Cell { CellReference = "E3", DataType = S.CellValues.InlineString, InlineString = new S.InlineString(new S.Text("دارد")) }) { RowIndex = 3 }));
-            book.Workbook = new S.Workbook(new S.Sheets(new S.Sheet { Id = book.GetIdOfPart(part), SheetId = 1, Name = "فایل ها" }));
+            void put(string name, string xml) { using var w = new StreamWriter(zip.CreateEntry(name).Open()); w.Write(xml); }
+            put("_rels/.rels", $"<Relationships xmlns=\"{rels}\"><Relationship Id=\"rId1\" Type=\"{type}officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
+            put("xl/workbook.xml", $"<workbook xmlns=\"{ns}\" xmlns:r=\"{type.TrimEnd('/')}\"><sheets><sheet name=\"فایل ها\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
+            put("xl/_rels/workbook.xml.rels", $"<Relationships xmlns=\"{rels}\"><Relationship Id=\"rId1\" Type=\"{type}worksheet\" Target=\"/xl/worksheets/sheet1.xml\"/><Relationship Id=\"rId2\" Type=\"{type}sharedStrings\" Target=\"sharedStrings.xml\"/></Relationships>");
+            put("xl/sharedStrings.xml", $"<sst xmlns=\"{ns}\"><si><t>کد</t></si><si><r><t>آپار</t></r><r><t>تمان</t></r><rPh><t>x</t></rPh></si></sst>");
+            put("xl/worksheets/sheet1.xml", $"<worksheet xmlns=\"{ns}\"><sheetData><row r=\"1\"><c r=\"B1\" t=\"s\"><v>0</v></c></row><row r=\"3\"><c r=\"C3\" t=\"s\"><v>1</v></c><c r=\"D3\"><v>120</v></c><c r=\"E3\" t=\"inlineStr\"><is><t>دارد</t></is></c></row></sheetData></worksheet>");
         }
 
         var sheet = ExcelDocument.read(path).Single();
