@@ -118,9 +118,9 @@ public class ContractsTests
     {
         var labels = ExcelFieldCatalog.items("estate").ToDictionary(f => f.key, f => f.label);
         var sheet = new ExcelSheet("املاک");
-        sheet.addRow([labels["code"], labels["estate_additional_details"]]);
-        sheet.addRow(["IMP-1", "اول"]);
-        sheet.addRow(["IMP-2", "دوم"]);
+        sheet.addRow([labels["code"], labels["estate_type_estate"], labels["estate_additional_details"]]);
+        sheet.addRow(["IMP-1", "آپارتمان", "اول"]);
+        sheet.addRow(["IMP-2", "آپارتمان", "دوم"]);
         string path = Temp("import.xlsx");
         ExcelDocument.write(path, [sheet]);
         var map = ExcelImportMapStore.find(ExcelImportMapStore.KEY_DEFAULT_ESTATE).copy();
