@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using DocumentFormat.OpenXml.Packaging;
+using System.IO.Compression;
 using static Xceed.Document.NET.Wml;
 
 namespace Xceed.Document.NET
@@ -55,21 +55,31 @@ namespace Xceed.Document.NET
     }
 
     /// <summary>
-    /// A .docx held in memory: the package is opened on a copy of the input, the main part, headers
-    /// and footers are edited as XML and written back to the package by SaveAs.
+    /// A .docx held in memory: the package (a zip) is read from a copy of the input, the main part,
+    /// headers and footers are edited as XML, and SaveAs writes a new package with the edited parts.
+    /// The zip is handled directly: OpenXml's System.IO.Packaging sits in WindowsBase on net48, which
+    /// the Mono test host cannot run.
     /// </summary>
     public class Document : Container, IDisposable
     {
+        private static readonly XNamespace Rels = "http://schemas.openxmlformats.org/package/2006/relationships";
+        private static readonly XNamespace Types = "http://schemas.openxmlformats.org/package/2006/content-types";
+        private const string ImageType = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/image";
         private readonly MemoryStream stream = new MemoryStream();
-        private readonly WordprocessingDocument package;
+        private readonly ZipArchive package;
+        private readonly string mainPath;
         private readonly XDocument main;
-        private readonly Dictionary<OpenXmlPart, XDocument> parts = new Dictionary<OpenXmlPart, XDocument>();
+        /// <summary>Parts read as XML (edited in place) and new binary parts, by path in the package.</summary>
+        private readonly Dictionary<string, XDocument> parts = new Dictionary<string, XDocument>();
+        private readonly Dictionary<string, byte[]> added = new Dictionary<string, byte[]>();
 
         protected Document(Stream input)
         {
             input.CopyTo(stream);
-            package = WordprocessingDocument.Open(stream, true);
-            main = Load(package.MainDocumentPart);
+            stream.Position = 0;
+            package = new ZipArchive(stream, ZipArchiveMode.Read, true);
+            mainPath = Relations("").First(r => ((string)r.Attribute("Type")).EndsWith("/officeDocument")).Attribute("Target").Value.TrimStart('/');
+            main = Load(mainPath);
             Headers = new Headers { Odd = Part<Header>("header", "default"), Even = Part<Header>("header", "even"), First = Part<Header>("header", "first") };
             Footers = new Footers { Odd = Part<Footer>("footer", "default"), Even = Part<Footer>("footer", "even"), First = Part<Footer>("footer", "first") };
         }
@@ -108,19 +118,38 @@ namespace Xceed.Document.NET
         public Image AddImage(string filename)
         {
             string extension = Path.GetExtension(filename).TrimStart('.').ToLowerInvariant();
-            ImagePart image = package.MainDocumentPart.AddImagePart("image/" + (extension == "jpg" ? "jpeg" : extension == "tif" ? "tiff" : extension));
-            using (FileStream file = File.OpenRead(filename))
-                image.FeedData(file);
-            return new Image(package.MainDocumentPart.GetIdOfPart(image));
+            string folder = PartFolder(mainPath), name;
+            int n = 1;
+            do name = "media/image-added" + n++ + "." + extension; while (Exists(folder + name));
+            added[folder + name] = File.ReadAllBytes(filename);
+            XDocument relations = Load(RelationsPath(mainPath), new XElement(Rels + "Relationships"));
+            n = 1;
+            string id;
+            do id = "rIdImage" + n++; while (relations.Root.Elements(Rels + "Relationship").Any(r => (string)r.Attribute("Id") == id));
+            relations.Root.Add(new XElement(Rels + "Relationship", new XAttribute("Id", id), new XAttribute("Type", ImageType), new XAttribute("Target", name)));
+            XDocument types = Load("[Content_Types].xml");
+            if (!types.Root.Elements(Types + "Default").Any(d => string.Equals((string)d.Attribute("Extension"), extension, StringComparison.OrdinalIgnoreCase)))
+                types.Root.AddFirst(new XElement(Types + "Default", new XAttribute("Extension", extension), new XAttribute("ContentType", "image/" + (extension == "jpg" ? "jpeg" : extension == "tif" ? "tiff" : extension))));
+            return new Image(id);
         }
 
         public void SaveAs(string filename)
         {
-            foreach (KeyValuePair<OpenXmlPart, XDocument> part in parts)
-                using (Stream partStream = part.Key.GetStream(FileMode.Create, FileAccess.Write))
-                    part.Value.Save(partStream, SaveOptions.DisableFormatting);
-            package.Save();
-            File.WriteAllBytes(filename, stream.ToArray());
+            using (var output = new ZipArchive(File.Create(filename), ZipArchiveMode.Create))
+            {
+                foreach (ZipArchiveEntry entry in package.Entries)
+                {
+                    if (parts.ContainsKey(entry.FullName) || added.ContainsKey(entry.FullName)) continue;
+                    using (Stream from = entry.Open(), to = output.CreateEntry(entry.FullName).Open())
+                        from.CopyTo(to);
+                }
+                foreach (KeyValuePair<string, XDocument> part in parts)
+                    using (Stream to = output.CreateEntry(part.Key).Open())
+                        part.Value.Save(to, SaveOptions.DisableFormatting);
+                foreach (KeyValuePair<string, byte[]> part in added)
+                    using (Stream to = output.CreateEntry(part.Key).Open())
+                        to.Write(part.Value, 0, part.Value.Length);
+            }
         }
 
         public void Dispose()
@@ -129,19 +158,37 @@ namespace Xceed.Document.NET
             stream.Dispose();
         }
 
-        private XDocument Load(OpenXmlPart part)
+        private bool Exists(string path) => package.GetEntry(path) != null || added.ContainsKey(path);
+
+        private XDocument Load(string path, XElement empty = null)
         {
-            if (!parts.TryGetValue(part, out XDocument xml))
-                using (Stream partStream = part.GetStream())
-                    parts[part] = xml = XDocument.Load(partStream, LoadOptions.PreserveWhitespace);
+            if (!parts.TryGetValue(path, out XDocument xml))
+            {
+                ZipArchiveEntry entry = package.GetEntry(path);
+                if (entry == null && empty == null) throw new FileNotFoundException("Part missing from the package", path);
+                if (entry == null) xml = new XDocument(empty);
+                else using (Stream partStream = entry.Open()) xml = XDocument.Load(partStream, LoadOptions.PreserveWhitespace);
+                parts[path] = xml;
+            }
             return xml;
+        }
+
+        private static string PartFolder(string path) => path.Contains("/") ? path.Substring(0, path.LastIndexOf('/') + 1) : "";
+
+        private static string RelationsPath(string path) => PartFolder(path) + "_rels/" + path.Substring(PartFolder(path).Length) + ".rels";
+
+        private IEnumerable<XElement> Relations(string path)
+        {
+            string rels = path == "" ? "_rels/.rels" : RelationsPath(path);
+            return package.GetEntry(rels) == null && !parts.ContainsKey(rels) ? Enumerable.Empty<XElement>() : Load(rels).Root.Elements(Rels + "Relationship");
         }
 
         private T Part<T>(string kind, string type) where T : Container, new()
         {
             string id = (string)Xml.Descendants(W + "sectPr").Elements(W + kind + "Reference")
                 .LastOrDefault(e => (string)e.Attribute(W + "type") == type)?.Attribute(R + "id");
-            return id == null ? null : new T { Xml = Load(package.MainDocumentPart.GetPartById(id)).Root };
+            string target = (string)Relations(mainPath).FirstOrDefault(r => (string)r.Attribute("Id") == id)?.Attribute("Target");
+            return target == null ? null : new T { Xml = Load(target.StartsWith("/") ? target.Substring(1) : PartFolder(mainPath) + target).Root };
         }
     }
 }

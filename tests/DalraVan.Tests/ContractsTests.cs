@@ -47,6 +47,7 @@ public class ContractsTests
         };
         File.WriteAllBytes(Path.Combine(Base, "contracts-logo.png"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
         SettingModel.set("EmailTemplate_logo", "contracts-logo.png");
+        DalraVan.Modules.Core.Database.DB.isNetwork = false; // as the start window sets it on a single-machine install
         var started = DateTime.Now.AddSeconds(-1);
 
         try { new RentSalePrint().print(template, groups, tables); }
