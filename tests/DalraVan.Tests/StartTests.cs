@@ -36,6 +36,7 @@ public class StartTests
         Assert.Contains("users", before.Keys);
         Assert.Contains("jobs", before.Keys);
         Assert.Equal("1", SettingModel.get("login_page_disable"));
+        Assert.True(before["zone"] > 0 && before["banks"] > 0);
 
         DbFixture.Migrate();
 

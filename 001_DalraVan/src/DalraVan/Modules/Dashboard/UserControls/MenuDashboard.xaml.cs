@@ -72,6 +72,7 @@ namespace DalraVan.Modules.Dashboard.UserControls
                 new() { label = "معرفی حساب‌ ها", permission = "BankAccount", open = () => new BankAccountIndex() },
                 new() { label = "نمونه قالب ها", permission = "EmailTemplate", open = () => new EmailTemplateIndex() },
                 new() { label = "چک‌ها", permission = "Check", open = () => new CheckIndex() },
+                new() { label = "کارکنان", permission = "Teammate", open = () => new TeammateIndex() },
                 new() { label = "حساب کارکنان", permission = "Teammate", open = () => new TeammateTransactionIndex() },
                 new() { label = "درآمد کارکنان", permission = "Teammate", open = () => new TeammateIncomeIndex() },
                 new() { label = "پرداخت به کارکنان", permission = "Teammate", open = () => new TeammatePaymentIndex() },
