@@ -22,6 +22,7 @@ namespace DalraVan.Modules.Dashboard.UserControls
             Event.listen("set_count_crawl", setCountCrawl);
             Loaded += (s, e) => Task.Run(() =>
             {
+                setCountCrawl();
                 var news = Api.get<ApiNews>("/app/news");
                 if (news.status_200 && news.items != null)
                     CoreHelper.ui(() => list_news.ItemsSource = news.items);
