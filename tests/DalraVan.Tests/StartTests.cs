@@ -68,4 +68,15 @@ public class StartTests
         Assert.Equal(id, Auth.userId);
         Assert.Equal(id, DalraVan.Modules.Permission.Classes.PermissionHelper.user.id);
     }
+
+    [Fact]
+    public void Tutorials_gather_every_module_with_text_and_targets_on_each_step()
+    {
+        var all = DalraVan.Modules.Tutorial.Classes.TutorialSteps.items;
+        Assert.Contains("DashboardIndex", all.Keys);
+        var steps = all.Values.SelectMany(g => g).SelectMany(g => g.steps).ToList();
+        Assert.All(steps, s => Assert.False(string.IsNullOrEmpty(s.text)));
+        var pick = all["EmailTemplateIndex"].Single(g => g.key == "parties").steps[5];
+        Assert.Equal(("btn_system_var", "input_system_key", "بند مخصوص طرفین قرارداد", "btn_new_band"), (pick.target, pick.prepareTarget, pick.prepareValue, pick.openTarget));
+    }
 }
