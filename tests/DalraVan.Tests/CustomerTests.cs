@@ -5,6 +5,7 @@ using DalraVan.Modules.CustomerCommunication.Views;
 using DalraVan.Modules.Estate.Model.Estate;
 using DalraVan.Modules.EstateSubscription.Classes;
 using DalraVan.Modules.EstateSubscription.Model;
+using DalraVan.Modules.EstateSubscription.Views;
 using DalraVan.Modules.Setting.Model;
 using DalraVan.Modules.Zone.Classes;
 using DalraVan.Modules.Zone.Model;
@@ -110,6 +111,7 @@ public class CustomerTests
         var stored = new DivarModel().Query().Where("token", b).First<DivarModel>();
         Assert.Equal(("sale", "apartment", 1000L, city), (stored.type, stored.type2, stored.ghimet_kel, (int)stored.city_id));
         Assert.True(DivarModel.existsByToken(a));
+        Assert.Equal(2, EstateSubscriptionItems.getQuery(r).Count<int>());
     }
 
     [Fact]
