@@ -192,6 +192,7 @@ namespace DalraVan.Modules.CustomerCommunication.Views
                 // A new record is owned by the current user. An existing record keeps its owner,
                 // which the Edit permission check below is measured against.
                 formData.user_id = global::Modules.Login.Auth.userId;
+                formData.created_at = Carbon.Now();
             }
 
             if (formData.id == 0)
