@@ -143,6 +143,58 @@ public class NotifyTests : IClassFixture<NotifyServersFixture>
     }
 
     [Fact]
+    public void Rent_end_sms_goes_to_the_contract_customers_once()
+    {
+        SettingModel.setBool(SmsAutoReminder.KEY_RENT_END, true);
+        SettingModel.set(SmsAutoReminder.KEY_BIRTHDAY_HOUR, "0");
+        SettingModel.set(SmsAutoReminder.KEY_RENT_END_DAYS, "30");
+        new DalraVan.Modules.Estate.Model.Rent.RentModel().Insert(new { user_id = 1, template_id = 0, rent_date = Carbon.Now().AddDays(30).AddHours(1) });
+        int rent = new DalraVan.Modules.Estate.Model.Rent.RentModel().Query().Max<int>("id");
+        new DalraVan.Modules.Estate.Model.Rent.RentCustomerModel().Insert(new
+        {
+            user_id = 1, rent_id = rent, type = "tenant", name = "امیر", family = "", full_name = "", father = "", code = "",
+            place_issue = "", national_code = "", address = "", phone = "", mobile = "09121110061"
+        });
+
+        SmsAutoReminder.run();
+        SmsAutoReminder.run();
+
+        var sent = rows("09121110061");
+        Assert.Single(sent);
+        Assert.StartsWith("امیر عزیز، 30 روز", sent[0].body);
+    }
+
+    [Fact]
+    public void Static_group_keeps_its_members_and_dynamic_group_follows_its_source()
+    {
+        int cat = new PhoneBookCat().InsertGetId<PhoneBookCat>(new { title = "sms-group", user_id = 1, parent_id = 0 });
+        phoneBookItem(cat, "نیما", "09121110071");
+        var dynamic = new SmsGroupModel { title = "پویا", type = SmsGroupModel.TYPE_DYNAMIC, source_key = "phonebook", filter_json = new RecipientFilter { PhoneBookCatId = cat }.toJson(), created_at = Carbon.Now() };
+        dynamic.save<SmsGroupModel>();
+        var fixedGroup = new SmsGroupModel { title = "دستی", type = SmsGroupModel.TYPE_STATIC, created_at = Carbon.Now() };
+        fixedGroup.save<SmsGroupModel>();
+        fixedGroup.saveMembers(new[] { new Recipient(null, 0, "a", "09121110072") });
+
+        phoneBookItem(cat, "ندا", "09121110073");
+        fixedGroup.saveMembers(new[] { new Recipient(null, 0, "b", "09121110074") });
+
+        Assert.Equal(new[] { "09121110071", "09121110073" }, dynamic.recipients().Select(r => r.Mobile));
+        Assert.Equal(new[] { "09121110074" }, fixedGroup.recipients().Select(r => r.Mobile));
+        fixedGroup.deleteWithMembers();
+        Assert.Empty(new SmsGroupMemberModel().Query().Where("group_id", fixedGroup.id).Get<SmsGroupMemberModel>());
+    }
+
+    [Theory]
+    [InlineData("list.html")]
+    [InlineData("pay.html")]
+    public void Contract_print_templates_ship_beside_the_program(string name)
+    {
+        var html = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Modules", "PeymanKari", "Print", name));
+        Assert.Contains("{{row_data_table}}", html);
+        Assert.Contains("{{page_title}}", html);
+    }
+
+    [Fact]
     public void Telegram_text_arrives_as_html()
     {
         Assert.True(new TelegramBot().text("**فایل جدید** <ویژه> [دیدن](https://divar.ir/v/a_b_c)"));
