@@ -47,11 +47,13 @@ public class ContractsTests
         };
         File.WriteAllBytes(Path.Combine(Base, "contracts-logo.png"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
         SettingModel.set("EmailTemplate_logo", "contracts-logo.png");
-        DalraVan.Modules.Core.Database.DB.isNetwork = false; // as the start window sets it on a single-machine install
         var started = DateTime.Now.AddSeconds(-1);
+        bool network = DalraVan.Modules.Core.Database.DB.isNetwork;
+        DalraVan.Modules.Core.Database.DB.isNetwork = false; // as the start window sets it on a single-machine install
 
         try { new RentSalePrint().print(template, groups, tables); }
         catch (System.ComponentModel.Win32Exception) { } // nothing here opens .docx files; the file is saved first
+        finally { DalraVan.Modules.Core.Database.DB.isNetwork = network; }
 
         var file = new DirectoryInfo(Path.Combine(Path.GetTempPath(), "dalravan")).GetFiles("brilatra-amalak-estate-*.docx")
             .Where(f => f.LastWriteTime >= started).OrderByDescending(f => f.LastWriteTime).First();
