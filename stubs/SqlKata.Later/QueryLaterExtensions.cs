@@ -1,5 +1,5 @@
-// Stand-in for two members of a later SqlKata than the served 2.2.0: only the ones DalraVan calls
-// (Query.Exists() and Query.Select(List<string>)). In SqlKata.Execution, the one namespace all callers import.
+// Stand-in for three members of a later SqlKata than the served 2.2.0: only the ones DalraVan calls
+// (Query.Exists(), Query.Select(List<string>) and Query.Update(IEnumerable<KeyValuePair<string, object>>)). In SqlKata.Execution, the one namespace all callers import.
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -18,6 +18,12 @@ namespace SqlKata.Execution
         public static Query Select(this Query query, IEnumerable<string> columns)
         {
             return query.Select(columns.ToArray());
+        }
+
+        /// <summary>Updates the matching rows, one column per pair (the served version takes only objects and dictionaries).</summary>
+        public static int Update(this Query query, IEnumerable<KeyValuePair<string, object>> values, IDbTransaction transaction = null, int? timeout = null)
+        {
+            return ((XQuery)query).QueryFactory.Execute(query.AsUpdate(values.ToDictionary(kv => kv.Key, kv => kv.Value)), transaction, timeout);
         }
     }
 }

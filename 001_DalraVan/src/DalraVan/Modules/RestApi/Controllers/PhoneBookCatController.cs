@@ -35,6 +35,7 @@ namespace DalraVan.Modules.RestApi.Controllers
             return new
             {
                 title = title,
+                user_id = ApiAuth.UserId(Request),
                 parent_id = (int?)input["parent_id"] ?? existing?.parent_id ?? 0
             };
         }

@@ -45,6 +45,7 @@ namespace DalraVan.Modules.RestApi.Controllers
             var data = new Dictionary<string, object>
             {
                 ["cat_id"] = catId,
+                ["user_id"] = ApiAuth.UserId(Request),
                 ["name"] = name,
                 ["national_code"] = (string)input["national_code"] ?? existing?.national_code,
                 ["phone_house"] = (string)input["phone_house"] ?? existing?.phone_house,
