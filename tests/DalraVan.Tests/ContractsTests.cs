@@ -118,9 +118,9 @@ public class ContractsTests
     {
         var labels = ExcelFieldCatalog.items("estate").ToDictionary(f => f.key, f => f.label);
         var sheet = new ExcelSheet("املاک");
-        sheet.addRow([labels["code"], labels["estate_additional_details"]]);
-        sheet.addRow(["IMP-1", "اول"]);
-        sheet.addRow(["IMP-2", "دوم"]);
+        sheet.addRow([labels["code"], labels["estate_type_estate"], labels["estate_additional_details"]]);
+        sheet.addRow(["IMP-1", "آپارتمان", "اول"]);
+        sheet.addRow(["IMP-2", "آپارتمان", "دوم"]);
         string path = Temp("import.xlsx");
         ExcelDocument.write(path, [sheet]);
         var map = ExcelImportMapStore.find(ExcelImportMapStore.KEY_DEFAULT_ESTATE).copy();
@@ -141,15 +141,14 @@ public class ContractsTests
     public void ReadPlacesCellsByReferenceAndResolvesSharedStrings()
     {
         string path = Temp("shared.xlsx");
-        using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
+        const string ns = "http://schemas.openxmlformats.org/spreadsheetml/2006/main", rels = "http://schemas.openxmlformats.org/package/2006/relationships", type = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/";
+        using (var zip = new ZipArchive(File.Create(path), ZipArchiveMode.Create))
         {
             void put(string name, string xml) { using var w = new StreamWriter(zip.CreateEntry(name).Open()); w.Write(xml); }
-            const string ns = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
-            put("[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/><Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/><Override PartName=\"/xl/sharedStrings.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml\"/></Types>");
-            put("_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
-            put("xl/workbook.xml", $"<workbook xmlns=\"{ns}\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"فایل ها\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
-            put("xl/_rels/workbook.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/><Relationship Id=\"rId2\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/sharedStrings\" Target=\"sharedStrings.xml\"/></Relationships>");
-            put("xl/sharedStrings.xml", $"<sst xmlns=\"{ns}\"><si><t>کد</t></si><si><r><t>آپار</t></r><r><t>تمان</t></r></si></sst>");
+            put("_rels/.rels", $"<Relationships xmlns=\"{rels}\"><Relationship Id=\"rId1\" Type=\"{type}officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
+            put("xl/workbook.xml", $"<workbook xmlns=\"{ns}\" xmlns:r=\"{type.TrimEnd('/')}\"><sheets><sheet name=\"فایل ها\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
+            put("xl/_rels/workbook.xml.rels", $"<Relationships xmlns=\"{rels}\"><Relationship Id=\"rId1\" Type=\"{type}worksheet\" Target=\"/xl/worksheets/sheet1.xml\"/><Relationship Id=\"rId2\" Type=\"{type}sharedStrings\" Target=\"sharedStrings.xml\"/></Relationships>");
+            put("xl/sharedStrings.xml", $"<sst xmlns=\"{ns}\"><si><t>کد</t></si><si><r><t>آپار</t></r><r><t>تمان</t></r><rPh><t>x</t></rPh></si></sst>");
             put("xl/worksheets/sheet1.xml", $"<worksheet xmlns=\"{ns}\"><sheetData><row r=\"1\"><c r=\"B1\" t=\"s\"><v>0</v></c></row><row r=\"3\"><c r=\"C3\" t=\"s\"><v>1</v></c><c r=\"D3\"><v>120</v></c><c r=\"E3\" t=\"inlineStr\"><is><t>دارد</t></is></c></row></sheetData></worksheet>");
         }
 

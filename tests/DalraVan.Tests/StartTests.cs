@@ -36,6 +36,7 @@ public class StartTests
         Assert.Contains("users", before.Keys);
         Assert.Contains("jobs", before.Keys);
         Assert.Equal("1", SettingModel.get("login_page_disable"));
+        Assert.True(before["zone"] > 0 && before["banks"] > 0);
 
         DbFixture.Migrate();
 
@@ -66,5 +67,16 @@ public class StartTests
         Assert.Equal(id, Auth.login("09120000002", "Secret").id);
         Assert.Equal(id, Auth.userId);
         Assert.Equal(id, DalraVan.Modules.Permission.Classes.PermissionHelper.user.id);
+    }
+
+    [Fact]
+    public void Tutorials_gather_every_module_with_text_and_targets_on_each_step()
+    {
+        var all = DalraVan.Modules.Tutorial.Classes.TutorialSteps.items;
+        Assert.Contains("DashboardIndex", all.Keys);
+        var steps = all.Values.SelectMany(g => g).SelectMany(g => g.steps).ToList();
+        Assert.All(steps, s => Assert.False(string.IsNullOrEmpty(s.text)));
+        var pick = all["EmailTemplateIndex"].Single(g => g.key == "parties").steps[5];
+        Assert.Equal(("btn_system_var", "input_system_key", "بند مخصوص طرفین قرارداد", "btn_new_band"), (pick.target, pick.prepareTarget, pick.prepareValue, pick.openTarget));
     }
 }
