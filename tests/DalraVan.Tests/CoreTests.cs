@@ -22,8 +22,11 @@ public class VendorApiFixture : IDisposable
 }
 
 [Collection("db")]
-public class CoreTests : IClassFixture<VendorApiFixture>
+public class CoreTests : IClassFixture<VendorApiFixture>, IDisposable
 {
+    // Other areas' tests run as the desktop user 1.
+    public void Dispose() => Auth.userId = 1;
+
     readonly VendorApiServer api;
 
     public CoreTests(DbFixture db, VendorApiFixture vendor)

@@ -10,8 +10,11 @@ using MySql.Data.MySqlClient;
 namespace DalraVan.Tests;
 
 [Collection("db")]
-public class StartTests
+public class StartTests : IDisposable
 {
+    // Other areas' tests run as the desktop user 1.
+    public void Dispose() => Auth.userId = 1;
+
     public StartTests(DbFixture db) { }
 
     /// <summary>Row count of every table of the test database.</summary>
