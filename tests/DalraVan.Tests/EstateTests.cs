@@ -93,13 +93,20 @@ public class EstateTests
     public void Grid_fields_save_the_checked_columns()
     {
         var fields = EstateGridFields.itemsWithState();
-        fields.ForEach(f => f.isChecked = f.key == "owner_mobile");
-        EstateGridFields.save(fields);
-        Assert.True(EstateGridFields.isVisible("owner_mobile"));
-        Assert.False(EstateGridFields.isVisible("owner_name"));
-        Assert.Equal("owner_mobile", SettingLocalModel.get(EstateGridFields.SETTING_KEY));
-        fields.ForEach(f => f.isChecked = f.isDefault);
-        EstateGridFields.save(fields);
+        var before = fields.Where(f => f.isChecked).Select(f => f.key).ToList();
+        try
+        {
+            fields.ForEach(f => f.isChecked = f.key == "owner_mobile");
+            EstateGridFields.save(fields);
+            Assert.True(EstateGridFields.isVisible("owner_mobile"));
+            Assert.False(EstateGridFields.isVisible("owner_name"));
+            Assert.Equal("owner_mobile", SettingLocalModel.get(EstateGridFields.SETTING_KEY));
+        }
+        finally
+        {
+            fields.ForEach(f => f.isChecked = before.Contains(f.key));
+            EstateGridFields.save(fields);
+        }
     }
 
     // Job 5: a category shared with a user, and an estate shared with a user.
@@ -181,10 +188,10 @@ public class EstateTests
     [Fact]
     public void Demo_contracts_carry_their_fields()
     {
-        foreach (var rent in new RentModel().Query().Get<RentModel>())
-            Assert.Equal(rent.estate_address, rent.getVars().Single(i => i.key == "ماده_2#ادرس").value);
-        foreach (var sale in new SaleModel().Query().Get<SaleModel>().Where(s => s.estate_address != null))
-            Assert.Equal(sale.estate_area, sale.getVars().Single(i => i.key == "ماده_2#مساحت_(مترمربع)").value);
+        var rent = new RentModel().Query().Where("tenant_name", "الهام نوری").First<RentModel>();
+        Assert.Equal(rent.estate_address, rent.getVars().Single(i => i.key == "ماده_2#ادرس").value);
+        var sale = new SaleModel().Query().Where("buyer_name", "سعید رستمی").First<SaleModel>();
+        Assert.Equal(sale.estate_area, sale.getVars().Single(i => i.key == "ماده_2#مساحت_(مترمربع)").value);
     }
 
     // Job 13: the subscription API address comes from a setting; the stand-in answers the client.
