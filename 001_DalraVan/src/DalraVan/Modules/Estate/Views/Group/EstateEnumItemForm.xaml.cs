@@ -5,7 +5,6 @@ using SqlKata.Execution;
 using HandyControl.Controls;
 using HandyControl.Interactivity;
 using DalraVan.Modules.Core.Classes;
-using static DalraVan.Modules.Estate.Classes.EstateClasses;
 using DalraVan.Modules.Estate.Model.Estate;
 
 namespace DalraVan.Modules.Estate.Views.Group {

@@ -8,7 +8,6 @@ using HandyControl.Interactivity;
 using HandyControl.Controls;
 using System.Windows;
 using SqlKata;
-using static DalraVan.Modules.Estate.Classes.EstateClasses;
 
 namespace DalraVan.Modules.Estate.Views.Owner {
     /// <summary>
