@@ -248,7 +248,9 @@ public class ContractsTests
     {
         int port = new Random().Next(20000, 40000);
         using var server = new CloudBackup.CloudBackupServer(port, Temp("cloud-" + port));
+        string licence = SettingModel.get("license_id", "");
         SettingModel.set("backup_cloud_url", server.url);
+        SettingModel.set("license_id", "L-CLOUD-1"); // cloud backup is for licensed installs
         try
         {
             string file = Temp("cloud-dump.mysql");
@@ -258,6 +260,10 @@ public class ContractsTests
             Assert.EndsWith(".zip", listed.path);
             Assert.Equal("-- dump", File.ReadAllText(new BackupInBrilatra().download(listed.path, listed.url)));
         }
-        finally { SettingModel.set("backup_cloud_url", "https://cloud-backup.example"); }
+        finally
+        {
+            SettingModel.set("backup_cloud_url", "https://cloud-backup.example");
+            SettingModel.set("license_id", licence);
+        }
     }
 }

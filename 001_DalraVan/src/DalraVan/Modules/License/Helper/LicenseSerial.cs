@@ -27,7 +27,10 @@ namespace DalraVan.Modules.License.Helper
             ManagementObjectSearcher searcher = new("SELECT * FROM Win32_DiskDrive");
             string serial = "";
 
-            foreach (ManagementObject drive in searcher.Get())
+            ManagementObjectCollection drives;
+            // Where WMI is not there (Mono outside Windows) the machine name stands for the disk serial.
+            try { drives = searcher.Get(); } catch (NotImplementedException) { return EncryptStringBase64(Environment.MachineName); }
+            foreach (ManagementObject drive in drives)
             {
                 serial = drive["SerialNumber"]?.ToString()?.Trim() ?? "";
                 if (serial.Length > 0)
