@@ -218,7 +218,7 @@ public class ContractsTests
 
         using var c = new MySql.Data.MySqlClient.MySqlConnection(DbFixture.Server + ";database=" + restored);
         c.Open();
-        Assert.Equal(2L, new MySql.Data.MySqlClient.MySqlCommand("SELECT COUNT(*) FROM email_templates WHERE type IN ('rent','sale')", c).ExecuteScalar());
+        Assert.Equal((long)new EmailTemplateModel().Query().Count<int>(), new MySql.Data.MySqlClient.MySqlCommand("SELECT COUNT(*) FROM email_templates", c).ExecuteScalar());
         DbFixture.Sql($"DROP DATABASE {restored};");
     }
 
