@@ -35,6 +35,14 @@ public class CustomerTests
         return server;
     }
 
+    /// <summary>A city of this test alone, under a seeded province, so rows other tests add don't count.</summary>
+    static int newCity(int province = 100001)
+    {
+        var city = new ZoneModel { name = "شهر " + Guid.NewGuid().ToString("N").Substring(0, 6), parent_id = province };
+        city.save<ZoneModel>();
+        return city.id;
+    }
+
     static CustomerCommunicationModel request(int city, string type = "sale", string type2 = "residential")
     {
         var r = new CustomerCommunicationModel { name = "مشتری", tel = "0912", request_type = type, request_type2 = type2, estate_city_id = city, divar_status = true };
@@ -84,7 +92,7 @@ public class CustomerTests
     [Fact]
     public void Matching_scores_estates_and_finds_requests_of_an_estate()
     {
-        int city = 30;
+        int city = newCity();
         var r = request(city);
         r.estate_number_sleeps = 3; r.minimum_budget = 100; r.maximum_budget = 900;
         r.save<CustomerCommunicationModel>();
@@ -99,12 +107,12 @@ public class CustomerTests
     [Fact]
     public async Task Crawl_stores_new_posts_once()
     {
-        int city = 2;
+        int city = newCity();
         var r = request(city);
         var a = post(city, "buy-residential", 0, "");
         var b = post(city, "buy-residential", 0, "");
         post(city, "rent-residential", 0, "");
-        post(3, "buy-residential", 0, "");
+        post(newCity(), "buy-residential", 0, "");
 
         Assert.Equal(2, await new DivarCrawl().loop(r, 10, CancellationToken.None, true));
         Assert.Equal(0, await new DivarCrawl().loop(r, 10, CancellationToken.None, true));
@@ -117,7 +125,7 @@ public class CustomerTests
     [Fact]
     public async Task Crawl_honours_count_pages_and_cancellation()
     {
-        int city = 4;
+        int city = newCity();
         var r = request(city, "mortgage_rent", "temporary");
         for (int i = 0; i < DivarServer.PageSize + 2; i++) post(city, "rent-temporary", 0, "");
 
@@ -131,36 +139,37 @@ public class CustomerTests
     [Fact]
     public async Task District_sync_adds_renames_and_moves_zones()
     {
-        divar.AddDistrict(5, 70001, "ولیعصر");
-        await DivarZoneSync.syncCityAsync(5);
-        Assert.Equal(5, new ZoneModel().find<ZoneModel>(70001).parent_id);
+        int city = newCity(), other = newCity(100006);
+        divar.AddDistrict(city, 70001, "ولیعصر");
+        await DivarZoneSync.syncCityAsync(city);
+        Assert.Equal(city, new ZoneModel().find<ZoneModel>(70001).parent_id);
 
         // A crawled post in the district gets its zone; a rename reaches the stored posts.
-        var r = request(5);
+        var r = request(city);
         r.estate_zone_id = 70001;
         r.save<CustomerCommunicationModel>();
-        var token = post(5, "buy-residential", 70001, "ولیعصر");
+        var token = post(city, "buy-residential", 70001, "ولیعصر");
         await new DivarCrawl().loop(r, 5, CancellationToken.None, false);
         Assert.Equal(70001L, new DivarModel().Query().Where("token", token).First<DivarModel>().zone_id);
-        divar.AddDistrict(5, 70001, "ولیعصر شمالی");
-        await DivarZoneSync.syncCityAsync(5, true);
+        divar.AddDistrict(city, 70001, "ولیعصر شمالی");
+        await DivarZoneSync.syncCityAsync(city, true);
         Assert.Equal("ولیعصر شمالی", new DivarModel().Query().Where("token", token).First<DivarModel>().zone_label);
 
         // Listed under another city, the district moves there with the requests that name it.
-        divar.AddDistrict(6, 70001, "ولیعصر شمالی");
-        await DivarZoneSync.syncCityAsync(6);
+        divar.AddDistrict(other, 70001, "ولیعصر شمالی");
+        await DivarZoneSync.syncCityAsync(other);
         var moved = new CustomerCommunicationModel().find<CustomerCommunicationModel>(r.id);
-        Assert.Equal((6, 100006), (moved.estate_city_id, moved.estate_state_id));
+        Assert.Equal((other, 100006), (moved.estate_city_id, moved.estate_state_id));
     }
 
     [Fact]
     public void Zones_seeded_and_hidden_neighbourhoods_left_out()
     {
-        Assert.Equal(31, new ZoneModel().Query().WhereNull("parent_id").Count<int>());
-        var city = new ZoneModel().find<ZoneModel>(7);
-        var shown = new ZoneModel { name = "کیانپارس", parent_id = 7, is_custom = true };
+        Assert.Equal(("تهران", 100001), (new ZoneModel().find<ZoneModel>(100001).name, new ZoneModel().find<ZoneModel>(1).parent_id));
+        var city = new ZoneModel().find<ZoneModel>(newCity());
+        var shown = new ZoneModel { name = "کیانپارس", parent_id = city.id, is_custom = true };
         shown.save<ZoneModel>();
-        var hidden = new ZoneModel { name = "پادادشهر", parent_id = 7, is_hidden = true };
+        var hidden = new ZoneModel { name = "پادادشهر", parent_id = city.id, is_hidden = true };
         hidden.save<ZoneModel>();
 
         Assert.Equal(new[] { shown.id }, city.activeItems().Select(z => z.id));
@@ -168,13 +177,21 @@ public class CustomerTests
     }
 
     [Fact]
-    public void Grid_fields_default_and_saved_choice()
+    public void Grid_fields_saved_choice_is_shown()
     {
-        var items = CustomerCommunicationGridFields.itemsWithState();
-        items.ForEach(i => i.isChecked = i.key == "divar_count");
-        CustomerCommunicationGridFields.save(items);
-        var map = CustomerCommunicationGridFields.visibleMap();
-        Assert.True(map["divar_count"]);
-        Assert.False(map["budget"]);
+        var before = CustomerCommunicationGridFields.itemsWithState();
+        try
+        {
+            var items = CustomerCommunicationGridFields.itemsWithState();
+            items.ForEach(i => i.isChecked = i.key == "divar_count");
+            CustomerCommunicationGridFields.save(items);
+            var map = CustomerCommunicationGridFields.visibleMap();
+            Assert.True(map["divar_count"]);
+            Assert.False(map["budget"]);
+        }
+        finally
+        {
+            CustomerCommunicationGridFields.save(before);
+        }
     }
 }
