@@ -115,6 +115,17 @@ namespace DalraVan.Modules.CustomerCommunication.Views
             setComboBoxItems(input_estate_tel, "tel", (EstateEnumItemModel val) => formData.estate_tel = val);
             setComboBoxItems(input_total_area_type, "total_area_type", (EstateEnumItemModel val) => formData.estate_total_area_type = val);
             input_state.ItemsSource = new ZoneModel().Query().WhereNull("parent_id").Get<ZoneModel>();
+            if (formData.id != 0)
+            {
+                // A stored request shows its state and city; selecting them fills the city and
+                // zone lists.
+                var state = ((IEnumerable<ZoneModel>)input_state.ItemsSource).FirstOrDefault(i => i.id == formData.estate_state_id);
+                if (state != null)
+                    input_state.SelectedItem = state;
+                var city = (input_city.ItemsSource as IEnumerable<ZoneModel>)?.FirstOrDefault(i => i.id == formData.estate_city_id);
+                if (city != null)
+                    input_city.SelectedItem = city;
+            }
             if (!Core.Database.DB.isNetwork)
             {
                 box_share.Visibility = System.Windows.Visibility.Collapsed;
@@ -130,6 +141,16 @@ namespace DalraVan.Modules.CustomerCommunication.Views
         {
             EstateEnumGroupModel group = estateEnumGroups.FirstOrDefault(i => i.key == key);
             comboBox.ItemsSource = estateEnumItems.Where(i => i.group_id == group.id).ToList();
+            if (formData.id != 0)
+            {
+                // A stored request keeps its own value: the list item with the stored id (the
+                // bound property's name plus "_id") is selected instead of the default.
+                var path = comboBox.GetBindingExpression(System.Windows.Controls.Primitives.Selector.SelectedItemProperty).ParentBinding.Path.Path;
+                var stored = ((List<EstateEnumItemModel>)comboBox.ItemsSource).FirstOrDefault(i => i.id == formData.getAttribute<int?>(path + "_id"));
+                if (stored != null)
+                    comboBox.SelectedItem = stored;
+                return;
+            }
             foreach (EstateEnumItemModel item in comboBox.ItemsSource)
             {
                 if (item.is_default)
