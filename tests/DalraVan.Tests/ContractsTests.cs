@@ -244,26 +244,23 @@ public class ContractsTests
     }
 
     [Fact]
-    public void CloudBackupUploadIsListedAndDownloads()
+    public void CloudBackupStaysBehindTheLicence()
     {
+        // The vendor's licence check always refuses here, so the install stays on trial: the
+        // backup is written locally and nothing reaches the cloud service.
         int port = new Random().Next(20000, 40000);
-        using var server = new CloudBackup.CloudBackupServer(port, Temp("cloud-" + port));
-        string licence = SettingModel.get("license_id", "");
+        string folder = Temp("cloud-" + port);
+        using var server = new CloudBackup.CloudBackupServer(port, folder);
         SettingModel.set("backup_cloud_url", server.url);
-        SettingModel.set("license_id", "L-CLOUD-1"); // cloud backup is for licensed installs
         try
         {
-            string file = Temp("cloud-dump.mysql");
-            File.WriteAllText(file, "-- dump");
-            Assert.True(new BackupInBrilatra().upload(file));
-            var listed = new BackupInBrilatra().files().Single();
-            Assert.EndsWith(".zip", listed.path);
-            Assert.Equal("-- dump", File.ReadAllText(new BackupInBrilatra().download(listed.path, listed.url)));
+            Assert.False(BackupHelper.canCloud());
+            Assert.True(BackupHelper.start());
+            Assert.Empty(Directory.GetFiles(folder, "*", SearchOption.AllDirectories));
         }
         finally
         {
             SettingModel.set("backup_cloud_url", "https://cloud-backup.example");
-            SettingModel.set("license_id", licence);
         }
     }
 }

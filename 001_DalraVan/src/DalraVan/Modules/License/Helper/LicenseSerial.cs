@@ -27,10 +27,7 @@ namespace DalraVan.Modules.License.Helper
             ManagementObjectSearcher searcher = new("SELECT * FROM Win32_DiskDrive");
             string serial = "";
 
-            ManagementObjectCollection drives;
-            // Where WMI is not there (Mono outside Windows) the machine name stands for the disk serial.
-            try { drives = searcher.Get(); } catch (NotImplementedException) { return EncryptStringBase64(Environment.MachineName); }
-            foreach (ManagementObject drive in drives)
+            foreach (ManagementObject drive in searcher.Get())
             {
                 serial = drive["SerialNumber"]?.ToString()?.Trim() ?? "";
                 if (serial.Length > 0)
