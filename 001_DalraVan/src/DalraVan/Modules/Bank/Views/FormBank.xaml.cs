@@ -79,7 +79,7 @@ public partial class FormBank : Window
         };
 
         // The same anonymous object feeds both the insert and the update, so both write the title
-        // and createUserId.
+        // and user_id.
         if (this.bankItem is null)
         {
             // new

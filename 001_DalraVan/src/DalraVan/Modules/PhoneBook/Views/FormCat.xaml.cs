@@ -57,7 +57,7 @@ namespace DalraVan.Modules.PhoneBook.Views
         protected void buildCat()
         {
             // Only root categories are loaded; nested ones are expected to be reached through each
-            // item's children for the tree.
+            // item's items for the tree.
             var phoneBookCatsCollection = new global::Modules.PhoneBook.Model.PhoneBookCat().Query().WhereNull("parent_id").Get<global::Modules.PhoneBook.Model.PhoneBookCat>();
 
             var treeViewCat = new DalraVan.Modules.Core.TreeView.ViewModel.TreeViewCat();

@@ -67,7 +67,7 @@ public partial class PhoneBookItemIndex : Page
         var    getCat   = new PhoneBookCat().Query().Where("id", this.phoneBookCatSelectId).Get<PhoneBookCat>();
         if (getCat.Count() != 0)
         {
-            // The category's own id and its descendants' ids come back joined by backslashes.
+            // The category's own id and its descendants' ids come back joined by commas.
             // Empty pieces are dropped in the query.
             catIds = getCat.First().findAllCatIdItems().Split(',');
         }
