@@ -49,6 +49,7 @@ namespace DalraVan.Modules.Check.Views
             CheckModel check = (CheckModel)btn.DataContext;
 
             new CheckModel().Query().Where("id", check.id).Delete();
+            new ReminderModel().removeByModel(check);
 
             refreshItemsGrid();
         }
