@@ -37,7 +37,7 @@ namespace DalraVan.Modules.Notification
             // default API host.
             if (telegram_url == "" || telegram_url == "0")
             {
-                botUrl = "https://telegram-relay.example/bot";
+                botUrl = SettingModel.@get("telegram_relay_url", "https://telegram-relay.example/bot");
             }
 
         }
