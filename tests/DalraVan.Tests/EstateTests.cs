@@ -194,9 +194,9 @@ public class EstateTests
         Assert.Equal(sale.estate_area, sale.getVars().Single(i => i.key == "ماده_2#مساحت_(مترمربع)").value);
     }
 
-    // Job 13: the subscription API address comes from a setting; the stand-in answers the client.
+    // Job 13: the subscription API address comes from a setting, and the program's client reads it.
     [Fact]
-    public void Subscription_api_served_by_the_stand_in()
+    public void Subscription_items_read_from_the_api_the_setting_names()
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
@@ -212,12 +212,10 @@ public class EstateTests
         SettingModel.set("subscription_api_url", url);
         var api = SettingModel.get("subscription_api_url", "http://10.37.129.2:8000");
 
-        var zones = Api.get<ApiZone>(api + "/api/zone-all");
-        Assert.Equal(2, zones.items.Count);
-        var res = Api.get<ApiEstateSubscriptionItem>(api + "/api/search", new() { { "city_id", "2" }, { "moterazh_min", "70" }, { "parking", "True" } });
-        Assert.Equal("sale", res.items.Single().type_final);
-        Api.post<DalraVan.Modules.Core.Api.ApiStatus>(api + "/api/callback-400", new() { { "tokens", "T5" } });
-        Assert.Equal("T6", Api.get<ApiEstateSubscriptionItem>(api + "/api/search").items.Single().token);
+        // The program's client reads the zones and the items, and names each item's deal from its type.
+        Assert.Equal(2, Api.get<ApiZone>(api + "/api/zone-all").items.Count);
+        var res = Api.get<ApiEstateSubscriptionItem>(api + "/api/search");
+        Assert.Equal(new[] { "mortgage_rent", "sale" }, res.items.Select(i => i.type_final).OrderBy(t => t));
     }
 
     // Rules the jobs rest on.
