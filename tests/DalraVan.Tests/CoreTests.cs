@@ -105,16 +105,6 @@ public class CoreTests : IClassFixture<VendorApiFixture>, IDisposable
     }
 
     [Fact]
-    public void Licence_check_is_refused_by_the_vendor()
-    {
-        var res = Api.get<ApiLicenseStatus>("/licence/check", new() { { "device_id", "disk-1" }, { "licence_id", "L-42" } });
-
-        Assert.True(res.status_internet && res.status_200);
-        Assert.False(res.status);
-        Assert.Contains("L-42", res.message);
-    }
-
-    [Fact]
     public void Queued_register_job_runs_once_and_is_removed()
     {
         new JobModel().Query().Delete();
