@@ -28,6 +28,7 @@ namespace DalraVan.Modules.RestApi.Controllers
             var user = new UserModel().disableCacheConnection().Query().Where("username", username).FirstOrDefault<UserModel>();
             if (user == null || user.password != (string)body?["password"])
                 return ApiError("نام کاربری یا رمز عبور اشتباه است", HttpStatusCode.Unauthorized);
+            user.password = null;
             return ApiOk(new { token = ApiTokenModel.Issue(user.id, (string)body["device"]), user }, "با موفقیت وارد شدید");
         }
 
