@@ -75,7 +75,7 @@ namespace CloudBackup
                 string name = Path.GetFileName(file.Headers.ContentDisposition.FileName.Trim('"'));
                 Directory.CreateDirectory(deviceFolder(device));
                 File.WriteAllBytes(Path.Combine(deviceFolder(device), name), file.ReadAsByteArrayAsync().Result);
-                write(context.Response, 200, new { status = true, message = "", files = list(device) });
+                write(context.Response, 200, new { status = true, message = "" });
             }
             else if (request.HttpMethod == "GET" && path.StartsWith("/backup/download/"))
             {

@@ -9,11 +9,10 @@ using System.Threading;
 
 namespace NotifyServers
 {
-    /// <summary>What one request carried: its path, headers, text fields and (for multipart) file names by field.</summary>
+    /// <summary>What one request carried: its path, text fields and (for multipart) file names by field.</summary>
     public class Received
     {
         public string Path;
-        public Dictionary<string, string> Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public Dictionary<string, string> Fields = new Dictionary<string, string>();
         public Dictionary<string, string> Files = new Dictionary<string, string>();
     }
@@ -22,7 +21,7 @@ namespace NotifyServers
     public abstract class LocalServer : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
-        public readonly List<Received> received = new List<Received>();
+        readonly List<Received> received = new List<Received>();
         public string BaseUrl { get; }
 
         protected LocalServer()
@@ -50,7 +49,6 @@ namespace NotifyServers
                 HttpListenerContext ctx;
                 try { ctx = listener.GetContext(); } catch { return; }
                 var r = new Received { Path = ctx.Request.Url.AbsolutePath };
-                foreach (string key in ctx.Request.Headers) r.Headers[key] = ctx.Request.Headers[key];
                 (int status, string json) reply;
                 try { reply = handle(ctx.Request, r); }
                 catch (Exception e) { reply = (400, "{\"error\":" + System.Text.Json.JsonSerializer.Serialize(e.Message) + "}"); }

@@ -29,7 +29,7 @@ namespace NotifyServers
                         ? string.Join(",", p.Value.EnumerateArray().Select(e => e.GetString()))
                         : p.Value.ToString();
             }
-            if (!r.Headers.TryGetValue("Api-Key", out var key) || key != Token) return error(401, "invalid api key");
+            if (request.Headers["Api-Key"] != Token) return error(401, "invalid api key");
             if (!r.Fields.TryGetValue("text", out var text) || text == "") return error(422, "text is required");
             if (!r.Fields.TryGetValue("mobiles", out var mobiles) || mobiles == "") return error(422, "mobiles is required");
             return (200, JsonSerializer.Serialize(new { status = "success", code = 200, error_message = (string)null, data = new { message_id = ++lastId } }));

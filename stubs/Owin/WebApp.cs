@@ -61,8 +61,7 @@ namespace Microsoft.Owin.Hosting
             }
 
             _cors = app.Cors;
-            if (app.WebApi != null)
-                _invoker = new HttpMessageInvoker(new HttpServer(app.WebApi), true);
+            _invoker = new HttpMessageInvoker(new HttpServer(app.WebApi), true);
             Task.Run(Loop);
         }
 
@@ -87,13 +86,8 @@ namespace Microsoft.Owin.Hosting
             var response = context.Response;
             try
             {
-                if (_cors != null && _cors.Apply(context.Request, response))
+                if (_cors.Apply(context.Request, response))
                     return;
-                if (_invoker == null)
-                {
-                    response.StatusCode = 404;
-                    return;
-                }
 
                 using (var request = await ToRequestMessage(context.Request))
                 using (var answer = await _invoker.SendAsync(request, CancellationToken.None))
@@ -163,7 +157,7 @@ namespace Microsoft.Owin.Hosting
             // Stop first: Mono's Close alone leaves IsListening true, and the loop would spin.
             _listener.Stop();
             _listener.Close();
-            _invoker?.Dispose();
+            _invoker.Dispose();
         }
     }
 }

@@ -29,22 +29,20 @@ namespace Swashbuckle.Application
             _docs = docs;
         }
 
-        /// <summary>Serves a plain HTML page listing the document's operations at swagger and swagger/ui/index.</summary>
+        /// <summary>Serves a plain HTML page listing the document's operations at swagger.</summary>
         public void EnableSwaggerUi(Action<SwaggerUiConfig> configure)
         {
             var ui = new SwaggerUiConfig();
             configure(ui);
             _config.Routes.MapHttpRoute("swagger_ui", "swagger", null, null, new SwaggerUiHandler(_docs, ui));
-            _config.Routes.MapHttpRoute("swagger_ui_index", "swagger/ui/index", null, null, new SwaggerUiHandler(_docs, ui));
         }
     }
 
     public class SwaggerDocsConfig
     {
-        internal string Version = "v1";
-        internal string Title = "API";
+        internal string Version;
+        internal string Title;
         internal bool EnumsAsStrings;
-        internal bool EnumsCamelCase;
         internal readonly List<ApiKeySchemeBuilder> ApiKeys = new List<ApiKeySchemeBuilder>();
 
         public void SingleApiVersion(string version, string title)
@@ -53,11 +51,10 @@ namespace Swashbuckle.Application
             Title = title;
         }
 
-        /// <summary>Enum parameters are described by their names (camel-cased when asked) instead of numbers.</summary>
+        /// <summary>Enum parameters are described by their names instead of numbers (DalraVan keeps their casing).</summary>
         public void DescribeAllEnumsAsStrings(bool camelCase = false)
         {
             EnumsAsStrings = true;
-            EnumsCamelCase = camelCase;
         }
 
         /// <summary>An apiKey security definition under this name.</summary>
@@ -105,14 +102,14 @@ namespace Swashbuckle.Application
         {
             ["type"] = "apiKey",
             ["description"] = _description,
-            ["name"] = _name ?? Key,
-            ["in"] = _in ?? "header"
+            ["name"] = _name,
+            ["in"] = _in
         };
     }
 
     public class SwaggerUiConfig
     {
-        internal string Title = "Swagger UI";
+        internal string Title;
 
         public void DocumentTitle(string title)
         {

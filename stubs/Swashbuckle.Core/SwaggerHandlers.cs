@@ -39,8 +39,6 @@ namespace Swashbuckle.Application
                     ["parameters"] = new JArray(api.ParameterDescriptions.Select(p => Parameter(p, path, docs))),
                     ["responses"] = new JObject { ["200"] = new JObject { ["description"] = "OK" } }
                 };
-                if (!string.IsNullOrEmpty(api.Documentation))
-                    operation["summary"] = api.Documentation;
                 item[method] = operation;
             }
 
@@ -82,7 +80,7 @@ namespace Swashbuckle.Application
             if (type.IsEnum)
             {
                 return docs.EnumsAsStrings
-                    ? new JObject { ["type"] = "string", ["enum"] = new JArray(Enum.GetNames(type).Select(n => docs.EnumsCamelCase ? char.ToLowerInvariant(n[0]) + n.Substring(1) : n)) }
+                    ? new JObject { ["type"] = "string", ["enum"] = new JArray(Enum.GetNames(type)) }
                     : new JObject { ["type"] = "integer", ["format"] = "int32", ["enum"] = new JArray(Enum.GetValues(type).Cast<object>().Select(Convert.ToInt64)) };
             }
 
