@@ -29,17 +29,6 @@ namespace CloudBackup
             new Thread(loop) { IsBackground = true }.Start();
         }
 
-        public static void Main(string[] args)
-        {
-            int port = args.Length > 0 ? int.Parse(args[0]) : 8071;
-            string folder = args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cloud-backup-files");
-            using (var server = new CloudBackupServer(port, folder))
-            {
-                Console.WriteLine("cloud backup stand-in on " + server.url + ", files in " + folder);
-                Thread.Sleep(Timeout.Infinite);
-            }
-        }
-
         void loop()
         {
             while (listener.IsListening)

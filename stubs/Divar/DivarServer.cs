@@ -44,16 +44,6 @@ namespace Divar
             lock (posts) posts.Insert(0, new JObject { ["token"] = token, ["category"] = category, ["district_id"] = districtId, ["page"] = page });
         }
 
-        /// <summary>A file {"districts": {"cityId": [{id, name}]}, "posts": [{token, category, district_id, page}]}.</summary>
-        public void Load(string file)
-        {
-            var data = JObject.Parse(File.ReadAllText(file));
-            foreach (var city in (data["districts"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
-                foreach (var d in city.Value) AddDistrict(int.Parse(city.Name), (int)d["id"], (string)d["name"]);
-            foreach (var p in data["posts"] ?? new JArray())
-                AddPost((string)p["token"], (string)p["category"], (int?)p["district_id"] ?? 0, (JObject)p["page"]);
-        }
-
         void serve()
         {
             while (listener.IsListening)
@@ -122,15 +112,6 @@ namespace Divar
         public void Dispose()
         {
             listener.Close();
-        }
-
-        /// <summary>Divar.exe [port] [data file]: serves until stopped.</summary>
-        static void Main(string[] args)
-        {
-            var server = new DivarServer(args.Length > 0 ? int.Parse(args[0]) : 8091);
-            if (args.Length > 1) server.Load(args[1]);
-            Console.WriteLine(server.Url);
-            Thread.Sleep(Timeout.Infinite);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the estate subscription API that EstateSubscriptionIndex and SubscribeSearchForm call
-// (/api/zone-all, /api/search, /api/callback-400): only those paths, served from a JSON data file
+// (/api/zone-all, /api/search, /api/callback-400): only those paths, served from the data it is given
 // on 127.0.0.1.
 using System;
 using System.Collections.Generic;
@@ -17,7 +17,7 @@ namespace SubscriptionApi
     public class SubscriptionApiServer : IDisposable
     {
         /// <summary>Items per search page; the client pages on with after_id (the last id it got).</summary>
-        public int pageSize = 20;
+        const int pageSize = 20;
         readonly HttpListener listener = new HttpListener();
         readonly JArray zones;
         readonly List<JObject> items;
@@ -106,20 +106,5 @@ namespace SubscriptionApi
         }
 
         public void Dispose() => listener.Close();
-    }
-
-    public static class Program
-    {
-        /// <summary>SubscriptionApi.exe DATA.json [http://127.0.0.1:8000/]</summary>
-        public static void Main(string[] args)
-        {
-            var prefix = args.Length > 1 ? args[1] : "http://127.0.0.1:8000/";
-            using (var server = new SubscriptionApiServer(prefix, JObject.Parse(File.ReadAllText(args[0]))))
-            {
-                server.Start();
-                Console.WriteLine("Subscription API stand-in on " + prefix);
-                Thread.Sleep(Timeout.Infinite);
-            }
-        }
     }
 }
