@@ -5,13 +5,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using System.Windows.Threading;
 using HandyControl.Data;
 
 namespace HandyControl.Controls
 {
-    /// <summary>Shows content in a small borderless window at the bottom right of the screen,
-    /// above the ones already open. ControlCommands.CloseWindow closes it.</summary>
+    /// <summary>Shows content in a small borderless window that moves up into the bottom right of the
+    /// screen, above the ones already open, and stays until ControlCommands.CloseWindow closes it
+    /// (DalraVan shows only VerticalMove notifications that stay open).</summary>
     public static class Notification
     {
         private static readonly List<Window> Open = new List<Window>();
@@ -40,21 +40,7 @@ namespace HandyControl.Controls
 
             window.Left = area.Right - window.ActualWidth - 10;
             var top = area.Bottom - window.ActualHeight - 10 - below;
-            if (showAnimation == ShowAnimation.VerticalMove)
-                window.BeginAnimation(Window.TopProperty, new DoubleAnimation(area.Bottom, top, TimeSpan.FromMilliseconds(300)));
-            else
-                window.Top = top;
-
-            if (!staysOpen)
-            {
-                var timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(6) };
-                timer.Tick += (s, e) =>
-                {
-                    timer.Stop();
-                    window.Close();
-                };
-                timer.Start();
-            }
+            window.BeginAnimation(Window.TopProperty, new DoubleAnimation(area.Bottom, top, TimeSpan.FromMilliseconds(300)));
         }
     }
 }

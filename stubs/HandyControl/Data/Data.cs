@@ -11,7 +11,7 @@ namespace HandyControl.Data
             Info = info;
         }
 
-        public T Info { get; set; }
+        public T Info { get; }
     }
 
     /// <summary>Where InfoElement.Title sits beside its control.</summary>
