@@ -20,7 +20,7 @@ public static class DashboardTutorial
             TutorialBuilder.step("نوار بالا", "اخبار برنامه و روشن و خاموش کردن دریافت فایل‌های اشتراک در این نوار است.", "TopFrameDashboard"),
             TutorialBuilder.step("یادآوری ها", "یادآوری‌های فعال شما به ترتیب نزدیک‌ترین تاریخ؛ برای ساخت و ویرایش به صفحه‌ی «یادآوری ها» بروید.", "list_reminder"),
             TutorialBuilder.step("ارتباط با مشتریان", "آخرین ارتباط‌های ثبت‌شده با مشتریان اینجا فهرست می‌شود.", "eventItems"),
-            TutorialBuilder.step("به‌روزرسانی و درباره ما", "وقتی نسخه‌ی تازه آماده باشد دکمه‌ی «به‌روزرسانی» پایین منو ظاهر می‌شود.", "MenuBottomDashboard")
+            TutorialBuilder.step("درباره ما و به‌روزرسانی", "از «درباره ما» پایین منو می‌توانید نسخه‌ی تازه را بررسی و برنامه را به‌روز کنید.", "MenuBottomDashboard")
         )));
 
         return map;

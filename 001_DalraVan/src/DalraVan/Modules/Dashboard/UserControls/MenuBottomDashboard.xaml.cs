@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using DalraVan.Modules.Core.Classes;
@@ -10,8 +9,8 @@ using HandyControl.Controls;
 namespace DalraVan.Modules.Dashboard.UserControls
 {
     /// <summary>
-    /// The foot of the menu: about, contact, the version and the update. checkUpdate asks the vendor
-    /// for the latest version and keeps its download url, which startUpdate hands to Updater.exe.
+    /// The foot of the menu: about, contact and the version. checkUpdate (called by AboutPage) asks the
+    /// vendor for the latest version and keeps its download url, which startUpdate hands to Updater.exe.
     /// </summary>
     public partial class MenuBottomDashboard : UserControl
     {
@@ -21,11 +20,6 @@ namespace DalraVan.Modules.Dashboard.UserControls
         {
             InitializeComponent();
             label_version.Text = "نسخه " + CoreHelper.getVersion();
-            Loaded += (s, e) => Task.Run(() =>
-            {
-                bool hasUpdate = checkUpdate();
-                CoreHelper.ui(() => btn_update.Visibility = hasUpdate ? Visibility.Visible : Visibility.Collapsed);
-            });
         }
 
         /// <summary>
@@ -52,11 +46,6 @@ namespace DalraVan.Modules.Dashboard.UserControls
             string exe = System.IO.Path.GetFileName(Process.GetCurrentProcess().MainModule.FileName);
             Process.Start(AppDomain.CurrentDomain.BaseDirectory + "Updater.exe", $"\"{lastVersion.file_url}\" \"{exe}\"");
             Environment.Exit(0);
-        }
-
-        private void btn_update_click(object sender, RoutedEventArgs e)
-        {
-            MessageBoxC.ShowYesNo(lastVersion?.message ?? "نسخه جدید آماده است، به‌روزرسانی انجام شود؟", startUpdate);
         }
 
         private void btn_about_click(object sender, RoutedEventArgs e)
