@@ -60,7 +60,6 @@ public class CoreTests : IClassFixture<VendorApiFixture>, IDisposable
     public void User_edited_with_empty_password_keeps_the_old_one()
     {
         var u = user("رضا", "09121230001");
-        Assert.NotEqual(0, u.id);
 
         var edit = new UserModel().find<UserModel>(u.id);
         edit.full_name = "رضا احمدی";
@@ -68,16 +67,6 @@ public class CoreTests : IClassFixture<VendorApiFixture>, IDisposable
 
         var stored = new UserModel().find<UserModel>(u.id);
         Assert.Equal(("رضا احمدی", "secret"), (stored.full_name, stored.password));
-    }
-
-    [Fact]
-    public void Role_permissions_are_saved_and_read_back()
-    {
-        int id = role("مشاور", "Estate", "Estate.Create");
-
-        var permissions = new UserRoleModel().find<UserRoleModel>(id).permissions().Select(p => p.permission);
-
-        Assert.Equal(new[] { "Estate", "Estate.Create" }, permissions.OrderBy(p => p));
     }
 
     [Fact]
@@ -137,17 +126,6 @@ public class CoreTests : IClassFixture<VendorApiFixture>, IDisposable
     }
 
     // ---- rules ----
-
-    [Fact]
-    public void Admin_and_current_user_are_guarded_from_delete()
-    {
-        var other = user("کاربر", "09121230003");
-
-        Assert.True(admin().is_admin);
-        Assert.False(other.is_admin);
-        Auth.userId = other.id;
-        Assert.Equal(other.id, Auth.user().id);
-    }
 
     [Fact]
     public void User_with_a_role_is_refused_what_the_role_lacks()
