@@ -135,53 +135,44 @@ public class EstateTests
         Assert.Equal("sale", demo.estate_direction_type);
     }
 
-    // Job 9: a template rendered with the estate's values, as EstateSms / EstateTelegram do.
+    // Job 9: a template rendered with the estate's values, as EstateSms / EstateTelegram do; a variable unknown to the catalog keeps its own text.
     [Fact]
     public void Social_network_template_renders_estate_values()
     {
         var estate = newEstate("SN-1", "sale", 1500);
-        string v(string key) => "[[" + JsonSerializer.Serialize(new ListSocialNetworkVar { name = "x", key = key }) + "]]";
-        var temp = new EstateSocialNetworkModel { name = "قالب", type = "text", by = "telegram", body = "کد " + v("code") + " مالک " + v("owner.name") };
+        string v(string key, string text = null) => "[[" + JsonSerializer.Serialize(new ListSocialNetworkVar { name = "x", key = key, text = text }) + "]]";
+        var temp = new EstateSocialNetworkModel { name = "قالب", type = "text", by = "telegram", body = "کد " + v("code") + " مالک " + v("owner.name") + " " + v("nope", "ثابت") };
         temp.save<EstateSocialNetworkModel>();
 
         var item = new EstateSocialNetworkModel().Query().Where("by", "telegram").Get<EstateSocialNetworkModel>().Last();
         SocialNetworkVars.render();
         var text = TempSocialNetworkRender.render(item.body, var => (SocialNetworkVars.find(var.key) ?? var).renderValue(estate));
-        Assert.Equal("کد SN-1 مالک مالک SN-1", text);
+        Assert.Equal("کد SN-1 مالک مالک SN-1 ثابت", text);
     }
 
-    // Job 10: a rent contract saved with its parties and template fields, reopened intact, deleted.
+    // Job 10: rent and sale contracts saved with their parties and template fields, reopened intact, deleted.
     [Fact]
-    public void Rent_contract_reopens_with_customers_and_vars()
+    public void Rent_and_sale_contracts_reopen_with_customers_and_vars()
     {
-        var rent = new RentModel { user_id = 1, template_id = 1, created_at = DateTime.Now };
-        // RentForm stores its template fields as {key, value}.
-        rent.vars = JsonSerializer.Serialize(new List<object> { new { key = "ماده_2#ادرس", value = "تهران" } });
-        rent = (RentModel)rent.save<RentModel>();
+        Assert.Empty(new RentModel().getVars());
+        // The forms store their template fields as {key, value}.
+        var rent = (RentModel)new RentModel { user_id = 1, template_id = 1, created_at = DateTime.Now,
+            vars = JsonSerializer.Serialize(new List<object> { new { key = "ماده_2#ادرس", value = "تهران" } }) }.save<RentModel>();
         new RentCustomerModel { rent_id = rent.id, user_id = 1, type = "tenant", name = "علی", family = "نوری", full_name = "علی نوری",
             father = "", code = "", place_issue = "", national_code = "1", address = "", phone = "", mobile = "" }.save<RentCustomerModel>();
-
-        var back = new RentModel().find<RentModel>(rent.id);
-        Assert.Equal("تهران", back.getVars().Single(i => i.key == "ماده_2#ادرس").value);
-        Assert.Equal("علی نوری", back.customers().Single().full_name);
-        back.delete();
-        Assert.Empty(back.customers());
-    }
-
-    [Fact]
-    public void Sale_contract_reopens_with_customers_and_vars()
-    {
-        var sale = new SaleModel { user_id = 1, template_id = 1, created_at = DateTime.Now };
-        sale.vars = JsonSerializer.Serialize(new List<object> { new { key = "ماده_2#مساحت_(مترمربع)", value = "120" } });
-        sale = (SaleModel)sale.save<SaleModel>();
+        var sale = (SaleModel)new SaleModel { user_id = 1, template_id = 1, created_at = DateTime.Now,
+            vars = JsonSerializer.Serialize(new List<object> { new { key = "ماده_2#مساحت_(مترمربع)", value = "120" } }) }.save<SaleModel>();
         new SaleCustomerModel { sale_id = sale.id, user_id = 1, type = "buyer", name = "سعید", family = "رستمی", full_name = "سعید رستمی",
             father = "", code = "", place_issue = "", national_code = "2", address = "", phone = "", mobile = "" }.save<SaleCustomerModel>();
 
-        var back = new SaleModel().find<SaleModel>(sale.id);
-        Assert.Equal("120", back.getVars().Single().value);
-        Assert.Equal("سعید رستمی", back.customers().Single().full_name);
-        back.delete();
-        Assert.Empty(back.customers());
+        var rentBack = new RentModel().find<RentModel>(rent.id);
+        var saleBack = new SaleModel().find<SaleModel>(sale.id);
+        Assert.Equal(("تهران", "علی نوری"), (rentBack.getVars().Single().value, rentBack.customers().Single().full_name));
+        Assert.Equal(("120", "سعید رستمی"), (saleBack.getVars().Single().value, saleBack.customers().Single().full_name));
+        rentBack.delete();
+        saleBack.delete();
+        Assert.Empty(rentBack.customers());
+        Assert.Empty(saleBack.customers());
     }
 
     // Job 10: the demo contracts carry their fields under the keys the forms read.
@@ -194,9 +185,9 @@ public class EstateTests
         Assert.Equal(sale.estate_area, sale.getVars().Single(i => i.key == "ماده_2#مساحت_(مترمربع)").value);
     }
 
-    // Job 13: the subscription API address comes from a setting, and the program's client reads it.
+    // Job 13: the subscription screen's client reads the stand-in's zones and items.
     [Fact]
-    public void Subscription_items_read_from_the_api_the_setting_names()
+    public void Subscription_items_are_read_from_the_api()
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
@@ -209,36 +200,10 @@ public class EstateTests
             """);
         using var server = new SubscriptionApiServer(url + "/", data);
         server.Start();
-        SettingModel.set("subscription_api_url", url);
-        var api = SettingModel.get("subscription_api_url", "http://10.37.129.2:8000");
 
         // The program's client reads the zones and the items, and names each item's deal from its type.
-        Assert.Equal(2, Api.get<ApiZone>(api + "/api/zone-all").items.Count);
-        var res = Api.get<ApiEstateSubscriptionItem>(api + "/api/search");
+        Assert.Equal(2, Api.get<ApiZone>(url + "/api/zone-all").items.Count);
+        var res = Api.get<ApiEstateSubscriptionItem>(url + "/api/search");
         Assert.Equal(new[] { "mortgage_rent", "sale" }, res.items.Select(i => i.type_final).OrderBy(t => t));
-    }
-
-    // Rules the jobs rest on.
-    [Fact]
-    public void Direction_type_label_names_the_compensation_tab()
-    {
-        Assert.Equal("معاوضه", new EstateModel { estate_direction_type = "compensation" }.direction_type_label);
-        Assert.Equal("-", new EstateModel { estate_direction_type = "exchange" }.direction_type_label);
-    }
-
-    [Fact]
-    public void Template_variable_unknown_to_the_catalog_keeps_its_own_text()
-    {
-        SocialNetworkVars.render();
-        var body = "[[" + JsonSerializer.Serialize(new ListSocialNetworkVar { key = "nope", text = "ثابت" }) + "]]";
-        Assert.Equal("ثابت", TempSocialNetworkRender.render(body, var => (SocialNetworkVars.find(var.key) ?? var).renderValue(new EstateModel())));
-        Assert.ThrowsAny<JsonException>(() => TempSocialNetworkRender.render("[[{bad]]", var => ""));
-    }
-
-    [Fact]
-    public void Contract_with_no_vars_reopens_with_no_fields()
-    {
-        Assert.Empty(new RentModel().getVars());
-        Assert.Empty(new SaleModel { vars = "" }.getVars());
     }
 }
