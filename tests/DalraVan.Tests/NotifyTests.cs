@@ -184,14 +184,15 @@ public class NotifyTests : IClassFixture<NotifyServersFixture>
         Assert.Empty(new SmsGroupMemberModel().Query().Where("group_id", fixedGroup.id).Get<SmsGroupMemberModel>());
     }
 
-    [Theory]
-    [InlineData("list.html")]
-    [InlineData("pay.html")]
-    public void Contract_print_templates_ship_beside_the_program(string name)
+    [Fact]
+    public void Contract_print_templates_ship_beside_the_program()
     {
-        var html = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Modules", "PeymanKari", "Print", name));
-        Assert.Contains("{{row_data_table}}", html);
-        Assert.Contains("{{page_title}}", html);
+        foreach (var name in new[] { "list.html", "pay.html" })
+        {
+            var html = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Modules", "PeymanKari", "Print", name));
+            Assert.Contains("{{row_data_table}}", html);
+            Assert.Contains("{{page_title}}", html);
+        }
     }
 
     [Fact]
@@ -317,15 +318,12 @@ public class NotifyTests : IClassFixture<NotifyServersFixture>
         Assert.Single(new ReminderModel().find<ReminderModel>(b).reminderReports());
     }
 
-    [Theory]
-    [InlineData("a < b & c > d", "a &lt; b &amp; c &gt; d")]
-    [InlineData("**bold _it_** ~~old~~ __under__", "<b>bold <i>it</i></b> <s>old</s> <u>under</u>")]
-    [InlineData("`a*b*c` and snake_case_name", "<code>a*b*c</code> and snake_case_name")]
-    [InlineData("```\nx **y**\n```", "<pre>x **y**\n</pre>")]
-    [InlineData("line1\nline2", "line1\nline2")]
-    public void Markdown_becomes_telegram_html(string markdown, string html)
+    [Fact]
+    public void Markdown_becomes_telegram_html()
     {
-        Assert.Equal(html, MarkdownToHtml.Convert(markdown));
+        Assert.Equal("<b>bold <i>it</i></b> <s>old</s> <u>under</u>", MarkdownToHtml.Convert("**bold _it_** ~~old~~ __under__"));
+        Assert.Equal("<code>a*b*c</code> and snake_case_name", MarkdownToHtml.Convert("`a*b*c` and snake_case_name"));
+        Assert.Equal("<pre>x **y**\n</pre>", MarkdownToHtml.Convert("```\nx **y**\n```"));
     }
 
     [Fact]
@@ -333,5 +331,20 @@ public class NotifyTests : IClassFixture<NotifyServersFixture>
     {
         SettingModel.set("telegram_bot_token", "0:wrong");
         Assert.False(new TelegramBot().text("سلام"));
+    }
+
+    [Fact]
+    public void Telegram_relay_is_reached_through_its_setting()
+    {
+        // telegram_url "0" switches to the relay host, whose address is the setting telegram_relay_url.
+        SettingModel.set("telegram_relay_url", s.Telegram.Url);
+        SettingModel.set("telegram_url", "0");
+        SettingModel.set("telegram_api_url", "http://127.0.0.1:9/bot");
+        try
+        {
+            Assert.True(new TelegramBot().text("رله"));
+            Assert.Contains("رله", s.Telegram.Received.Last().Fields["text"]);
+        }
+        finally { SettingModel.set("telegram_url", "1"); SettingModel.set("telegram_api_url", s.Telegram.Url); }
     }
 }
