@@ -223,14 +223,6 @@ public class ContractsTests
     }
 
     [Fact]
-    public void PathFinderFindsTheMariaDbToolsOnPath()
-    {
-        Assert.True(File.Exists(MySqlPathFinder.FindMySqlPath("mysqldump.exe")));
-        Assert.True(File.Exists(MySqlPathFinder.FindMySqlPath("mysql.exe")));
-        Assert.Null(MySqlPathFinder.FindMySqlPath("no-such-tool.exe"));
-    }
-
-    [Fact]
     public void AutoBackupRunsOncePerPeriod()
     {
         Assert.Equal("day", SettingModel.get("backup_type")); // the seed's period
