@@ -140,14 +140,15 @@ public class EstateTests
     public void Social_network_template_renders_estate_values()
     {
         var estate = newEstate("SN-1", "sale", 1500);
+        estate.sale_type_document_id = enumId("selling_type_document", "ملکی");
         string v(string key, string text = null) => "[[" + JsonSerializer.Serialize(new ListSocialNetworkVar { name = "x", key = key, text = text }) + "]]";
-        var temp = new EstateSocialNetworkModel { name = "قالب", type = "text", by = "telegram", body = "کد " + v("code") + " مالک " + v("owner.name") + " " + v("nope", "ثابت") };
+        var temp = new EstateSocialNetworkModel { name = "قالب", type = "text", by = "telegram", body = "کد " + v("code") + " مالک " + v("owner.name") + " " + v("nope", "ثابت") + " سند " + v("sale_type_document") };
         temp.save<EstateSocialNetworkModel>();
 
         var item = new EstateSocialNetworkModel().Query().Where("by", "telegram").Get<EstateSocialNetworkModel>().Last();
         SocialNetworkVars.render();
         var text = TempSocialNetworkRender.render(item.body, var => (SocialNetworkVars.find(var.key) ?? var).renderValue(estate));
-        Assert.Equal("کد SN-1 مالک مالک SN-1 ثابت", text);
+        Assert.Equal("کد SN-1 مالک مالک SN-1 ثابت سند ملکی", text);
     }
 
     // Job 10: rent and sale contracts saved with their parties and template fields, reopened intact, deleted.

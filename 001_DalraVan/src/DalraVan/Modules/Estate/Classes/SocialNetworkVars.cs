@@ -339,7 +339,7 @@ namespace DalraVan.Modules.Estate.Classes
                         new ListSocialNetworkVar() {
                         name = "نوع سند",
                         key = "sale_type_document",
-                        value = (EstateModel e) => e.sale_type_document.ToString()
+                        value = (EstateModel e) => e.sale_type_document.name
                     },
                          new ListSocialNetworkVar() {
                         name = "قیمت هر متر براساس",
