@@ -39,7 +39,7 @@ public class EstateTests
         var estate = newEstate("T-1");
         var feature = new EstateEnumGroupModel().findByKey("estate_features").items().First();
         new CheckBoxFeatures(feature) { value = true }.save(estate);
-        new EstateFloorModel { estate_id = estate.id, floor_id = enumId("floor", "اول"), has_store = true }.save<EstateFloorModel>();
+        new EstateFloorModel { estate_id = estate.id, floor_id = enumId("floor", "1"), has_store = true }.save<EstateFloorModel>();
         new EstateFileModel { estate_id = estate.id, name = "a.jpg", type = "jpg", path = "assets\\estate\\none\\a.jpg" }.save<EstateFileModel>();
         new EstateMortgagerentRentTransferModel { estate_id = estate.id, item_id = enumId("mortgagerent_rent_transfer", "خانواده") }.save<EstateMortgagerentRentTransferModel>();
 
@@ -47,7 +47,7 @@ public class EstateTests
         Assert.Equal("مالک T-1", back.owner.name);
         Assert.Equal("آپارتمان", back.estate_type_estate.name);
         Assert.Equal(feature.id, back.features().Single().item_id);
-        Assert.Equal("اول", back.floors().Single().floor.name);
+        Assert.Equal("1", back.floors().Single().floor.name);
         Assert.Single(back.files());
         Assert.Single(back.mortgagerentRentTransferModel());
 
