@@ -90,6 +90,7 @@ namespace DalraVan.Modules.Estate.Views.Estate
             setComboBoxItems(input_wall, "wall");
             setComboBoxItems(input_selling_type_document, "selling_type_document");
             setComboBoxItems(input_selling_price_per_meter_based_on, "selling_price_per_meter_based_on");
+            input_cat.ItemsSource = new EstateCatModel().Query().Get<EstateCatModel>().Prepend(new EstateCatModel { name = "همه" });
 
             // Only top-level zones (no parent) are states; cities and zones are filled later from
             // the selection.
