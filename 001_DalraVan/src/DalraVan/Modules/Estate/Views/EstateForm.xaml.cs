@@ -300,13 +300,22 @@ namespace DalraVan.Modules.Estate.Views
         }
 
         /// <summary>
-        /// Fills the box with the items of the group named by key and passes the first item marked
-        /// is_default to action.
+        /// Fills the box with the items of the group named by key. A new estate passes the first
+        /// item marked is_default to action; a stored estate keeps its own value, the list item
+        /// with the id of the item its bound property holds.
         /// </summary>
         protected void setComboBoxItems(ComboBox comboBox, string key, Action<EstateEnumItemModel> action)
         {
             var group = estateEnumGroups.FirstOrDefault(i => i.key == key);
             comboBox.ItemsSource = estateEnumItems.Where(i => i.group_id == group.id).ToList();
+            if (formData.id != 0)
+            {
+                var path = comboBox.GetBindingExpression(System.Windows.Controls.Primitives.Selector.SelectedItemProperty).ParentBinding.Path.Path;
+                var stored = ((List<EstateEnumItemModel>)comboBox.ItemsSource).FirstOrDefault(i => i.id == formData.getAttribute<EstateEnumItemModel>(path)?.id);
+                if (stored != null)
+                    comboBox.SelectedItem = stored;
+                return;
+            }
             foreach (EstateEnumItemModel item in comboBox.ItemsSource)
             {
                 if (item.is_default)
@@ -333,6 +342,8 @@ namespace DalraVan.Modules.Estate.Views
                 items = newGroup.findByKey(key).items();
             }
             comboBox.ItemsSource = _comboBoxItems[key] = items;
+            // Only a new estate gets the default; a stored one shows its saved choices.
+            if (formData.id != 0) return;
             foreach (EstateEnumItemModel item in comboBox.ItemsSource)
             {
                 if (item.is_default)

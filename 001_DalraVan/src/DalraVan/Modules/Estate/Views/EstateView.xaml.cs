@@ -118,8 +118,7 @@ namespace DalraVan.Modules.Estate.Views
 
             estateEnumItems = (new EstateEnumItemModel()).Query().Get<EstateEnumItemModel>();
 
-            // Each call writes the group's default item into formData, overwriting any value a
-            // loaded record already had.
+            // For a new record each call writes the group's default item into formData.
             setComboBoxItems(
                 input_condition_building,
                 "condition_building",
@@ -256,6 +255,16 @@ namespace DalraVan.Modules.Estate.Views
             // Throws if no group has this key, since group is dereferenced without a check.
             EstateEnumGroupModel? group = estateEnumGroups.FirstOrDefault(i => i.key == key);
             comboBox.ItemsSource = estateEnumItems.Where(i => i.group_id == group.id).ToList();
+            // A stored estate keeps its own value: the list item with the id of the item its bound
+            // property holds is selected instead of the default.
+            if (formData.id != 0)
+            {
+                var path = comboBox.GetBindingExpression(System.Windows.Controls.Primitives.Selector.SelectedItemProperty).ParentBinding.Path.Path;
+                var stored = ((List<EstateEnumItemModel>)comboBox.ItemsSource).FirstOrDefault(i => i.id == formData.getAttribute<EstateEnumItemModel>(path)?.id);
+                if (stored != null)
+                    comboBox.SelectedItem = stored;
+                return;
+            }
 
             
 
@@ -290,6 +299,8 @@ namespace DalraVan.Modules.Estate.Views
             }
            
             comboBox.ItemsSource = _comboBoxItems[key] = items;
+            // Only a new record gets the default; a stored one shows its saved choices.
+            if (formData.id != 0) return;
 
             foreach (EstateEnumItemModel item in comboBox.ItemsSource)
             {
