@@ -1,4 +1,6 @@
+using DalraVan.Modules.Core;
 using DalraVan.Modules.Estate.Model.Estate;
+using System;
 using System.Collections.Generic;
 
 namespace DalraVan.Modules.Estate.Classes
@@ -33,6 +35,16 @@ namespace DalraVan.Modules.Estate.Classes
         public string label { get; set; } = "";
         public string type { get; set; } = "";
         public string value { get; set; } = "";
+        /// <summary>
+        /// The date editor's side of value, which keeps the date as "yyyy-MM-dd HH:mm:ss" for the
+        /// forms, the preview and the print to read with Carbon.Parse; an empty or unreadable
+        /// value gives no date.
+        /// </summary>
+        public DateTime? date
+        {
+            get { var d = Carbon.Parse(value); return d.Year == 1 ? null : d; }
+            set => this.value = Carbon.convertObjectStr(value);
+        }
         public string keyBefore { get; set; } = "[[";
         public string keyAfter { get; set; } = "]]";
         public int id { get; set; }
