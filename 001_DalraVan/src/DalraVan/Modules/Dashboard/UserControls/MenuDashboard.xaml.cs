@@ -10,6 +10,7 @@ using DalraVan.Modules.Check.Views;
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Dashboard.Views;
 using DalraVan.Modules.Estate.Views;
+using DalraVan.Modules.Estate.Views.EstateSubscription;
 using DalraVan.Modules.Estate.Views.Rent;
 using DalraVan.Modules.Estate.Views.Sale;
 using DalraVan.Modules.CustomerCommunication.Model;
@@ -62,6 +63,7 @@ namespace DalraVan.Modules.Dashboard.UserControls
                 new() { label = "درخواست های مشتریان", permission = "CustomerCommunication", open = () => new CustomerCommunicationIndex() },
                 new() { label = "جستجو در دیوار", permission = "DivarSearch", open = () => DivarSearchIndex.getInstance() },
                 new() { label = "فایلینگ", permission = "EstateSubscription", open = () => new EstateSubscriptionItems(new CustomerCommunicationModel()) },
+                new() { label = "رصد آگهی‌ها", permission = "EstateSubscription", open = () => new EstateSubscriptionIndex(new CustomerCommunicationModel()) },
                 new() { label = "محاسبه کمیسیون", permission = "CommissionCalculator", open = () => new CommissionCalculatorForm() },
                 new() { label = "محله ها", permission = "Estate", open = () => new ZoneIndex() },
                 new() { label = "دفترچه یادداشت", permission = "NoteBook", open = () => new global::Modules.NoteBook.Views.Group.GroupIndex() },
