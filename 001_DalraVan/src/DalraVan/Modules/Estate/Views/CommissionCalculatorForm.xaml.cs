@@ -147,6 +147,8 @@ namespace DalraVan.Modules.Estate.Views
             }
             else if (contractType == "رهن کامل")
             {
+                // The full mortgage is typed, in toman, in the single amount box its type shows.
+                deposit = amount;
                 // تبدیل رهن به اجاره
                 decimal rentEquivalent = ((decimal)deposit / 1_000_000m) * depositToRentFactor;
                 decimal commission = rentEquivalent * rentRate;
