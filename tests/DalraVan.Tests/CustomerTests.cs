@@ -6,6 +6,7 @@ using DalraVan.Modules.Estate.Model.Estate;
 using DalraVan.Modules.EstateSubscription.Classes;
 using DalraVan.Modules.EstateSubscription.Model;
 using DalraVan.Modules.EstateSubscription.Views;
+using DalraVan.Modules.Reminder.Model;
 using DalraVan.Modules.Setting.Model;
 using DalraVan.Modules.Zone.Classes;
 using DalraVan.Modules.Zone.Model;
@@ -75,18 +76,20 @@ public class CustomerTests
         r.save<CustomerCommunicationModel>();
         new CheckBoxFeatures(item) { value = true }.save(r);
         new CustomerCommunicationShareModel { customer_communiction_id = r.id, user_id = 9 }.save<CustomerCommunicationShareModel>();
+        new ReminderModel().Query().Insert(new { user_id = 1, cat_id = 1, type = "one", title = "r", end_date = DateTime.Now, status = true, table_name = r.table, table_id = r.id });
 
         var back = new CustomerCommunicationModel().find<CustomerCommunicationModel>(r.id);
         Assert.Equal(("0912", 5000d, 2, true, 7), (back.tel, back.maximum_budget, back.estate_number_sleeps, back.estate_has_parking, back.divar_limit));
         Assert.Equal(item.id, back.features().Single().item_id);
         Assert.Equal(9, back.share().Single().user_id);
 
-        // Unticking removes the feature row; deleting the request removes its shares too.
+        // Unticking removes the feature row; deleting the request removes its shares and reminder too.
         new CheckBoxFeatures(item, back.features().Single()) { value = false }.save(back);
         Assert.Empty(back.features());
         back.delete();
         Assert.Null(new CustomerCommunicationModel().Query().Where("id", r.id).FirstOrDefault<CustomerCommunicationModel>());
         Assert.Empty(back.share());
+        Assert.False(new ReminderModel().Query().Where("table_name", r.table).Where("table_id", r.id).Exists());
     }
 
     [Fact]

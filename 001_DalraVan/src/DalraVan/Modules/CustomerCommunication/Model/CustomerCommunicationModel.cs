@@ -1,5 +1,6 @@
 using DalraVan.Modules.Core.Database;
 using DalraVan.Modules.Estate.Model.Estate;
+using DalraVan.Modules.Reminder.Model;
 using DalraVan.Modules.Zone.Model;
 using HandyControl.Tools.Extension;
 using System;
@@ -211,8 +212,7 @@ namespace DalraVan.Modules.CustomerCommunication.Model
         }
 
         /// <summary>
-        /// Removes the request row, then its features and shares, matched by
-        /// customer_communiction_id. Always returns true.
+        /// Removes the request row, then its features, shares and reminder. Always returns true.
         /// </summary>
         public bool delete()
         {
@@ -220,6 +220,7 @@ namespace DalraVan.Modules.CustomerCommunication.Model
 
             features().ForEach(item => item.delete());
             share().ForEach(item => item.delete());
+            new ReminderModel().removeByModel(this);
 
             return true;
         }
