@@ -148,7 +148,7 @@ public class NotifyTests : IClassFixture<NotifyServersFixture>
         SettingModel.setBool(SmsAutoReminder.KEY_RENT_END, true);
         SettingModel.set(SmsAutoReminder.KEY_BIRTHDAY_HOUR, "0");
         SettingModel.set(SmsAutoReminder.KEY_RENT_END_DAYS, "30");
-        new DalraVan.Modules.Estate.Model.Rent.RentModel().Insert(new { user_id = 1, template_id = 0, rent_date = Carbon.Now().AddDays(30).AddHours(1) });
+        new DalraVan.Modules.Estate.Model.Rent.RentModel().Insert(new { user_id = 1, template_id = 0, rent_date = Carbon.Now().Date.AddDays(30) });
         int rent = new DalraVan.Modules.Estate.Model.Rent.RentModel().Query().Max<int>("id");
         new DalraVan.Modules.Estate.Model.Rent.RentCustomerModel().Insert(new
         {

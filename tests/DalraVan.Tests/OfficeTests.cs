@@ -84,9 +84,8 @@ public class OfficeTests
         });
 
         Assert.Equal((Carbon.Now().Date.AddDays(3), "ملت", "مشتری"), (check.end_date, check.bank_title, check.type_title));
-        check.end_date = Carbon.Now().AddDays(3).AddHours(1);
         Assert.Equal((3, "+3 باقی مانده"), (check.end_date_days, check.end_date_days_label));
-        check.end_date = Carbon.Now().AddDays(-2).AddHours(-1);
+        check.end_date = Carbon.Now().Date.AddDays(-2);
         Assert.Equal("-2 گذشته", check.end_date_days_label);
     }
 
