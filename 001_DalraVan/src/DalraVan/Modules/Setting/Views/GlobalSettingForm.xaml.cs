@@ -205,10 +205,9 @@ public partial class GlobalSettingForm : Page
 
     private void bt_telegram_test( object sender, RoutedEventArgs e )
     {
-        // The test uses the saved token and channel, so unsaved edits are not what gets tested;
-        // the message is shown without checking the send result.
-        new Notification.TelegramBot().text( "تست پیام: " + Core.Carbon.NowPersion().ToString( "D" ) );
-        Core.Classes.MessageBoxC.Show( "پیام ارسال شد" );
+        // The test uses the saved token and channel, so unsaved edits are not what gets tested.
+        bool sent = new Notification.TelegramBot().text( "تست پیام: " + Core.Carbon.NowPersion().ToString( "D" ) );
+        Core.Classes.MessageBoxC.Show( sent ? "پیام ارسال شد" : "پیام ارسال نشد" );
     }
 
     private void btn_plus_window( object sender, RoutedEventArgs e )
