@@ -213,7 +213,9 @@ namespace DalraVan.Modules.PeymanKari.Views
             PaymanKariItemModel cat = button.DataContext as PaymanKariItemModel;
 
             cat.delete();
+            currentPaymanKari.onUpdateStatus();
             refreshItemsGrid();
+            callbackClose();
         }
 
         private void btn_item_edit_click(object sender, RoutedEventArgs e)
@@ -256,12 +258,11 @@ namespace DalraVan.Modules.PeymanKari.Views
             PrintHtml printHtml = new PrintHtml("Modules\\PeymanKari\\Print\\pay.html", "file");
             printHtml.pageTitle = "گزارش پیمانکاری";
             PaymanKariCatModel gp = input_cat.SelectedItem as PaymanKariCatModel;
-            var currency = SettingModel.getCurrency();
-            // The labels already end with the currency, so it appears twice. gp is the "all
-            // groups" entry when no group filter is chosen.
+            // The labels already end with the currency. gp is the "all groups" entry when no group
+            // filter is chosen.
             printHtml.pageSubTitle = @$"طرف حساب: {currentPaymanKari.name} "
-             + $"| پرداخت: {label_action_status_pay.Content} {currency} "
-             + $"| دریافت: {label_action_status_get.Content} {currency} "
+             + $"| پرداخت: {label_action_status_pay.Content} "
+             + $"| دریافت: {label_action_status_get.Content} "
              + $"| وضعیت: {label_action_status_final.Content} "
              + $"| گروخ بندی: {gp.name} ";
             int i = 0;
