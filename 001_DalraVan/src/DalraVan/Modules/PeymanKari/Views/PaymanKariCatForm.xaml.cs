@@ -44,8 +44,8 @@ namespace DalraVan.Modules.PeymanKari.Views
         /// </summary>
         protected Boolean onSave()
         {
-            // Only an exact empty string is rejected; a name of spaces passes this check.
-            if (formData.name == "")
+            // A null or empty name is rejected; a name of spaces passes this check.
+            if (string.IsNullOrEmpty(formData.name))
             {
                 MessageBoxC.Show("نام را پر کنید");
                 return true;

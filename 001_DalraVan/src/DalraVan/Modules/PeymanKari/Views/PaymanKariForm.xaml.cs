@@ -43,8 +43,8 @@ namespace DalraVan.Modules.PeymanKari.Views
         /// </summary>
         protected Boolean onSave()
         {
-            // Only an exactly empty name is rejected; whitespace passes.
-            if (formData.name == "")
+            // A null or empty name is rejected; whitespace passes.
+            if (string.IsNullOrEmpty(formData.name))
             {
                 MessageBoxC.Show("نام را پر کنید");
                 return true;

@@ -43,8 +43,8 @@ namespace DalraVan.Modules.PeymanKari.Views.Pepole
         /// </summary>
         protected bool onSave()
         {
-            // Only an exact empty string is rejected. A null name passes this check.
-            if (formData.name == "")
+            // A null or empty name is rejected; a name of spaces passes this check.
+            if (string.IsNullOrEmpty(formData.name))
             {
                 MessageBoxC.Show("نام را پر کنید");
                 return true;
