@@ -60,7 +60,7 @@ namespace Modules.Check.Model
         /// <summary>
         /// Positive while the due date lies ahead and negative once it has passed.
         /// </summary>
-        public int end_date_days => Carbon.diffDays(Carbon.Now(), end_date);
+        public int end_date_days => Carbon.diffDays(Carbon.Now().Date, end_date.Date);
         public string end_date_days_label
         {
             get

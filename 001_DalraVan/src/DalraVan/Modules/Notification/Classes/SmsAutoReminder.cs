@@ -153,7 +153,7 @@ namespace DalraVan.Modules.Notification.Classes
             string body = SettingModel.get(KEY_RENT_END_TEXT, DEFAULT_RENT_END_TEXT).Replace("{days}", days.ToString());
 
             var rents = new RentModel().disableCacheConnection().Query().WhereNotNull("rent_date").Get<RentModel>()
-                .Where(r => r.rent_date.HasValue && Carbon.diffDays(now, r.rent_date.Value) == days);
+                .Where(r => r.rent_date.HasValue && Carbon.diffDays(now.Date, r.rent_date.Value.Date) == days);
 
             foreach (var rent in rents)
             {
