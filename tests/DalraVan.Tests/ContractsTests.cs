@@ -185,7 +185,7 @@ public class ContractsTests
     [Fact]
     public void TeammateReportTemplatesRenderTheirRows()
     {
-        var item = new { id = 1, teammate_name = "سارا", income_type_label = "پورسانت", percent = 10, amount_format = "1,500", income_date_format = "1404-01-01", account_title = "صندوق", payment_date_format = "1404-01-02", description = "شرح" };
+        var item = new { id = 9, teammate_name = "سارا", income_type_label = "پورسانت", percent = 10, amount_format = "1,500", income_date_format = "1404-01-01", account_title = "صندوق", payment_date_format = "1404-01-02", description = "شرح" };
         string income = Scriban.Template.Parse(File.ReadAllText(Path.Combine(Base, "Modules", "TeammateIncome", "Print", "print.html")))
             .Render(new { currency = "تومان", items = new[] { item }, title = "گزارش درآمد", title_desc = "کارمند: سارا", sum = "1,500" });
         string payment = Scriban.Template.Parse(File.ReadAllText(Path.Combine(Base, "Modules", "TeammatePayment", "Print", "print.html")))
@@ -193,7 +193,7 @@ public class ContractsTests
 
         foreach (var html in new[] { income, payment })
         {
-            Assert.Contains("<td>سارا</td>", html);
+            Assert.Contains("<tr><td>1</td><td>سارا</td>", html); // row number, not the record's id
             Assert.Contains("کارمند: سارا", html);
             Assert.Contains("[[style]]", html); // PrintHtml puts print.css there
         }

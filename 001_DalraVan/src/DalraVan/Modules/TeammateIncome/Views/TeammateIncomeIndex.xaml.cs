@@ -156,13 +156,6 @@ namespace DalraVan.Modules.TeammateIncome.Views
         private void btn_print_click(object sender, RoutedEventArgs e)
         {
             List<TeammateIncomeModel> items = itemsGrid.ItemsSource as List<TeammateIncomeModel>;
-            int rowIndex = 1;
-            // Overwrites id with 1-based row numbers for the printed table. These are the same
-            // objects shown in the grid.
-            foreach (TeammateIncomeModel item in items)
-            {
-                item.id = rowIndex++;
-            }
 
             var txtFromDate = Carbon.convertToPersionFormat(date_from.SelectedDate.Value, "dd-MM-yyyy");
             var txtToDate = Carbon.convertToPersionFormat(date_to.SelectedDate.Value, "dd-MM-yyyy");

@@ -164,13 +164,7 @@ namespace DalraVan.Modules.TeammatePayment.Views
 
         private void btn_print_click(object sender, RoutedEventArgs e)
         {
-            // Row ids are overwritten with 1, 2, 3… to serve as row numbers on the printed report.
             var source = itemsGrid.ItemsSource as List<TeammatePaymentModel>;
-            int number = 1;
-            foreach (var payment in source)
-            {
-                payment.id = number++;
-            }
             var fromDateStr = Core.Carbon.convertToPersionFormat(date_from.SelectedDate.Value, "dd-MM-yyyy");
             var toDateStr = Core.Carbon.convertToPersionFormat(date_to.SelectedDate.Value, "dd-MM-yyyy");
 
