@@ -67,6 +67,7 @@ namespace DalraVan.Modules.TeammateIncome.Views
             {
                 input_income_type.SelectedItem = typeItem;
             }
+            input_percent.Value = model.percent;
             input_amount.Text = model.amount.ToString();
             input_income_date.SelectedDateTime = model.income_date;
             input_description.Text = model.description;
