@@ -100,8 +100,8 @@ namespace DalraVan.Modules.Check.Views
             }
             else
             {
-                checkR = this.checkItem;
                 new CheckModel().Query().Where("id", checkItem.id).Update(data);
+                checkR = new CheckModel().find<CheckModel>(checkItem.id);
             }
 
             var checkInfo = new CheckModel();
