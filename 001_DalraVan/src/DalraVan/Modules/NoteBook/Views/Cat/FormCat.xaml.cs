@@ -38,9 +38,9 @@ namespace DalraVan.Modules.NoteBook.Views.Cat
         private void btn_insert_new_Click(object sender, RoutedEventArgs e)
         {
             insertCat();
-            // Entering a new title keeps editing the same category when one was passed in, since
-            // noteBookCat is never cleared.
             this.input_title.Text = "";
+            // Back to insert mode, so the next title adds a category instead of renaming this one.
+            noteBookCat = null;
         }
         protected void insertCat()
         {
