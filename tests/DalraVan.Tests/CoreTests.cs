@@ -72,6 +72,8 @@ public class CoreTests : IClassFixture<VendorApiFixture>, IDisposable
     [Fact]
     public void Settings_are_stored_encrypted_and_read_back()
     {
+        Assert.Null(SettingModel.get("currency")); // none stored: the next caller's default still applies
+        Assert.Equal("تومان", SettingModel.getCurrency());
         SettingModel.set("currency", "ریال");
         SettingModel.reset();
 
@@ -91,6 +93,12 @@ public class CoreTests : IClassFixture<VendorApiFixture>, IDisposable
 
         Assert.True(TestConnectionNetwork.testAll(), TestConnectionNetwork.messageMysql + TestConnectionNetwork.messageFtp);
         Assert.Equal("test", File.ReadAllText("/tmp/dalravan-ftp/testftp.txt"));
+
+        // A database just named (as after installing the server) is created by the connection test.
+        string fresh = DbFixture.Name + "-new";
+        SettingLocalModel.set("network_db_name", fresh);
+        try { Assert.True(TestConnectionNetwork.testMysql(), TestConnectionNetwork.messageMysql); }
+        finally { SettingLocalModel.set("network_db_name", DbFixture.Name); DbFixture.Sql($"DROP DATABASE IF EXISTS `{fresh}`;"); }
     }
 
     [Fact]

@@ -4,7 +4,7 @@ using MySql.Data.MySqlClient;
 namespace DalraVan.Tests;
 
 /// <summary>
-/// A fresh database (`dalravan_test`, or $DALRAVAN_TEST_DB) on the MariaDB that .ci/services starts, built by the program's
+/// A fresh database (`dalravan_test`, or $DALRAVAN_TEST_DB) on the MariaDB that .ci/services starts, created and built by the program's
 /// own start-up migrations; setting.json beside the test assembly points the program at it.
 /// </summary>
 public class DbFixture
@@ -19,7 +19,7 @@ public class DbFixture
         SettingLocalModel.set("network_db_username", "dalravan");
         SettingLocalModel.set("network_db_password", "dalravan");
         SettingLocalModel.set("network_db_name", Name);
-        Sql($"DROP DATABASE IF EXISTS {Name}; CREATE DATABASE {Name} CHARACTER SET utf8mb4;");
+        Sql($"DROP DATABASE IF EXISTS {Name};");
         Migrate();
     }
 

@@ -61,6 +61,7 @@ namespace Modules.Core
         private ServiceProvider CreateServices()
         {
 
+            DB.createDatabase();
             // The same connection string is used by the models that the seed migrations query.
             var db = new DB();
 

@@ -36,6 +36,7 @@ namespace DalraVan.Modules.Core.Classes
             messageMysql = "";
             try
             {
+                Database.DB.createDatabase();
                 var db = new Database.DB();
                 var us = db.db.Select("SHOW TABLES");
                 messageMysql = "اتصال Mysql برقرار هست";

@@ -51,6 +51,21 @@ public class DB
         };
     }
 
+    /// <summary>
+    /// Creates the database named in the settings when the server lacks it, as on a first start.
+    /// </summary>
+    public static void createDatabase()
+    {
+        var builder = new MySql.Data.MySqlClient.MySqlConnectionStringBuilder(new DB().connectionString);
+        string name = builder.Database;
+        builder.Database = "";
+        using (var connection = new MySql.Data.MySqlClient.MySqlConnection(builder.ConnectionString))
+        {
+            connection.Open();
+            new MySql.Data.MySqlClient.MySqlCommand($"CREATE DATABASE IF NOT EXISTS `{name.Replace("`", "``")}` CHARACTER SET utf8mb4", connection).ExecuteNonQuery();
+        }
+    }
+
     public static string lastQuery = "";
     public static bool showLog = false;
 

@@ -27,7 +27,7 @@ namespace DalraVan.Modules.Setting.Model
         }
 
         /// <summary>
-        /// Plain-key cache of decrypted values, including defaults; it is per process, so changes
+        /// Plain-key cache of decrypted stored values (null when none); it is per process, so changes
         /// written by another machine appear only after reset.
         /// </summary>
         public static ConcurrentDictionary<string, string> _cache = new();
@@ -62,7 +62,7 @@ namespace DalraVan.Modules.Setting.Model
         public static string? get( string key, string? _default = null )
         {
             if ( _cache.TryGetValue( key, out var cachedValue ) ) {
-                return cachedValue;
+                return cachedValue ?? _default;
             }
 
             var encryptedKey = StringEncoder.Encrypt( key );
@@ -71,16 +71,14 @@ namespace DalraVan.Modules.Setting.Model
                 .Where( "key", encryptedKey )
                 .Get<SettingModel>();
 
-            string? value = _default;
+            string? value = null;
 
             if ( settings.Count() > 0 ) {
                 value = StringEncoder.Decrypt( (string)settings.First().value );
             }
 
-            // The default is cached too, so a later get for the same key with a different default
-            // still returns the first one.
             _cache[key] = value;
-            return value;
+            return value ?? _default;
         }
 
         public static bool getBool( string key, bool _default = false )
