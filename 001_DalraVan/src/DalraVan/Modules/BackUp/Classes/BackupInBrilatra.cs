@@ -68,9 +68,10 @@ namespace DalraVan.Modules.BackUp.Classes
         public bool upload(string file)
         {
            
-            // The name has only the date, and ZipArchiveMode.Update opens an existing file, so a
-            // second upload on the same day adds to the same archive.
+            // The name has only the date, so an earlier archive of the same day is replaced and
+            // the archive holds only the latest dump.
             string zipPath = FileSystem.pathTemp("backup-" + Carbon.NowPersion().ToString("yyyy-MM-dd")+".zip");
+            File.Delete(zipPath);
 
             using (var archive = System.IO.Compression.ZipFile.Open(zipPath, ZipArchiveMode.Update))
             {
