@@ -87,7 +87,15 @@ namespace DalraVan.Modules.Core
                 ImageBrush mainFrameBg = Instance.mainFrame.Template.FindName("mainFrameBg", Instance.mainFrame) as ImageBrush;
                 if (mainFrameBg != null && path != null)
                 {
-                    mainFrameBg.ImageSource = new BitmapImage(new Uri(Core.FileSystem.path(path)));
+                    // Read whole and past WPF's image cache, so the file is not kept locked and a
+                    // new picture under the same name is shown.
+                    var image = new BitmapImage();
+                    image.BeginInit();
+                    image.CacheOption = BitmapCacheOption.OnLoad;
+                    image.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+                    image.UriSource = new Uri(Core.FileSystem.path(path));
+                    image.EndInit();
+                    mainFrameBg.ImageSource = image;
                 }
             }
             catch(Exception ex)

@@ -135,7 +135,7 @@ public partial class GlobalSettingForm : Page
             var ext = imageBgUri.Split( new[] { '.' } ).Last();
             var bg  = $"assets\\setting\\bg.{ext}";
             // The setting and the live background change only when the copy reports success.
-            if ( Core.FileSystem.copy( imageBgUri, bg ) ) {
+            if ( Core.FileSystem.copy( imageBgUri, bg, true ) ) {
                 SettingLocalModel.set( "Setting_bg", bg );
                 Core.Router.setImageBg( bg );
             }
