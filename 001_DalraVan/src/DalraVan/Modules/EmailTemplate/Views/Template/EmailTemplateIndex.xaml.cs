@@ -16,6 +16,8 @@ namespace DalraVan.Modules.EmailTemplate.Views.Template
     /// </summary>
     public partial class EmailTemplateIndex : Page
     {
+        protected string search = "";
+
         public EmailTemplateIndex()
         {
             InitializeComponent();
@@ -32,7 +34,7 @@ namespace DalraVan.Modules.EmailTemplate.Views.Template
         protected void refreshItems()
         {
             // Newest templates are listed first.
-            itemsGrid.ItemsSource = new EmailTemplateModel().Query().OrderByDesc("id").Get<EmailTemplateModel>();
+            itemsGrid.ItemsSource = new EmailTemplateModel().Query().When(search != "", q => q.WhereLike("name", "%" + search + "%")).OrderByDesc("id").Get<EmailTemplateModel>();
         }
 
         private void btn_item_del_click(Object sender, RoutedEventArgs e)
@@ -47,9 +49,8 @@ namespace DalraVan.Modules.EmailTemplate.Views.Template
                 MessageBoxImage.Question
             );
             if (result != MessageBoxResult.Yes) return;
-            // The grid is not refreshed here, so the deleted row stays visible until the next
-            // refresh.
             item.delete();
+            refreshItems();
         }
 
         private void btn_item_edit_click(Object sender, RoutedEventArgs e)
@@ -88,6 +89,8 @@ namespace DalraVan.Modules.EmailTemplate.Views.Template
 
         private void SearchBar_OnSearchStarted(object sender, FunctionEventArgs<string> e)
         {
+            search = e.Info;
+            refreshItems();
         }
 
         private void btn_edit_default_click(object sender, RoutedEventArgs e)
