@@ -63,6 +63,7 @@ namespace DalraVan.Modules.Login.Views.User
         private void btn_license_Click(object sender, RoutedEventArgs e)
         {
             var win = new LicenseForm();
+            win.selectTab("buy");
             Dialog.Show(win);
             win.callbackSuccess = () =>
             {
