@@ -57,7 +57,6 @@ namespace DalraVan.Modules.ExcelTransfer.Views
             input_target.ItemsSource = ExcelTarget.items();
             input_target.SelectedValue = this.map.target;
 
-            btn_map_save_new.Visibility = isNew ? Visibility.Collapsed : Visibility.Visible;
             btn_map_delete.Visibility = isNew ? Visibility.Collapsed : Visibility.Visible;
         }
 
@@ -75,15 +74,10 @@ namespace DalraVan.Modules.ExcelTransfer.Views
 
         private void btn_map_save_click(object sender, RoutedEventArgs e)
         {
-            save(false);
+            save();
         }
 
-        private void btn_map_save_new_click(object sender, RoutedEventArgs e)
-        {
-            save(true);
-        }
-
-        protected void save(bool asNew)
+        protected void save()
         {
             if (string.IsNullOrWhiteSpace(input_name.Text))
             {
@@ -107,12 +101,6 @@ namespace DalraVan.Modules.ExcelTransfer.Views
             {
                 MessageBoxC.Show("حداقل یک ستون باید به فیلدی وصل شده باشد");
                 return;
-            }
-            // A copy saved as new gets its own key and is never a built-in.
-            if (asNew)
-            {
-                result.key = null;
-                result.builtin = false;
             }
             ExcelImportMapStore.save(result);
             close();
