@@ -48,9 +48,9 @@ namespace DalraVan.Modules.Accounting.Model
         {
             get
             {
-                // The partner is looked up on each read; unlike AccountingItemModel, there is no
-                // empty-title fallback when none is found.
-                return partner().title;
+                // The partner is looked up on each read; like AccountingItemModel, an empty
+                // title is returned when none is found.
+                return partner()?.title ?? "";
             }
         }
         public string pay_type_label
