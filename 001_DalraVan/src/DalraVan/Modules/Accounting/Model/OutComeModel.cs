@@ -48,8 +48,8 @@ namespace DalraVan.Modules.Accounting.Model
         {
             get
             {
-                // The partner is looked up on each read, with no fallback when none is found.
-                return partner().title;
+                // The partner is looked up on each read; empty when none is found.
+                return partner()?.title ?? "";
             }
         }
         public string pay_type_label
