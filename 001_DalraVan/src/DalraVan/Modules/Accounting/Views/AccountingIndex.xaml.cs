@@ -290,7 +290,7 @@ public partial class AccountingIndex : Page
 
     private void search_type_change(object sender, SelectionChangedEventArgs e)
     {
-        if (catSelectId == search_type.SelectedIndex) return;
+        if (!isSetFilter) return;
         CoreHelper.ui(this.refreshItemsGrid);
     }
 
