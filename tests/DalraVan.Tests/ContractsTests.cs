@@ -220,6 +220,13 @@ public class ContractsTests
         c.Open();
         Assert.Equal((long)new EmailTemplateModel().Query().Count<int>(), new MySql.Data.MySqlClient.MySqlCommand("SELECT COUNT(*) FROM email_templates", c).ExecuteScalar());
         DbFixture.Sql($"DROP DATABASE {restored};");
+
+        // A dump that fails, here of a database that does not exist, is not kept as a backup.
+        string failed = Temp("dump-" + Guid.NewGuid().ToString("N"));
+        SettingLocalModel.set("network_db_name", restored);
+        try { Assert.Equal("false", BackUpMysql.start(failed)); }
+        finally { SettingLocalModel.set("network_db_name", DbFixture.Name); }
+        Assert.Empty(Directory.GetFiles(failed, "*.mysql"));
     }
 
     [Fact]

@@ -77,6 +77,11 @@ namespace DalraVan.Modules.BackUp.Classes
                     sw.Write(result);
                     process.WaitForExit();
                 }
+                if (process.ExitCode != 0)
+                {
+                    File.Delete(file);
+                    return "false";
+                }
             }catch(Exception e)
             {
                 CoreHelper.ui(() =>
