@@ -166,7 +166,7 @@ namespace DalraVan.Modules.BackUp.Classes
                 // replaced data.
                 CoreHelper.restart();
             }
-            return true;
+            return result;
         }
 
         public static bool backupBeforeRestore()
