@@ -37,8 +37,12 @@ namespace DalraVan.Modules.Core.Classes
             {
                 return;
             }
-            BoxLoading win = new BoxLoading();
-            win.setMessage(message);
+            BoxLoading win = null!;
+            CoreHelper.ui(() =>
+            {
+                win = new BoxLoading();
+                win.setMessage(message);
+            });
             // Assigned before the dialog is shown so a quick second call already sees it and
             // returns.
             loading = win;
