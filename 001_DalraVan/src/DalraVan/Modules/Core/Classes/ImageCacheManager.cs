@@ -30,13 +30,14 @@ namespace DalraVan.Modules.Core.Classes
         {
             if (string.IsNullOrEmpty(url)) return null;
 
-            // The key is a SHA-256 hex of the URL plus its extension, so a query string ends up
-            // inside the extension part of the filename.
+            // The key is a SHA-256 hex of the URL plus the extension of its path, without any
+            // query string or fragment.
             string cacheKey = GetCacheKey(url);
             string filePath = Path.Combine(CacheDir, cacheKey);
+            string memKey = cacheKey + "_" + decodeWidth;
 
             // بررسی کش در RAM
-            if (MemoryCache.TryGetValue(cacheKey, out BitmapImage? memImage))
+            if (MemoryCache.TryGetValue(memKey, out BitmapImage? memImage))
                 return memImage;
 
             // بارگذاری فایل از دیسک
@@ -54,7 +55,7 @@ namespace DalraVan.Modules.Core.Classes
                 bitmap.Freeze();
                 // Only small thumbnails, widths 1 to 799, are kept in memory, so full-size images
                 // are always read back from disk.
-                if(decodeWidth > 0 && decodeWidth < 800 ) MemoryCache[cacheKey] = bitmap;
+                if(decodeWidth > 0 && decodeWidth < 800 ) MemoryCache[memKey] = bitmap;
                 return bitmap;
             }
 
@@ -75,7 +76,7 @@ namespace DalraVan.Modules.Core.Classes
             bitmapFromStream.StreamSource = ms;
             bitmapFromStream.EndInit();
             bitmapFromStream.Freeze();
-            if (decodeWidth > 0 && decodeWidth < 800) MemoryCache[cacheKey] = bitmapFromStream;
+            if (decodeWidth > 0 && decodeWidth < 800) MemoryCache[memKey] = bitmapFromStream;
             return bitmapFromStream;
         }
 
@@ -86,7 +87,7 @@ namespace DalraVan.Modules.Core.Classes
             string hash = BitConverter.ToString(hashBytes).Replace("-", "").ToLower();
             // GetExtension returns an empty string, not null, for a URL without an extension, so
             // the jpg fallback never applies.
-            string extension = Path.GetExtension(url) ?? ".jpg";
+            string extension = Path.GetExtension(url.Split('?', '#')[0]) ?? ".jpg";
             return hash + extension;
         }
 
