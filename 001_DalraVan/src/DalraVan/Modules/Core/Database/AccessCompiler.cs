@@ -120,7 +120,7 @@ namespace DalraVan.Modules.Core.Database
             {
                 return null;
             }
-            var joins = ctx.Query.GetComponents<BaseJoin>("join", EngineCode).Select(x => CompileJoin(ctx, x.Join, false));
+            var joins = ctx.Query.GetComponents<BaseJoin>("join", EngineCode).Select(x => CompileJoin(ctx, x.Join, false)).ToList();
 
             string join = "";
             int count = 0;
