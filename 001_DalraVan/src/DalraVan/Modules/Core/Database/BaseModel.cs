@@ -208,12 +208,12 @@ public class BaseModel : BindablePropertyBase, ICloneable
         if (id == 0)
         {
             BaseModel row = InsertGet<T>(this) as BaseModel;
-            setAttribute("id", row.getId());
+            setAttribute(tableId, row.getId());
             return row;
         }
 
-        // Updates by the literal column "id" rather than tableId.
-        Query().Where("id", id).Update(this);
+        // Updates by the tableId column.
+        Query().Where(tableId, id).Update(this);
         return this;
     }
 
