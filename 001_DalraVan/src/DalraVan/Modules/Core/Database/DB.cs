@@ -122,9 +122,8 @@ public class DB
         try
         {
             var _result = Query(table).Insert(columns, valuesCollection);
-            // Returns true only when exactly one row is reported, so a batch of several rows gives
-            // false.
-            return _result == 1;
+            // Returns true when at least one row is reported as inserted.
+            return _result > 0;
         }
         catch (Exception e)
         {
