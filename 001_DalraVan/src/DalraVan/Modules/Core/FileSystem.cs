@@ -124,7 +124,7 @@ namespace DalraVan.Modules.Core
             if (isNetwork && DB.isNetwork)
                 FileSystemNetwork.delete(path);
 
-            if (!exists(path, isNetwork))
+            if (!exists(path))
             {
                 return false;
             }
