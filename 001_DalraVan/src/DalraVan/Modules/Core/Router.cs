@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using System.Windows.Navigation;
 using System.Windows.Threading;
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Permission.Classes;
@@ -114,7 +115,14 @@ namespace DalraVan.Modules.Core
             currentPage = page;
             if(clear_history)
             {
-                ClearHistory();
+                // The journal holds the previous page only once navigation completes, so clear it then.
+                LoadCompletedEventHandler clearHandler = null;
+                clearHandler = (s, e) =>
+                {
+                    Instance.mainFrame.LoadCompleted -= clearHandler;
+                    ClearHistory();
+                };
+                Instance.mainFrame.LoadCompleted += clearHandler;
             }
 
             var nav = Instance.mainFrame.Navigate(page);
