@@ -9,6 +9,8 @@ namespace DalraVan.Modules.Core.UserControls
 {
     public partial class DateTimePickerDropdown : UserControl
     {
+        private bool _updatingUI;
+
         public DateTimePickerDropdown()
         {
             InitializeComponent();
@@ -53,7 +55,7 @@ namespace DalraVan.Modules.Core.UserControls
         {
             var ctrl = (DateTimePickerDropdown)d;
             ctrl.UpdateUIFromSelectedDate();
-            ctrl.RaiseEvent(new SelectionChangedEventArgs(SelectedDateChangedEvent, null, null));
+            ctrl.RaiseEvent(new SelectionChangedEventArgs(SelectedDateChangedEvent, new object[0], new object[0]));
         }
 
         public static readonly DependencyProperty ShowYearProperty =
@@ -116,28 +118,35 @@ namespace DalraVan.Modules.Core.UserControls
         }
 
         /// <summary>
-        /// Rewriting the text here raises TextChanged on each box, which can move focus and parse
-        /// again; the parsed date equals the current one, so the property does not change a second
-        /// time.
+        /// Rewriting the text here raises TextChanged on each box, which can move focus; parsing
+        /// is skipped meanwhile, so the property does not change a second time.
         /// </summary>
         private void UpdateUIFromSelectedDate()
         {
-            if (SelectedDate.HasValue)
+            _updatingUI = true;
+            try
             {
-                var date = SelectedDate.Value;
-                YearTextBox.Text = date.Year.ToString();
-                MonthTextBox.Text = date.Month.ToString("D2");
-                DayTextBox.Text = date.Day.ToString("D2");
-                HourTextBox.Text = date.Hour.ToString("D2");
-                MinuteTextBox.Text = date.Minute.ToString("D2");
+                if (SelectedDate.HasValue)
+                {
+                    var date = SelectedDate.Value;
+                    YearTextBox.Text = date.Year.ToString();
+                    MonthTextBox.Text = date.Month.ToString("D2");
+                    DayTextBox.Text = date.Day.ToString("D2");
+                    HourTextBox.Text = date.Hour.ToString("D2");
+                    MinuteTextBox.Text = date.Minute.ToString("D2");
+                }
+                else
+                {
+                    YearTextBox.Clear();
+                    MonthTextBox.Clear();
+                    DayTextBox.Clear();
+                    HourTextBox.Clear();
+                    MinuteTextBox.Clear();
+                }
             }
-            else
+            finally
             {
-                YearTextBox.Clear();
-                MonthTextBox.Clear();
-                DayTextBox.Clear();
-                HourTextBox.Clear();
-                MinuteTextBox.Clear();
+                _updatingUI = false;
             }
             UpdateDisplayText();
         }
@@ -149,6 +158,7 @@ namespace DalraVan.Modules.Core.UserControls
         /// </summary>
         private void UpdateSelectedDate()
         {
+            if (_updatingUI) return;
             if (!int.TryParse(YearTextBox.Text, out int y) ||
                 !int.TryParse(MonthTextBox.Text, out int m) ||
                 !int.TryParse(DayTextBox.Text, out int d))
