@@ -31,15 +31,18 @@ namespace DalraVan.Modules.Core.UserControls
         public event EventHandler<FunctionEventArgs<double>> ValueChanged;
 
         /// <summary>
-        /// Runs for every distinct value, including those set while typing, so the box is
-        /// reformatted and ValueChanged is raised each time.
+        /// Runs for every distinct value and raises ValueChanged each time; the box is reformatted
+        /// here unless the value was set while typing, where the text handler formats it.
         /// </summary>
+        private bool _isTyping;
+
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             InputNumber inputAmount = d as InputNumber;
             if (inputAmount != null)
             {
-                inputAmount.UpdateTextBox();
+                if (!inputAmount._isTyping)
+                    inputAmount.UpdateTextBox();
                 inputAmount.OnAmountChanged((double)e.NewValue);
             }
         }
@@ -93,19 +96,23 @@ namespace DalraVan.Modules.Core.UserControls
                 // reset it to zero.
                 if (string.IsNullOrWhiteSpace(cleaned)) return;
 
-                // A trailing dot is kept as typed, so "12." can become "12.5" instead of being
-                // reformatted back to "12".
+                // A trailing dot, or a trailing zero after the dot, is kept as typed, so "12." can
+                // become "12.5" or "12.05" instead of being reformatted back to "12".
                 bool hasTrailingDot = cleaned.EndsWith(".");
 
                 if (double.TryParse(cleaned.TrimEnd('.'),
                     System.Globalization.NumberStyles.AllowDecimalPoint,
                     CultureInfo.InvariantCulture,
                     out double newValue))
-                    Value = newValue;
+                {
+                    _isTyping = true;
+                    try { Value = newValue; }
+                    finally { _isTyping = false; }
+                }
 
                 string display;
 
-                if (hasTrailingDot)
+                if (hasTrailingDot || (cleaned.Contains(".") && cleaned.EndsWith("0")))
                 {
                     display = cleaned;
                 }
