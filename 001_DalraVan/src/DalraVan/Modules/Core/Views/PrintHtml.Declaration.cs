@@ -32,7 +32,7 @@ public partial class PrintHtml : Border {
     var path = @"Software\Microsoft\Internet Explorer\PageSetup";
     var writable = true;
 
-    var key = Registry.CurrentUser.OpenSubKey(path, writable);
+    var key = Registry.CurrentUser.CreateSubKey(path, writable);
 
     key.SetValue("margin_bottom", 0.1);
     key.SetValue("margin_top", 0.1);
