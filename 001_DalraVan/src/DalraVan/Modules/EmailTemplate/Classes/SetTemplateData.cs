@@ -26,7 +26,7 @@ namespace DalraVan.Modules.EmailTemplate.Classes
             if (temp == null) return;
             foreach (var item in temp.items())
             {
-                if (item.isSystem) continue;
+                if (item.isSystem || item.body == null) continue;
                 // Lazy match, so "[[a]] x [[b]]" gives two markers, not one spanning both.
                 Regex regex = new Regex(@"\[\[(.*?)\]\]");
                 MatchCollection matches = regex.Matches(item.body);
