@@ -31,7 +31,12 @@ namespace DalraVan.Modules.EmailTemplate.Views.Setting
             // file leaves the preview blank instead of throwing.
             if (FileSystem.exists(logoPath))
             {
-                img_logo.Source = new BitmapImage(new System.Uri(FileSystem.path(logoPath)));
+                BitmapImage bitmap = new BitmapImage();
+                bitmap.BeginInit();
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.UriSource = new System.Uri(FileSystem.path(logoPath));
+                bitmap.EndInit();
+                img_logo.Source = bitmap;
             }
 
         }
