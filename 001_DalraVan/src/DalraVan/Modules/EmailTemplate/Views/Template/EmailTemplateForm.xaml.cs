@@ -155,6 +155,18 @@ namespace DalraVan.Modules.EmailTemplate.Views.Template
         {
             ComboBoxItem item = input_type.SelectedItem as ComboBoxItem;
             string body = model.body;
+            // An earlier Word session may hold edits not yet saved to the model.
+            if (tempPath != "")
+            {
+                try
+                {
+                    body = FileSystem.readAllBytesToString(tempPath);
+                }
+                catch
+                {
+                    // فایل موقت قابل خواندن نیست؛ بر اساس بدن ذخیره‌شده حل می‌شود
+                }
+            }
             if (item == null)
             {
                 System.Windows.MessageBox.Show("لطفا نوع قالب خود را انتخاب کنید");
