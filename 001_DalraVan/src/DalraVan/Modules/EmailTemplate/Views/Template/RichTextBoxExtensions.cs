@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 
@@ -21,15 +22,17 @@ namespace DalraVan.Modules.EmailTemplate.Views.Template
                 string text = run.Text;
                 string before = text.Substring(0, offset);
                 string after = text.Substring(offset);
-                Paragraph paragraph = run.Parent as Paragraph;
+                InlineCollection inlines = run.SiblingInlines;
                 Run beforeRun = new Run(before);
                 Run afterRun = new Run(after);
+                CopyFormatting(run, beforeRun);
+                CopyFormatting(run, afterRun);
                 // The order matters: each insert is anchored on the element inserted just before
                 // it, and the original run is removed last.
-                paragraph.Inlines.InsertBefore(run, beforeRun);
-                paragraph.Inlines.InsertAfter(beforeRun, inline);
-                paragraph.Inlines.InsertAfter(inline, afterRun);
-                paragraph.Inlines.Remove(run);
+                inlines.InsertBefore(run, beforeRun);
+                inlines.InsertAfter(beforeRun, inline);
+                inlines.InsertAfter(inline, afterRun);
+                inlines.Remove(run);
                 rtb.CaretPosition = inline.ElementEnd;
             }
             else if (caret.Paragraph != null)
@@ -63,6 +66,19 @@ namespace DalraVan.Modules.EmailTemplate.Views.Template
                 rtb.Document.Blocks.Add(paragraph);
             }
             rtb.Focus();
+        }
+
+        private static void CopyFormatting(Run source, Run target)
+        {
+            LocalValueEnumerator values = source.GetLocalValueEnumerator();
+            while (values.MoveNext())
+            {
+                LocalValueEntry entry = values.Current;
+                if (entry.Property != Run.TextProperty && !entry.Property.ReadOnly)
+                {
+                    target.SetValue(entry.Property, entry.Value);
+                }
+            }
         }
     }
 }
