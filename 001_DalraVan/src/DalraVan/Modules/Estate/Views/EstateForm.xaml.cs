@@ -790,6 +790,8 @@ namespace DalraVan.Modules.Estate.Views
 
             Task.Run(() =>
             {
+                onSaveFiles();
+
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     var win = new EstateForm();
