@@ -179,7 +179,7 @@ public partial class SubscribeItem : UserControl
         {
             // The feed id arrives as a boxed Int64, so it is unboxed as Int64 before narrowing to
             // int. Unboxing straight to int would throw.
-            city = new ZoneModel().Query().Where("id", (int)((Int64)divar.city_id)).FirstOrDefault<ZoneModel>();
+            city = new ZoneModel().Query().Where("id", (int)((Int64)divar.city_id)).OrWhere("wp_term_id", (int)((Int64)divar.city_id)).FirstOrDefault<ZoneModel>();
             if (city == null)
             {
                 // An unknown city is created under the feed's state, keeping the feed id in
