@@ -32,6 +32,10 @@ namespace DalraVan.Modules.Estate.Views.Group
 
         private void brn_new_item_Click(object sender, RoutedEventArgs e)
         {
+            if (this.groupSelected == null)
+            {
+                return;
+            }
             EstateEnumItemModel item = new EstateEnumItemModel();
             item.group_id = this.groupSelected.id;
             EstateEnumItemForm form = new EstateEnumItemForm(item);
