@@ -65,8 +65,8 @@ public partial class RentCustomerForm : Border
     }
 
     /// <summary>
-    /// Returns true when there are errors, the opposite of success. It only checks for null, so an
-    /// empty string passes.
+    /// Returns true when there are errors, the opposite of success. A required field left empty
+    /// counts as missing, whether it is null or an empty string.
     /// </summary>
     protected bool insertItem()
     {
@@ -76,65 +76,65 @@ public partial class RentCustomerForm : Border
         // details are required. The checks after this apply to both.
         if (formData.is_national)
         {
-            if (formData.company_name == null)
+            if (string.IsNullOrEmpty(formData.company_name))
             {
                 errors.Add("نام شرکت الزامی است");
             }
 
-            if (formData.registration_number == null)
+            if (string.IsNullOrEmpty(formData.registration_number))
             {
                 errors.Add("شماره ثبت الزامی است");
             }
 
-            if (formData.national_id == null)
+            if (string.IsNullOrEmpty(formData.national_id))
             {
                 errors.Add("شناسه ملی شرکت الزامی است");
             }
         }
         else
         {
-            if (formData.father == null)
+            if (string.IsNullOrEmpty(formData.father))
             {
                 errors.Add("نام پدر الزامی است");
             }
 
-            if (formData.code == null)
+            if (string.IsNullOrEmpty(formData.code))
             {
                 errors.Add("ش.ش/ش.کارت اقامت الزامی است");
             }
 
-            if (formData.place_issue == null)
+            if (string.IsNullOrEmpty(formData.place_issue))
             {
                 errors.Add("محل صدور الزامی است");
             }
         }
 
-        if (formData.name == null)
+        if (string.IsNullOrEmpty(formData.name))
         {
             errors.Add("نام الزامی است");
         }
 
-        if (formData.phone == null)
+        if (string.IsNullOrEmpty(formData.phone))
         {
             errors.Add("تلفن الزامی است");
         }
 
-        if (formData.family == null)
+        if (string.IsNullOrEmpty(formData.family))
         {
             errors.Add("نام خانوادگی الزامی است");
         }
 
-        if (formData.mobile == null)
+        if (string.IsNullOrEmpty(formData.mobile))
         {
             errors.Add("همراه الزامی است");
         }
 
-        if (formData.national_code == null)
+        if (string.IsNullOrEmpty(formData.national_code))
         {
             errors.Add("کدملی/ش.گذرنامه الزامی است");
         }
 
-        if (formData.address == null)
+        if (string.IsNullOrEmpty(formData.address))
         {
             errors.Add("آدرس الزامی است");
         }

@@ -52,7 +52,7 @@ public partial class SaleCustomerForm: Border
 
     /// <summary>
     /// Returns true when validation fails and false after the form has been accepted and closed.
-    /// Only null counts as a missing field, so an empty string passes the checks.
+    /// A required field that is null or an empty string counts as missing.
     /// </summary>
     protected bool insertItem()
     {
@@ -62,59 +62,59 @@ public partial class SaleCustomerForm: Border
         // common fields below apply to both.
         if (formData.is_national)
         {
-            if (formData.company_name == null)
+            if (string.IsNullOrEmpty(formData.company_name))
             {
                 Errmsg.Add("نام شرکت الزامی است");
             }
-            if (formData.registration_number == null)
+            if (string.IsNullOrEmpty(formData.registration_number))
             {
                 Errmsg.Add("شماره ثبت الزامی است");
             }
-            if (formData.national_id == null)
+            if (string.IsNullOrEmpty(formData.national_id))
             {
                 Errmsg.Add("شناسه ملی شرکت الزامی است");
             }
 
         } else
         {
-            if (formData.father == null)
+            if (string.IsNullOrEmpty(formData.father))
             {
                 Errmsg.Add("نام پدر الزامی است");
             }
-            if (formData.code == null)
+            if (string.IsNullOrEmpty(formData.code))
             {
                 Errmsg.Add("ش.ش/ش.کارت اقامت الزامی است");
             }
 
-            if (formData.place_issue == null)
+            if (string.IsNullOrEmpty(formData.place_issue))
             {
                 Errmsg.Add("محل صدور الزامی است");
             }
         }
 
-        if (formData.name == null)
+        if (string.IsNullOrEmpty(formData.name))
         {
             Errmsg.Add("نام الزامی است");
         }
         
-        if (formData.phone == null)
+        if (string.IsNullOrEmpty(formData.phone))
         {
             Errmsg.Add("تلفن الزامی است");
         }
-        if (formData.family == null)
+        if (string.IsNullOrEmpty(formData.family))
         {
             Errmsg.Add("نام خانوادگی الزامی است");
         }
-        if (formData.mobile == null)
+        if (string.IsNullOrEmpty(formData.mobile))
         {
             Errmsg.Add("همراه الزامی است");
         }
 
-        if (formData.national_code == null)
+        if (string.IsNullOrEmpty(formData.national_code))
         {
             Errmsg.Add("کدملی/ش.گذرنامه الزامی است");
         }
-        if (formData.address == null)
+        if (string.IsNullOrEmpty(formData.address))
         {
             Errmsg.Add("آدرس الزامی است");
         }
