@@ -191,6 +191,9 @@ namespace DalraVan.Modules.Estate.Views.RentSale {
                 sb.Append('|').Append(kv.Key).Append('=').Append(kv.Value);
             foreach (var kv in partyValues)
                 sb.Append('|').Append(kv.Key).Append('=').Append(kv.Value);
+            if (customVars != null)
+                foreach (var kv in customVars())
+                    sb.Append("|{").Append(kv.Key).Append('=').Append(kv.Value);
             return sb.ToString();
         }
 
