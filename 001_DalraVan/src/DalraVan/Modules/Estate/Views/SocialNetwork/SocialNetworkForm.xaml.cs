@@ -517,7 +517,7 @@ namespace DalraVan.Modules.Estate.Views.SocialNetwork
                 if (add)
                     sel.Text = $"“{txt}”";
                 else
-                    sel.Text = txt.Substring(1, txt.Length - 2);
+                    sel.Text = txt.Substring(1, Math.Max(0, txt.Length - 2));
             }
 
             // وجود var: توگل quote و نمایش نام با کوتیشن‌ها
