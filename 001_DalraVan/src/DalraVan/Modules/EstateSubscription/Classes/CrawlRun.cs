@@ -15,6 +15,7 @@ namespace DalraVan.Modules.EstateSubscription.Classes
     {
         public static bool isRun = false;
         protected static DispatcherTimer timer = null;
+        private static volatile int generation = 0;
 
         /// <summary>
         /// Starting the loop runs the first pass on the thread pool; switching off lets the pass in
@@ -25,6 +26,7 @@ namespace DalraVan.Modules.EstateSubscription.Classes
             isRun = !isRun;
             if (isRun)
             {
+                generation++;
                 Event.fire("set_count_crawl");
                 Task.Run(run);
             }
@@ -35,6 +37,7 @@ namespace DalraVan.Modules.EstateSubscription.Classes
 
         protected static async Task run()
         {
+            int gen = generation;
             try
             {
                 await runCheckRequestCustomer();
@@ -46,7 +49,7 @@ namespace DalraVan.Modules.EstateSubscription.Classes
                 if (isRun)
                 {
                     await Task.Delay(10 * 1000);
-                    Task.Run(run);
+                    if (gen == generation) Task.Run(run);
                 }
             }
         }
@@ -55,6 +58,7 @@ namespace DalraVan.Modules.EstateSubscription.Classes
         protected static async Task runCheckRequestCustomer()
         {
             CoreHelper.debug("start runCheckRequestCustomer");
+            int gen = generation;
 
             // One crawl per distinct city, zone and request type pair, so customers sharing the
             // same search share one crawl.
@@ -66,7 +70,7 @@ namespace DalraVan.Modules.EstateSubscription.Classes
                 if (isRun)
                 {
                     await Task.Delay(10 * 1000);
-                    Task.Run(run);
+                    if (gen == generation) Task.Run(run);
                 }
                 return;
             }
@@ -95,7 +99,7 @@ namespace DalraVan.Modules.EstateSubscription.Classes
             {
                 // Each pass schedules the next one 2 seconds later while running.
                 await Task.Delay(2 * 1000);
-                Task.Run(run);
+                if (gen == generation) Task.Run(run);
             }
 
             CoreHelper.debug("end runCheckRequestCustomer");
