@@ -57,7 +57,8 @@ public class CustomerTests
         ""sections"": [
           {{ ""section_name"": ""TITLE"", ""widgets"": [ {{ ""data"": {{ ""title"": ""{title}"" }} }} ] }},
           {{ ""section_name"": ""BREADCRUMB"", ""widgets"": [ {{ ""data"": {{ ""items"": [ {{ ""title"": ""فروش مسکونی"" }}, {{ ""title"": ""فروش آپارتمان"" }} ] }} }} ] }},
-          {{ ""section_name"": ""LIST_DATA"", ""widgets"": [ {{ ""widget_type"": ""UNEXPANDABLE_ROW"", ""data"": {{ ""title"": ""قیمت کل"", ""value"": ""{price} تومان"" }} }} ] }}
+          {{ ""section_name"": ""LIST_DATA"", ""widgets"": [ {{ ""widget_type"": ""UNEXPANDABLE_ROW"", ""data"": {{ ""title"": ""قیمت کل"", ""value"": ""{price} تومان"" }} }},
+            {{ ""widget_type"": ""UNEXPANDABLE_ROW"", ""data"": {{ ""title"": ""طبقه"", ""value"": ""۲ از ۴"" }} }} ] }}
         ] }}");
 
     static string post(int city, string category, int district, string districtName, long price = 1000)
@@ -120,7 +121,7 @@ public class CustomerTests
         Assert.Equal(2, await new DivarCrawl().loop(r, 10, CancellationToken.None, true));
         Assert.Equal(0, await new DivarCrawl().loop(r, 10, CancellationToken.None, true));
         var stored = new DivarModel().Query().Where("token", b).First<DivarModel>();
-        Assert.Equal(("sale", "apartment", 1000L, city), (stored.type, stored.type2, stored.ghimet_kel, (int)stored.city_id));
+        Assert.Equal(("sale", "apartment", 1000L, city, (int?)2), (stored.type, stored.type2, stored.ghimet_kel, (int)stored.city_id, stored.tabagheh));
         Assert.True(DivarModel.existsByToken(a));
         Assert.Equal(2, EstateSubscriptionItems.getQuery(r).Count<int>());
     }

@@ -504,7 +504,7 @@ namespace DalraVan.Modules.EstateSubscription.Classes
             model.ghimet_npar_moter = parseAdNumber(lData("قیمت هر متر") != null ?lData("قیمت هر متر").ToString():null);
             model.year = parseAdNumber(lData("ساخت") != null?lData("ساخت").ToString():null) != null ? (int?)parseAdNumber(lData("ساخت").ToString()):null;
             model.otagh= parseAdNumber(lData("اتاق") != null ?lData("اتاق").ToString():null) != null? (int?)parseAdNumber(lData("اتاق").ToString()):null;
-            model.tabagheh= parseAdNumber(lData("طبقه") != null ?lData("طبقه").ToString():null) != null? (int?)parseAdNumber(lData("طبقه").ToString()):null;
+            model.tabagheh= parseAdNumber(lData("طبقه") != null ?lData("طبقه").ToString().Split(new[] {"از"}, StringSplitOptions.None)[0]:null) != null? (int?)parseAdNumber(lData("طبقه").ToString().Split(new[] {"از"}, StringSplitOptions.None)[0]):null;
             model.moterazh_zamin= parseAdNumber(lData("متراژ زمین") != null ?lData("متراژ زمین").ToString():null) != null? (int?)parseAdNumber(lData("متراژ زمین").ToString()):null;
 
             model.vadie = parseAdNumber(lData("ودیعه") != null ?lData("ودیعه").ToString():null);
@@ -527,7 +527,7 @@ namespace DalraVan.Modules.EstateSubscription.Classes
             model.jens_kof = lData("جنس کف") as string;
             model.sarmayesh = lData("سرمایش") as string;
             model.garmayesh = lData("گرمایش") as string;
-            model.taminkonandeh_ab_garam= lData("تأمین‌کننده آب گرم") as string;
+            model.taminkonandeh_ab_garam= lData("تأمین‌کننده آب گرم") as string ?? lData("تامین‌کننده آب گرم") as string;
             // Image tokens from the first IMAGE section's first widget are stored as a JSON array
             // string. This is "[]" when there are none.
             model.gallery = JsonConvert.SerializeObject(selectTokens(findSectionsByName("IMAGE").FirstOrDefault(), "widgets.0.data.items.*.image"));
