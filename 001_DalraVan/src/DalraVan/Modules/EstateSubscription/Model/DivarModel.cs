@@ -134,15 +134,15 @@ namespace DalraVan.Modules.EstateSubscription.Model
         {
             get
             {
-                // Results other than "sale" and "mortgage_rent" fall through to "-" unless type2
-                // is exactly "presale".
+                // Results other than "sale" and "mortgage_rent" fall through to "-" unless the
+                // result is "presale" or type2 is exactly "presale".
                 switch (type_final) {
                     case "sale":
                         return "فروش";
                     case "mortgage_rent":
                         return "اجاره";
                     default: {
-                            if (type2 == "presale") {
+                            if (type2 == "presale" || type_final == "presale") {
                                 return "پیشفروش";
                             }
 
