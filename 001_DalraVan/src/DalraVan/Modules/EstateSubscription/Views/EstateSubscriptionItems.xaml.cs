@@ -85,6 +85,7 @@ namespace DalraVan.Modules.EstateSubscription.Views
             {
                 cancellation?.Cancel();
                 cancellation?.Dispose();
+                cancellation = null;
                 Event.unlisten("divar_crawl_log", setDivarCrawlLog);
             }
             catch (Exception ex)
@@ -321,7 +322,11 @@ namespace DalraVan.Modules.EstateSubscription.Views
             if (request.estate_city_id != null)
             {
                 var city = new ZoneModel().find<ZoneModel>(request.estate_city_id.Value);
-                query.Where("city_id", city.id).Where("type", type);
+                if (city != null)
+                {
+                    query.Where("city_id", city.id);
+                }
+                query.Where("type", type);
                 if (list_type2.Count > 0)
                 {
                     query.WhereIn("type2", list_type2);
