@@ -270,6 +270,7 @@ namespace DalraVan.Modules.Network.Views
             MessageBox.Show("توجه داشته باشید برنامه املاک در سرور اصلی در حال اجرا باشه");
 
             bool statusCheck = true;
+            string lastMessage = "";
             // This loop has no delay and no timeout. If no message starting with "end:" ever
             // arrives, it never ends.
             while (statusCheck)
@@ -284,8 +285,9 @@ namespace DalraVan.Modules.Network.Views
                     statusCheck = false;
                     setLog("بکاب گیری انجام شد");
                 }
-                else
+                else if (message != lastMessage)
                 {
+                    lastMessage = message;
                     setLog(message);
                 }
             }
