@@ -38,14 +38,26 @@ public partial class NetworkSettingForm : Window {
     private void btn_test_mysql_click(object sender, RoutedEventArgs e) {
         // Saves the typed fields first, because the test reads its connection details from the
         // stored settings rather than from the form.
-        setNetwork(false);
-        TestConnectionNetwork.testMysql();
+        bool wasNetwork = DB.isNetwork;
+        try {
+            setNetwork(false);
+            TestConnectionNetwork.testMysql();
+        }
+        finally {
+            DB.isNetwork = wasNetwork;
+        }
         MessageBoxC.Show(TestConnectionNetwork.messageMysql);
     }
 
     private void btn_test_ftp_click(object sender, RoutedEventArgs e) {
-        setNetwork(false);
-        TestConnectionNetwork.testFtp();
+        bool wasNetwork = DB.isNetwork;
+        try {
+            setNetwork(false);
+            TestConnectionNetwork.testFtp();
+        }
+        finally {
+            DB.isNetwork = wasNetwork;
+        }
         MessageBoxC.Show(TestConnectionNetwork.messageFtp);
     }
 
