@@ -59,14 +59,21 @@ namespace DalraVan.Modules.NoteBook.Views.Item
             var catList = new NoteBookCat().Query().Where("group_id", noteBookGroup.id).OrderByDesc("id").Get<NoteBookCat>();
 
             list_cat.ItemsSource = catList;
-            // With no categories the note list keeps its previous contents and noteBookCat keeps
-            // its previous value.
+            // With no categories the note list is emptied and no category or note stays selected.
             if (catList.Count() != 0)
             {
                 // Setting the selection can also raise list_cat_SelectionChanged, so items may be
                 // reloaded twice.
                 list_cat.SelectedValue = catList.First();
                 refreshItems(catList.First());
+            }
+            else
+            {
+                noteBookCat = null;
+                noteBookItem = null;
+                list_item.ItemsSource = null;
+                this.input_item_title.Text = "";
+                this.input_item_body.Text = "";
             }
 
         }
@@ -80,6 +87,12 @@ namespace DalraVan.Modules.NoteBook.Views.Item
             if (noteBookItems.Count() != 0)
             {
                 list_item.SelectedValue = noteBookItems.First();
+            }
+            else
+            {
+                noteBookItem = null;
+                this.input_item_title.Text = "";
+                this.input_item_body.Text = "";
             }
 
         }
@@ -155,8 +168,7 @@ namespace DalraVan.Modules.NoteBook.Views.Item
 
             if (select == MessageBoxResult.Yes)
             {
-                // noteBookItem still points at the deleted row until another item is selected, so
-                // an empty category leaves it stale.
+                // The reload selects another item, or clears noteBookItem when the category is empty.
                 new NoteBookItem().Query().Where("id", noteBookItem.id).Delete();
                 refreshItems(noteBookCat);
             }
