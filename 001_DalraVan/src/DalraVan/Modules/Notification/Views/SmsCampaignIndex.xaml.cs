@@ -62,7 +62,15 @@ namespace DalraVan.Modules.Notification.Views
             MessageBoxC.ShowYesNo("ارسال دوباره برای " + count + " گیرنده‌ی ناموفق؟", () => {
                 CoreHelper.loadingShow("در حال ارسال پیامک");
                 System.Threading.Tasks.Task.Run(() => {
-                    Notification.Classes.SmsBulkSender.retryFailed(campaign);
+                    try {
+                        Notification.Classes.SmsBulkSender.retryFailed(campaign);
+                    } catch (System.Exception ex) {
+                        CoreHelper.ui(() => {
+                            CoreHelper.loadingHide();
+                            MessageBoxC.Show(ex.Message);
+                        });
+                        return;
+                    }
                     CoreHelper.ui(() => {
                         CoreHelper.loadingHide();
                         this.refreshGrid();
