@@ -34,6 +34,8 @@ namespace DalraVan.Modules.Password.Views
         {
             var button = (Button)sender;
             var item = (PassPackModel)button.DataContext;
+            if (item.password == null)
+                return;
             Clipboard.SetText(item.password);
         }
 
