@@ -234,9 +234,9 @@ namespace DalraVan.Modules.Permission.Views
                         });
                     }
 
-                    // For sections with actions, the section checkbox starts ticked only when one
-                    // of its actions is stored, not from the bare section key.
-                    item_role.is_active = item_role.actions.Any(q => q.is_active == true);
+                    // For sections with actions, the section checkbox starts ticked when the bare
+                    // section key or one of its actions is stored.
+                    item_role.is_active = permissions.Any(q => q.permission == key) || item_role.actions.Any(q => q.is_active == true);
                 } else
                 {
                     item_role.is_active = permissions.Any(q => q.permission == key);
