@@ -62,8 +62,9 @@ namespace DalraVan.Modules.Accounting.Views
         /// </summary>
         protected bool insertItem()
         {
-            // This check applies only when editing; with no parent chosen, catSelect?.id is null.
-            if (formData != null && formData.id == catSelect?.id)
+            // This check applies only when editing: the category itself, or one of its descendants,
+            // cannot be its parent. With no parent chosen, catSelect is null.
+            if (formData != null && isSelfOrDescendant())
             {
                 MessageBoxC.Show("نمی توانید زیر دسته را خوده دسته قرار دهید");
                 return true;
@@ -101,6 +102,13 @@ namespace DalraVan.Modules.Accounting.Views
 
             return false;
         }
+        private bool isSelfOrDescendant()
+        {
+            for (var node = catSelect; node != null; node = node.parent())
+                if (node.id == formData.id) return true;
+            return false;
+        }
+
         protected void refreshCat()
         {
             // Only categories with no parent are loaded as the tree's top level.
