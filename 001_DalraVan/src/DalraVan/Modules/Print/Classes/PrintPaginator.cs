@@ -89,7 +89,8 @@ namespace DalraVan.Modules.Print.Classes
                 dc.DrawLine(pen, new Point(content.Left, y), new Point(content.Right, y));
 
                 // pageNumber is zero-based, hence +1. PageCount is read from the source, so it is
-                // only final once pagination has completed.
+                // only final once pagination has completed, so the count is computed first.
+                if (!source.IsPageCountValid) source.ComputePageCount();
                 var pageText = text("صفحه " + (pageNumber + 1) + " از " + PageCount);
                 var dateDraw = text("تاریخ چاپ: " + dateText);
 
