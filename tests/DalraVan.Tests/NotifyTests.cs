@@ -236,6 +236,14 @@ public class NotifyTests : IClassFixture<NotifyServersFixture>
         Assert.Contains(dueReminders(), r => r.id == id);
         reminder.markViewed();
         Assert.DoesNotContain(dueReminders(), r => r.id == id);
+
+        // A reminder put off to tomorrow is not due, though its end date has passed.
+        int later = new ReminderModel().InsertGetId<ReminderModel>(new
+        {
+            user_id = 1, cat_id = 1, type = ReminderModel.TYPE_ONE, title = "بعدا", end_date = Carbon.Now().AddDays(-2),
+            repeat_date = Carbon.Now().AddDays(1), status = true
+        });
+        Assert.DoesNotContain(dueReminders(), r => r.id == later);
     }
 
     [Fact]

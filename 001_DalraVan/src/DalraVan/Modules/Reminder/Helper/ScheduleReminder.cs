@@ -60,12 +60,14 @@ namespace DalraVan.Modules.Reminder.Helper
                 .Where(q2 => {
 
 
-                    // end_date counts even when repeat_date is set, so an earlier end_date alone
-                    // can make the reminder due.
-                    q2.OrWhereDate("end_date", "<", dateNow);
+                    // end_date counts only when repeat_date is not set; otherwise repeat_date
+                    // decides when the reminder is due.
+                    q2.OrWhere(q3 => q3.WhereNull("repeat_date")
+                    .WhereDate("end_date", "<", dateNow));
 
                     q2.OrWhere(q3 =>
-                        q3.WhereDate("end_date", dateNow)
+                        q3.WhereNull("repeat_date")
+                        .WhereDate("end_date", dateNow)
                         .WhereTime("end_date", "<=", timeNow));
 
                     q2.OrWhere(q3 => q3.WhereNotNull("repeat_date")
