@@ -117,7 +117,10 @@ namespace DalraVan.Modules.Reminder.Views
             MessageBoxResult result = HandyControl.Controls.MessageBox.Show("آیا از حذف این دسته مطمئن هستید", "حذف گروه", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.None);
             if (result != MessageBoxResult.Yes) return;
             item.delete();
+            if (reminderCat != null && reminderCat.id == item.id)
+                reminderCat = null;
             refreshCats();
+            refreshReminders();
             
         }
 
