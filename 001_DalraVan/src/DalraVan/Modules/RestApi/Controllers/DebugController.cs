@@ -1,4 +1,5 @@
 using System.Web.Http;
+using DalraVan.Modules.RestApi.Auth;
 using DalraVan.Modules.RestApi.Core;
 using DalraVan.Modules.RestApi.Debug;
 
@@ -15,6 +16,7 @@ namespace DalraVan.Modules.RestApi.Controllers
     //   GET   /api/v1/_debug/logs/{id}    یک بلاک خاص
     //   DELETE /api/v1/_debug/logs        پاک کردن کل لاگ
 
+    [ApiAuthorize]
     [RoutePrefix("api/v1/_debug")]
     public class DebugController : BaseApiController
     {
