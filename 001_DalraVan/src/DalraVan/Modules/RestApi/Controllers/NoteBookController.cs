@@ -68,25 +68,45 @@ namespace DalraVan.Modules.RestApi.Controllers
         protected override string[] SearchColumns => new[] { "title" };
         protected override bool OrderDesc => false; // مرتب‌سازی بر اساس نام دسته
 
-        protected override void ApplyFilters(Query query) => FilterByInt(query, "group_id");
+        protected override void ApplyFilters(Query query)
+        {
+            FilterByInt(query, "group_id");
+            query.WhereIn("group_id", new global::Modules.NoteBook.Model.NoteBookGroup().disableCacheConnection().Query()
+                .Where("user_id", ApiAuth.UserId(Request)).Select("id"));
+        }
 
         [HttpGet, Route("")]
         public IHttpActionResult Index() => ListResult();
 
         [HttpGet, Route("{id:int}")]
-        public IHttpActionResult Show(int id) => FindResult(id);
+        public IHttpActionResult Show(int id)
+        {
+            if (!OwnsCat(id)) return ApiNotFound("موردی یافت نشد");
+            return FindResult(id);
+        }
 
         [HttpPost, Route(""), ApiPermission("NoteBook")]
         public IHttpActionResult Store([FromBody] JObject body) => CreateResult(body);
 
         [HttpPut, Route("{id:int}"), ApiPermission("NoteBook")]
-        public IHttpActionResult Update(int id, [FromBody] JObject body) => UpdateResult(id, body);
+        public IHttpActionResult Update(int id, [FromBody] JObject body)
+        {
+            if (!OwnsCat(id)) return ApiNotFound("موردی یافت نشد");
+            return UpdateResult(id, body);
+        }
+
+        private bool OwnsCat(int id)
+        {
+            var row = FindScoped(id);
+            return row != null && new global::Modules.NoteBook.Model.NoteBookGroup().disableCacheConnection().Query()
+                .Where("id", row.group_id).Where("user_id", ApiAuth.UserId(Request)).Count<int>() > 0;
+        }
 
         [HttpDelete, Route("{id:int}"), ApiPermission("NoteBook")]
         public IHttpActionResult Destroy(int id)
         {
             var row = FindScoped(id);
-            if (row == null) return ApiNotFound("موردی یافت نشد");
+            if (row == null || !OwnsCat(id)) return ApiNotFound("موردی یافت نشد");
 
             // یادداشت‌های این دسته نیز حذف می‌شوند
             new global::Modules.NoteBook.Model.NoteBookItem().disableCacheConnection().Query().Where("cat_id", id).Delete();
