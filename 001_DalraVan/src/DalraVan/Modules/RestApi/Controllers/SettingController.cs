@@ -25,8 +25,11 @@ namespace DalraVan.Modules.RestApi.Controllers
         public IHttpActionResult Index()
         {
             var data = new Dictionary<string, string>();
+            // The SMS and bot tokens are shown only to a user who may change the settings.
+            bool canEdit = ApiPermission.Has(Request, "Setting");
             foreach (var key in AllowedKeys)
-                data[key] = SettingModel.get(key);
+                if (canEdit || (key != "farazsms_token" && key != "telegram_bot_token"))
+                    data[key] = SettingModel.get(key);
             if (string.IsNullOrEmpty(data["currency"]))
                 data["currency"] = SettingModel.getCurrency();
             return ApiOk(data);
