@@ -467,7 +467,10 @@ namespace DalraVan.Modules.Tutorial.Classes
 
             // Wait for the layout to settle before drawing the spotlight.
             var host = target;
-            adorner.Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() => adorner.setSpotlight(rectOf(host))));
+            adorner.Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() =>
+            {
+                if (adorner != null) adorner.setSpotlight(rectOf(host));
+            }));
             pointAtNext();
 
             // Some targets only take their final place after layout has settled
