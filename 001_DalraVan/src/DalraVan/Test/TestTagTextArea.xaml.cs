@@ -28,8 +28,8 @@ namespace DalraVan.Test
             var dobj = hit.VisualHit;
             // The hit is usually the inner visual, so the tree is walked upward to find the
             // container holding the tag.
-            var uiContainer = FindParent<InlineUIContainer>(dobj);
-            if (uiContainer?.Child is TextBlock)
+            var tagBorder = FindParent<Border>(dobj);
+            if (tagBorder?.Parent is InlineUIContainer && tagBorder.Child is TextBlock)
             {
                 // Marking the click handled keeps the editor from selecting or placing the caret
                 // inside the tag.
