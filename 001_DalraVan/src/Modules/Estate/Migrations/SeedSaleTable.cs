@@ -30,7 +30,7 @@ namespace Modules.Estate.Migrations
             {
                 var c = new SaleVarModel().Query().Where("sale_id", mod.id);
                 var sales = c.Get<SaleVarModel>();
-                if (mod.estate != null)
+                if (mod.estate != null && mod.estate.estate_type_estate_id.HasValue)
                     mod.type_estate_id = mod.estate.estate_type_estate_id.Value;
                 var buyers = mod.customers();
                 // buyer_name is set only when the sale has customers, and becomes "" when none has
