@@ -19,11 +19,12 @@ namespace Modules.PeymanKari.Migrations
             { }
             else
             if (Schema.Table("peyman_kari_users").Exists()) {
-                // On a network database the table is renamed in place; the item column
-                // peyman_kari_user_id is not renamed in this branch.
+                // On a network database the table is renamed in place, and the item column
+                // peyman_kari_user_id is renamed to peyman_kari_id.
                 if (DB.isNetwork)
                 {
                    Rename.Table("peyman_kari_users").To("peyman_kari");
+                   Rename.Column("peyman_kari_user_id").OnTable("peyman_kari_items").To("peyman_kari_id");
                 }
                 else
                 {
