@@ -13,7 +13,7 @@ using Xceed.Words.NET;
 
 namespace DalraVan.Tests;
 
-/// <summary>Contract templates and Word printing, Excel transfer, backups (issue 8).</summary>
+/// <summary>Contract templates and Word printing, Excel transfer, backups.</summary>
 [Collection("db")]
 public class ContractsTests
 {
