@@ -104,9 +104,9 @@ public class OfficeTests
     public void Phone_book_category_filter_takes_its_subcategories()
     {
         // As FormCat writes a category.
-        int top = new PhoneBookCat().InsertGetId<PhoneBookCat>(new dw<string, int, int?>("top", Auth.userId, null));
-        int sub = new PhoneBookCat().InsertGetId<PhoneBookCat>(new dw<string, int, int?>("sub", Auth.userId, top));
-        int other = new PhoneBookCat().InsertGetId<PhoneBookCat>(new dw<string, int, int?>("other", Auth.userId, null));
+        int top = new PhoneBookCat().InsertGetId<PhoneBookCat>(new { title = "top", user_id = Auth.userId, parent_id = (int?)null });
+        int sub = new PhoneBookCat().InsertGetId<PhoneBookCat>(new { title = "sub", user_id = Auth.userId, parent_id = (int?)top });
+        int other = new PhoneBookCat().InsertGetId<PhoneBookCat>(new { title = "other", user_id = Auth.userId, parent_id = (int?)null });
         foreach (var (c, name) in new[] { (top, "t"), (sub, "s"), (other, "o") })
             new PhoneBookItem().Insert(new { user_id = Auth.userId, cat_id = c, name });
 

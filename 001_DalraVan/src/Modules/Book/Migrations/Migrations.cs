@@ -72,9 +72,9 @@ namespace Modules.Book.Migrations
 			var model = new PhoneBookCat();
 			// Each starter group belongs to Auth.userId, so a user must be signed in before this
 			// migration runs.
-			model.Insert(new dn<int, string>(Auth.userId, "همکاران"));
-			model.Insert(new dn<int, string>(Auth.userId, "مشتریان"));
-			model.Insert(new dn<int, string>(Auth.userId, "خانواده"));
+			model.Insert(new { user_id = Auth.userId, title = "همکاران" });
+			model.Insert(new { user_id = Auth.userId, title = "مشتریان" });
+			model.Insert(new { user_id = Auth.userId, title = "خانواده" });
 
 		}
 

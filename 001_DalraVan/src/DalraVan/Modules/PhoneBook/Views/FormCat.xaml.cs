@@ -88,11 +88,12 @@ namespace DalraVan.Modules.PhoneBook.Views
                 return false;
             }
 
-            var dataInsert = new dw<string, int, int?>(
-                    input_title.Text,
-                    Auth.userId,
-                    phoneBookCatSelectId != 0 ? phoneBookCatSelectId : null
-                    );
+            var dataInsert = new
+            {
+                title = input_title.Text,
+                user_id = Auth.userId,
+                parent_id = phoneBookCatSelectId != 0 ? phoneBookCatSelectId : null
+            };
 
             if (phoneBookCat == null)
             {
