@@ -37,7 +37,7 @@ namespace DalraVan.Modules.Notification
         {
 
             // Mobile numbers are sent in list order; duplicates are passed through as given.
-            var data = new dl<string, string, string, string[]>(SettingModel.@get("farazsms_line_number", DEFAULT_LINE_NUMBER), "english", txt, recipients.Select(r => r.Mobile).ToArray());
+            var data = new { line_number = SettingModel.@get("farazsms_line_number", DEFAULT_LINE_NUMBER), number_format = "english", text = txt, mobiles = recipients.Select(r => r.Mobile).ToArray() };
             var json = JsonSerializer.Serialize(data);
             Dictionary<string, string>? headers = new Dictionary<string, string>
             {
@@ -71,25 +71,6 @@ namespace DalraVan.Modules.Notification
             }
 
             return ok;
-        }
-    }
-
-    /// <summary>
-    /// Request body sent to the SMS gateway; the property names are the JSON field names it reads.
-    /// </summary>
-    public class dl<T1, T2, T3, T4>
-    {
-        public T1 line_number { get; }
-        public T2 number_format { get; }
-        public T3 text { get; }
-        public T4 mobiles { get; }
-
-        public dl(T1 line_number, T2 number_format, T3 text, T4 mobiles)
-        {
-            this.line_number = line_number;
-            this.number_format = number_format;
-            this.text = text;
-            this.mobiles = mobiles;
         }
     }
 }
