@@ -57,14 +57,14 @@ public partial class AccountingIndex : Page
             this.isInit = true;
         });
 
-        this.refeshAccount();
+        this.refreshAccount();
 
         // Set last, so the date and type change handlers ignore the events fired while the
         // defaults are being applied.
         this.isSetFilter = true;
     }
 
-    protected void refeshAccount()
+    protected void refreshAccount()
     {
         var items = new BankAccountModel().Query().Get<BankAccountModel>();
         // The placeholder at index 0 means "all accounts". The grid filter skips the account
@@ -433,8 +433,8 @@ public partial class AccountingIndex : Page
         // Both dates must have a value here, since .Value throws otherwise.
         var fromDate = Carbon.convertToPersionFormat(date_from.SelectedDate.Value, "dd-MM-yyyy");
         var toDate = Carbon.convertToPersionFormat(date_to.SelectedDate!.Value, "dd-MM-yyyy");
-        var catTitle = account == null ? "" : account.title;
-        var catCat = cat == null ? "" : cat.name;
-        return $"{catTitle} | دسته بندی: {catCat} | گزارش از تاریخ: {fromDate} تا {toDate}";
+        var accountTitle = account == null ? "" : account.title;
+        var catName = cat == null ? "" : cat.name;
+        return $"{accountTitle} | دسته بندی: {catName} | گزارش از تاریخ: {fromDate} تا {toDate}";
     }
 }
