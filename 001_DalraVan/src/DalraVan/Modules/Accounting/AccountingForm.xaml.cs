@@ -80,10 +80,10 @@ namespace DalraVan.Modules.Accounting
             newModel.type_accounting = formData.type_accounting;
             newModel.morph_type = formData.morph_type;
             newModel.morph_id = formData.morph_id;
-            var chid = new AccountingForm(newModel);
-            chid.callbackClose = callbackClose;
+            var nextForm = new AccountingForm(newModel);
+            nextForm.callbackClose = callbackClose;
 
-            Dialog.Show(chid);
+            Dialog.Show(nextForm);
         }
 
         protected bool insertItem()

@@ -93,19 +93,19 @@ namespace DalraVan.Modules.Check.Views
                 description = input_description.Text,
                 created_at = Core.Carbon.NowDateDB("")
             };
-            CheckModel checkR;
+            CheckModel savedCheck;
             if (checkItem == null)
             {
-                checkR = new CheckModel().InsertGet<CheckModel>(data);
+                savedCheck = new CheckModel().InsertGet<CheckModel>(data);
             }
             else
             {
                 new CheckModel().Query().Where("id", checkItem.id).Update(data);
-                checkR = new CheckModel().find<CheckModel>(checkItem.id);
+                savedCheck = new CheckModel().find<CheckModel>(checkItem.id);
             }
 
             var checkInfo = new CheckModel();
-            checkInfo.id = checkR.id;
+            checkInfo.id = savedCheck.id;
             if (!input_reminder_bool.IsChecked.Value)
             {
                 new ReminderModel().removeByModel(checkInfo);
@@ -120,12 +120,12 @@ namespace DalraVan.Modules.Check.Views
                 reminder.user_id = global::Modules.Login.Auth.userId;
                 reminder.end_date = Core.Carbon.convertObject(input_reminder.SelectedDateTime.Value, "yyyy-MM-dd HH:mm:ss");
                 reminder.table_name = checkInfo.table;
-                reminder.table_id = checkR.id;
+                reminder.table_id = savedCheck.id;
                 reminder.title = "یادآوری چک";
                 reminder.status = true;
                 reminder.cat_name = "چک ها";
                 reminder.type = ReminderModel.TYPE_ONE;
-                reminder.description = "صادر کننده چک: "+checkR.sender+"\nدریافت کننده چک: "+ checkR.reciver+ "\nمبلغ: "+checkR.amount+"\nتاریخ وصول: "+ Core.Carbon.convertToPersionFormat(checkR.end_date);
+                reminder.description = "صادر کننده چک: "+savedCheck.sender+"\nدریافت کننده چک: "+ savedCheck.reciver+ "\nمبلغ: "+savedCheck.amount+"\nتاریخ وصول: "+ Core.Carbon.convertToPersionFormat(savedCheck.end_date);
                 new ReminderModel().insertUpdateByModel(reminder);
 
 

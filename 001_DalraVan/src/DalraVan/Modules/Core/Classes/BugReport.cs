@@ -105,9 +105,9 @@ namespace DalraVan.Modules.Core.Classes
 
                 File.WriteAllLines(LogFilePath, logs);
             }
-            catch (Exception ex3)
+            catch (Exception logError)
             {
-                CoreHelper.ui(() => { MessageBox.Show(ex3.Message); });
+                CoreHelper.ui(() => { MessageBox.Show(logError.Message); });
             }
 
             // This runs even when writing the log failed, so the missing-driver check never

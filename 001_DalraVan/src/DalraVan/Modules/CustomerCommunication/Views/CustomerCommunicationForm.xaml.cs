@@ -356,8 +356,8 @@ namespace DalraVan.Modules.CustomerCommunication.Views
 
         private void btn_del_share_click(object sender, System.Windows.RoutedEventArgs e)
         {
-            Button but = sender as Button;
-            CustomerCommunicationShareModel dataModel = (CustomerCommunicationShareModel)but.DataContext;
+            Button button = sender as Button;
+            CustomerCommunicationShareModel dataModel = (CustomerCommunicationShareModel)button.DataContext;
             MessageBoxResult dialogResult = HandyControl.Controls.MessageBox.Show("آیا از حذف این کاربر مطمئن هستید  (" + dataModel.user.full_name + ")", "حذف کاربر از درخواست به اشتراک گذاشته شده", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.None);
             if ((dialogResult != MessageBoxResult.Yes))
             {

@@ -35,8 +35,8 @@ namespace DalraVan.Modules.EmailTemplate.Classes
                    
                     // The marker text must be a JSON object; any other text throws here and stops
                     // the whole render.
-                    var jsJ = JsonSerializer.Deserialize<TempVar>(match.Groups[1].Value);
-                    if (jsJ.typeClass != "var")
+                    var tempVar = JsonSerializer.Deserialize<TempVar>(match.Groups[1].Value);
+                    if (tempVar.typeClass != "var")
                         continue;
                     // Groups are keyed by item name, so two items sharing a name merge into one
                     // group.
@@ -55,7 +55,7 @@ namespace DalraVan.Modules.EmailTemplate.Classes
                     }
                     // A key already in the group is skipped, so a variable repeated in the body
                     // appears once.
-                    if (groupItem.items.Where(q => q.key == jsJ.id).Count() != 0)
+                    if (groupItem.items.Where(q => q.key == tempVar.id).Count() != 0)
                         continue;
 
                     string value = "";
@@ -63,9 +63,9 @@ namespace DalraVan.Modules.EmailTemplate.Classes
                     
                     // A saved value is matched by key; with no match the item gets an empty value
                     // and id 0.
-                    if (varItems.Where(q => q.key == jsJ.id).Count() != 0)
+                    if (varItems.Where(q => q.key == tempVar.id).Count() != 0)
                     {
-                        var item2 = varItems.Where(q => q.key == jsJ.id).First();
+                        var item2 = varItems.Where(q => q.key == tempVar.id).First();
                         col_id = item2.id;
                         value = item2.value;
                     }
@@ -73,9 +73,9 @@ namespace DalraVan.Modules.EmailTemplate.Classes
                     {
                         id_json = match.Groups[1].Value,
                         id = col_id,
-                        key = jsJ.id,
-                        label = jsJ.label,
-                        type = jsJ.type,
+                        key = tempVar.id,
+                        label = tempVar.label,
+                        type = tempVar.type,
                         value = value,
                     });
 
@@ -129,15 +129,15 @@ namespace DalraVan.Modules.EmailTemplate.Classes
                 var key = match.Groups[1].Value;
                 // Underscores become spaces before splitting, so "Owner_name#Full_name" gives
                 // group "Owner name" and label "Full name"; the key keeps its underscores.
-                var key2 = key.Replace("_", " ").Split('#');
-                var group = key2[0];
+                var parts = key.Replace("_", " ").Split('#');
+                var group = parts[0];
                 // A marker without '#' has one part and throws here.
-                var kv = key2[1];
-                var lb = "text";
+                var label = parts[1];
+                var type = "text";
                 // An optional third part sets the type; otherwise it is "text".
-                if (key2.Length >=3)
+                if (parts.Length >=3)
                 {
-                     lb = key2[2];
+                     type = parts[2];
 
                 }
 
@@ -162,8 +162,8 @@ namespace DalraVan.Modules.EmailTemplate.Classes
                     id_json = col_id.ToString(),
                     id = col_id,
                     key = key,
-                    label = kv,
-                    type = lb,
+                    label = label,
+                    type = type,
                     value = value,
                 });
 

@@ -921,13 +921,13 @@ namespace DalraVan.Modules.Estate.Views
             {
                 return;
             }
-            var gd = sender as TabControl;
-            var one = (TabItem)gd.SelectedItem;
-            if (one.Tag == null)
+            var tabControl = sender as TabControl;
+            var selectedTab = (TabItem)tabControl.SelectedItem;
+            if (selectedTab.Tag == null)
             {
                 return;
             }
-            formData.estate_direction_type = one.Tag.ToString();
+            formData.estate_direction_type = selectedTab.Tag.ToString();
         }
 
         /// <summary>

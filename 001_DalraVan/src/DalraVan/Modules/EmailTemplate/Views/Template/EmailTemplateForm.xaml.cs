@@ -187,13 +187,13 @@ namespace DalraVan.Modules.EmailTemplate.Views.Template
             }
             byte[] bytes = Convert.FromBase64String(body);
             using (MemoryStream stream = new MemoryStream(bytes))
-            using (DocX sp = DocX.Load(stream))
+            using (DocX doc = DocX.Load(stream))
             {
                 // One fixed temp name is reused, so each open overwrites the previous edit file,
                 // and save later reads from it.
                 tempPath = "trash-email-temp-edit.docx";
                 string path = FileSystem.path(tempPath, false);
-                sp.SaveAs(path);
+                doc.SaveAs(path);
                 Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
             }
         }

@@ -46,11 +46,11 @@ namespace DalraVan.Modules.Estate.Views.Rent
             Button btn = sender as Button;
             RentCustomerModel item = btn.DataContext as RentCustomerModel;
 
-            RentCustomerForm consignForm = new RentCustomerForm(item, true);
+            RentCustomerForm dialog = new RentCustomerForm(item, true);
             // The grid is reloaded when the form closes, so edits show without a manual refresh.
-            consignForm.callbackClose = (RentCustomerForm data) =>
+            dialog.callbackClose = (RentCustomerForm data) =>
                 refreshGrid();
-            Dialog.Show(consignForm, "");
+            Dialog.Show(dialog, "");
         }
 
         private void SearchBar_OnSearchStarted(object sender, FunctionEventArgs<string> e)

@@ -43,13 +43,13 @@ namespace DalraVan.Modules.Login.Views.User
 
 
 
-            var ll = new List<string>();
-            if (string.IsNullOrEmpty(formData.full_name)) { ll.Add("نام و نام خانوادگی الزامی است"); }
-            if (!DalraVan.Modules.Core.Classes.Validation.isValidPhone(formData.mobile)) { ll.Add("شماره همراه صحیح نمی باشد"); }
-            if (string.IsNullOrEmpty(formData.password)) { ll.Add("رمز عبور الزامی است"); }
-            if (ll.Count() > 0)
+            var errors = new List<string>();
+            if (string.IsNullOrEmpty(formData.full_name)) { errors.Add("نام و نام خانوادگی الزامی است"); }
+            if (!DalraVan.Modules.Core.Classes.Validation.isValidPhone(formData.mobile)) { errors.Add("شماره همراه صحیح نمی باشد"); }
+            if (string.IsNullOrEmpty(formData.password)) { errors.Add("رمز عبور الزامی است"); }
+            if (errors.Count() > 0)
             {
-                MessageBoxC.Show(string.Join(System.Environment.NewLine, ll));
+                MessageBoxC.Show(string.Join(System.Environment.NewLine, errors));
                 return;
             }
 
