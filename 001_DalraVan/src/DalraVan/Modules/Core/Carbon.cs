@@ -268,9 +268,7 @@ namespace DalraVan.Modules.Core
             CultureInfo customCulture = new CultureInfo("en-US");
 
             var c = date.Value.ToString(format, customCulture);
-            var z = Carbon.Parse(c);
-
-            return z;
+            return Carbon.Parse(c);
         }
 
 
@@ -280,9 +278,7 @@ namespace DalraVan.Modules.Core
         /// </summary>
         public static DateTime convertToMiladi(DateTime date)
         {
-                DateTime chirstianDate = new  PersianCalendar().ToDateTime(date.Year,date.Month,date.Day, date.Hour,date.Minute,date.Second,date.Millisecond);
-
-                return chirstianDate;
+                return new  PersianCalendar().ToDateTime(date.Year,date.Month,date.Day, date.Hour,date.Minute,date.Second,date.Millisecond);
         }
 
 

@@ -38,7 +38,7 @@ namespace DalraVan.Modules.Core.Classes
             {
                 Database.DB.createDatabase();
                 var db = new Database.DB();
-                var us = db.db.Select("SHOW TABLES");
+                db.db.Select("SHOW TABLES");
                 messageMysql = "اتصال Mysql برقرار هست";
                 return true;
             }

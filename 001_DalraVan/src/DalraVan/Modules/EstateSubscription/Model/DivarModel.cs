@@ -96,8 +96,7 @@ namespace DalraVan.Modules.EstateSubscription.Model
             {
                 // Decoded from the JSON text on each read, giving a new list every time. Changes
                 // to the returned list are not stored back into gallery.
-                var tr = CoreHelper.jsonDecode<List<Gallery>>(gallery);
-                return tr;
+                return CoreHelper.jsonDecode<List<Gallery>>(gallery);
             }
         }
 
@@ -379,13 +378,11 @@ namespace DalraVan.Modules.EstateSubscription.Model
 
         public static bool existsByToken(string token)
         {
-            var tr = new DivarModel()
+            return new DivarModel()
                 .disableCacheConnection()
                 .Query()
                 .Where("token", token)
                 .Exists();
-
-            return tr;
         }
 
         public static void insertByToken(string token, string title)

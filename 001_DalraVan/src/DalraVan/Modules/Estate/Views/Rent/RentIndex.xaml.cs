@@ -74,7 +74,7 @@ namespace DalraVan.Modules.Estate.Views.Rent
         {
             // The grid is only touched through Dispatcher.Invoke, because ItemsSource has to be
             // set on the UI thread.
-            var t2=  Task.Run(() => Dispatcher.Invoke(refreshGrid));
+            Task.Run(() => Dispatcher.Invoke(refreshGrid));
 
         }
         
@@ -96,7 +96,7 @@ namespace DalraVan.Modules.Estate.Views.Rent
         {
             // A cleared search bar passes an empty string, which removes the uuid filter.
             search = e.Info;
-            var t2 = Task.Run(() => Dispatcher.Invoke(refreshGrid));
+            Task.Run(() => Dispatcher.Invoke(refreshGrid));
             
         }
 
