@@ -114,7 +114,7 @@ public partial class MainWindow : System.Windows.Window
                 // The API server is on unless the setting turns it off; start errors are logged
                 // instead of crashing the app.
                 if (SettingLocalModel.getBool("api_server_enable", true))
-                    ApiServer.Start(port: 8063);
+                    ApiServer.Start(port: ApiServer.DefaultPort);
             }
             catch (Exception ex) { BugReport.LogError(ex); }
         });

@@ -32,7 +32,7 @@ public class DB
         string username = SettingLocalModel.get("network_db_username", "root");
         string dbname = SettingLocalModel.get("network_db_name", "amlak");
         string password = SettingLocalModel.get("network_db_password", null);
-        connectionString = $"server={ip};port=3306;user={username};database={dbname};password={password};charset=utf8mb4;SslMode=None";
+        connectionString = $"server={ip};port={NetworkHelper.mysqlPort};user={username};database={dbname};password={password};charset=utf8mb4;SslMode=None";
 
         db = new QueryFactory(
                 new MySql.Data.MySqlClient.MySqlConnection(connectionString),
