@@ -89,7 +89,7 @@ namespace Updater
                 double totalMB = e.TotalBytesToReceive / 1024.0 / 1024.0;
 
                 // تغییر فرمت متن سرعت
-                txtSpeed.Text = $"{totalMB:0.00} MB / {e.BytesReceived / 1024.0 / 1024.0:#0.0} MB/s";
+                txtSpeed.Text = $"{totalMB:0.00} MB / {receivedMB:#0.0} MB/s";
             });
         }
 
@@ -167,7 +167,6 @@ namespace Updater
         {
             try
             {
-                string sourceDir = Path.Combine(appDirectory);
                 string outputZip = Path.Combine(appDirectory, "update.zip");
                 string listFilePath = Path.Combine(appDirectory, "update-file-list.txt");
 
@@ -180,7 +179,7 @@ namespace Updater
 
                 foreach (string relativePath in inputPaths)
                 {
-                    string fullPath = Path.Combine(sourceDir, relativePath);
+                    string fullPath = Path.Combine(appDirectory, relativePath);
 
                     if (File.Exists(fullPath)) // بررسی اینکه به فایل اشاره می کند یا خیر
                     {
@@ -189,7 +188,7 @@ namespace Updater
                     else if (Directory.Exists(fullPath)) // اینکه آیا به پوشه اشاره دارد
                     {
                         var filesInDir = Directory.GetFiles(fullPath, "*.*", SearchOption.AllDirectories)
-                            .Select(f => PathHelper.GetRelativePath(sourceDir, f)
+                            .Select(f => PathHelper.GetRelativePath(appDirectory, f)
                             .Replace("\\", "/"));
 
                         filesToZip.AddRange(filesInDir);
@@ -211,11 +210,11 @@ namespace Updater
                     foreach (var file in filesToZip.Distinct())
                     {
                         // کپی فایل در داخل زیپ با همان ساختار مسیر
-                        archive.CreateEntryFromFile(Path.Combine(sourceDir, file), file);
+                        archive.CreateEntryFromFile(Path.Combine(appDirectory, file), file);
                     }
                 }
 
-                // 4. نمایش پیام
+                // نمایش پیام
                 MessageBox.Show(
                     $"پکیج آپدیت با موفقیت ساخته شد!\nتعداد فایل: {filesToZip.Count}\nمحل: {outputZip}",
                     "موفقیت",
