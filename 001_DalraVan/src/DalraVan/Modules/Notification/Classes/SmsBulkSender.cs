@@ -54,7 +54,7 @@ namespace DalraVan.Modules.Notification.Classes
             {
                 title = title,
                 body = body,
-                status = 1,
+                status = SmsCampaignModel.STATUS_SCHEDULED,
                 scheduled_at = scheduledAt,
                 created_at = Carbon.Now()
             };
@@ -72,7 +72,7 @@ namespace DalraVan.Modules.Notification.Classes
         /// <summary>اجرای گیرنده‌هایِ داده‌شده برای کمپین (امکان ارسال فقط بخشی از گیرنده‌ها)</summary>
         public static void run(SmsCampaignModel campaign, List<Recipient> recipients, Action<int, int, int> progress, CancellationToken token)
         {
-            campaign.status = 2;
+            campaign.status = SmsCampaignModel.STATUS_SENDING;
             campaign.update(new { campaign.status });
 
             // Counters start from the stored totals, so a partial or retried run adds to the
@@ -123,7 +123,7 @@ namespace DalraVan.Modules.Notification.Classes
             campaign.failed = failed;
             // Status 4 marks a cancelled run and 3 a completed one, including one that ended on a
             // caught exception.
-            campaign.status = token.IsCancellationRequested ? 4 : 3;
+            campaign.status = token.IsCancellationRequested ? SmsCampaignModel.STATUS_CANCELED : SmsCampaignModel.STATUS_DONE;
             campaign.update(new { campaign.sent, campaign.failed, campaign.status });
         }
 
@@ -164,7 +164,7 @@ namespace DalraVan.Modules.Notification.Classes
                 var due = new SmsCampaignModel()
                     .disableCacheConnection()
                     .Query()
-                    .Where("status", 1)
+                    .Where("status", SmsCampaignModel.STATUS_SCHEDULED)
                     .Get<SmsCampaignModel>()
                     .Where(c => c.scheduled_at != null && c.scheduled_at <= now)
                     .ToList();

@@ -44,13 +44,13 @@ namespace DalraVan.Modules.Notification.Views
         private void btn_cancel_click(object sender, System.Windows.RoutedEventArgs e) {
             SmsCampaignModel campaign = this.row(sender);
             MessageBoxC.ShowYesNo("ارسال زمان‌بندی‌شده لغو شود؟", () => {
-                campaign.update(new { status = 4 });
+                campaign.update(new { status = SmsCampaignModel.STATUS_CANCELED });
                 this.refreshGrid();
             });
         }
         private void btn_retry_click(object sender, System.Windows.RoutedEventArgs e) {
             SmsCampaignModel campaign = this.row(sender);
-            if (campaign.status == 2 || campaign.status == 1) {
+            if (campaign.status == SmsCampaignModel.STATUS_SENDING || campaign.status == SmsCampaignModel.STATUS_SCHEDULED) {
                 MessageBoxC.Show("این ارسال هنوز تمام نشده است");
                 return;
             }
