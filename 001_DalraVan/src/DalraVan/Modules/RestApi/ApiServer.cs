@@ -18,7 +18,7 @@ namespace DalraVan.Modules.RestApi
         private static IDisposable _server;
 
         public const int DefaultPort = 8063;
-        public static int Port { get; private set; } = 8063;
+        public static int Port { get; private set; } = DefaultPort;
 
         /// <summary>It keeps the first address based on local IPv4; on the LAN, the other IPs are tried from Urls().</summary>
         public static string BaseUrl => IsRunning ? Urls().First() : null;
