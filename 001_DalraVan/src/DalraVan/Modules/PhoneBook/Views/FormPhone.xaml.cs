@@ -132,9 +132,9 @@ public partial class FormPhone : Page
         {
             // A fresh form starts with no contact and no category, but keeps the caller's refresh
             // callback.
-            FormPhone _ = new FormPhone();
-            _.callbackClose = this.callbackClose;
-            Router.Navigate(_, false);
+            FormPhone form = new FormPhone();
+            form.callbackClose = this.callbackClose;
+            Router.Navigate(form, false);
         }
     }
     
@@ -192,14 +192,14 @@ public partial class FormPhone : Page
             // Prefixing the id keeps photos from different contacts apart. For example,
             // C:\pics\a.jpg saved for id 7 becomes assets\phone\7_a.jpg.
             var dest = "assets\\phone\\" + this.phoneBookItem.id + "_" + this.imageUri.Split('\\').Last();
-            var _ = FileSystem.copy(
+            var copied = FileSystem.copy(
                 this.imageUri,
                 dest,
                 true,
                 true);
             // The image column changes only when the copy reports success. Otherwise the earlier
             // image path stays.
-            if (_)
+            if (copied)
             {
                 this.phoneBookItem.update(new
                 {

@@ -116,8 +116,8 @@ public partial class PhoneBookItemIndex : Page
 
     private void btn_cat_edit_click(object sender, RoutedEventArgs e)
     {
-        var  _   =(Button)sender;
-        var cat  = (PhoneBookCat)_.DataContext;
+        var  button   =(Button)sender;
+        var cat  = (PhoneBookCat)button.DataContext;
         FormCat frm = new  FormCat(cat);
         frm.callbackClose = this.refreshCats;
         HandyControl.Controls.Dialog.Show(frm);
@@ -125,8 +125,8 @@ public partial class PhoneBookItemIndex : Page
     
     private void btn_cat_del_click(object sender, RoutedEventArgs e)
     {
-        var  _   =(Button)sender;
-        var cat  = (PhoneBookCat)_.DataContext;
+        var  button   =(Button)sender;
+        var cat  = (PhoneBookCat)button.DataContext;
         MessageBoxResult result =  HandyControl.Controls.MessageBox.Show("آیا از حذف این دسته بندی مطمئن هستید","حذف دسته بندی", MessageBoxButton.YesNo, MessageBoxImage.Question);
         if (result == MessageBoxResult.Yes)
         {
@@ -142,9 +142,9 @@ public partial class PhoneBookItemIndex : Page
     {
         // The new contact starts in the category currently chosen in the tree. Zero leaves the
         // form without a category.
-        FormPhone _= new FormPhone(null, this.phoneBookCatSelectId);
-        _.callbackClose = this.refreshItemsGrid;
-        Router.Navigate(_, false);
+        FormPhone form= new FormPhone(null, this.phoneBookCatSelectId);
+        form.callbackClose = this.refreshItemsGrid;
+        Router.Navigate(form, false);
     }
 
     private void btn_item_del_click(object sender, RoutedEventArgs e)
@@ -154,20 +154,20 @@ public partial class PhoneBookItemIndex : Page
         {
             return;
         }
-        var  _   =(Button)sender;
-        var item = (PhoneBookItem)_.DataContext;
+        var  button   =(Button)sender;
+        var item = (PhoneBookItem)button.DataContext;
         new PhoneBookItem().Query().Where("id", item.id).Delete();
         this.refreshItemsGrid();
     }
 
     private void btn_item_edit_click(object sender, RoutedEventArgs e)
     {
-        var  _    =(Button)sender;
-        var item  = (PhoneBookItem)_.DataContext;
+        var  button    =(Button)sender;
+        var item  = (PhoneBookItem)button.DataContext;
         // Passing 0 makes the form use the contact's stored category.
-        FormPhone _frm = new FormPhone(item,0);
-        _frm.callbackClose = this.refreshItemsGrid;
-        Router.Navigate(_frm, false);
+        FormPhone form = new FormPhone(item,0);
+        form.callbackClose = this.refreshItemsGrid;
+        Router.Navigate(form, false);
     }
 
     private void select_cat_click(object sender, RoutedPropertyChangedEventArgs<object> e)
