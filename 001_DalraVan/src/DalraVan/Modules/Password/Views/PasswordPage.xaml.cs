@@ -65,9 +65,9 @@ namespace DalraVan.Modules.Password.Views
         {
             var btn = (Button) sender;
             var item = (PassPackModel) btn.DataContext;
-            PasswordForm ticketForm = new PasswordForm(item);
-            ticketForm.callbackClose = refreshGrid;
-            Dialog.Show(ticketForm);
+            PasswordForm form = new PasswordForm(item);
+            form.callbackClose = refreshGrid;
+            Dialog.Show(form);
         }
 
         private void SearchBar_OnSearchStarted(object sender, FunctionEventArgs<string> e)

@@ -79,8 +79,8 @@ namespace Modules.NoteBook.Views.Group
         private void brn_view_group_item(object sender, MouseButtonEventArgs e)
         {
             // The card body is a StackPanel, not a Button, so the sender is cast to that type.
-            var button = (System.Windows.Controls.StackPanel)sender;
-            var model = (Modules.NoteBook.Model.NoteBookGroup)button.DataContext;
+            var panel = (System.Windows.Controls.StackPanel)sender;
+            var model = (Modules.NoteBook.Model.NoteBookGroup)panel.DataContext;
             DalraVan.Modules.Core.Router.Navigate(new DalraVan.Modules.NoteBook.Views.Item.ItemIndex(model));
         }
 
