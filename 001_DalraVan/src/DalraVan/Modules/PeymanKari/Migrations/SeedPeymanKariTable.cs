@@ -15,8 +15,8 @@ namespace DalraVan.Modules.PeymanKari.Migrations
     {
         public override void Up()
         {
-            var foundBoardCount = new PaymanKariCatModel().Query().Count<int>();
-            if (foundBoardCount > 0)
+            var catCount = new PaymanKariCatModel().Query().Count<int>();
+            if (catCount > 0)
             {
                 return;
             }

@@ -69,18 +69,18 @@ namespace DalraVan.Modules.PeymanKari.Model
         /// </summary>
         public void onUpdateStatus()
         {
-            var bano=new PaymanKariItemModel()
+            var paid=new PaymanKariItemModel()
                 .Query()
                 .Where("peyman_kari_id", id)
                 .Where("action", 1)
                 .Sum<double>("amount");
-            var boos = new PaymanKariItemModel()
+            var received = new PaymanKariItemModel()
                 .Query()
                 .Where("peyman_kari_id", id)
                 .Where("action", 2)
                 .Sum<double>("amount");
             //daryaftani
-            amount = boos - bano;
+            amount = received - paid;
             if(amount == 0)
             {
                 status = 0;

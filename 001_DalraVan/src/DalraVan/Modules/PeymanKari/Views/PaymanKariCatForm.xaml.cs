@@ -68,9 +68,9 @@ namespace DalraVan.Modules.PeymanKari.Views
             }
             // The next blank form reuses the same callback so the list keeps refreshing after each
             // entry in a run of saves.
-            var ax = new PaymanKariCatForm();
-            ax.callbackClose = callbackClose;
-            HandyControl.Controls.Dialog.Show(ax);
+            var form = new PaymanKariCatForm();
+            form.callbackClose = callbackClose;
+            HandyControl.Controls.Dialog.Show(form);
         }
     }
 }

@@ -67,9 +67,9 @@ namespace DalraVan.Modules.PeymanKari.Views
             }
             // A new blank form carries over the callback so each following save also refreshes the
             // caller.
-            var ax = new PaymanKariForm();
-            ax.callbackClose = callbackClose;
-            HandyControl.Controls.Dialog.Show(ax);
+            var form = new PaymanKariForm();
+            form.callbackClose = callbackClose;
+            HandyControl.Controls.Dialog.Show(form);
         }
     }
 }

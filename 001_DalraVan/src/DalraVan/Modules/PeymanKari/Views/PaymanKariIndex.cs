@@ -76,8 +76,8 @@ namespace DalraVan.Modules.PeymanKari.Views
             if (result != MessageBoxResult.Yes) return;
 
             var btn = (Button)sender;
-            var _currentUser = (PaymanKariModel)btn.DataContext;
-            _currentUser.delete();
+            var paymanKari = (PaymanKariModel)btn.DataContext;
+            paymanKari.delete();
             refreshItemsGrid();
         }
 

@@ -48,9 +48,9 @@ namespace DalraVan.Modules.PeymanKari.Views
         /// The first argument is the parent project; every item, party and file saved here is tied
         /// to its id.
         /// </summary>
-        public PaymanKariItemForm(PaymanKariModel _currentUser, PaymanKariItemModel item = null)
+        public PaymanKariItemForm(PaymanKariModel paymanKari, PaymanKariItemModel item = null)
         {
-            currentPaymanKari = _currentUser;
+            currentPaymanKari = paymanKari;
             if (item != null) {
                 formData = item;
             }
@@ -71,10 +71,10 @@ namespace DalraVan.Modules.PeymanKari.Views
         }
         protected void refreshAccount()
         {
-            var pepoles = new BankAccountModel()
+            var accounts = new BankAccountModel()
                          .Query()
                          .Get<BankAccountModel>();
-            input_bank_account.ItemsSource = pepoles;
+            input_bank_account.ItemsSource = accounts;
         }
         protected void refreshPepole()
         {

@@ -210,9 +210,9 @@ namespace DalraVan.Modules.PeymanKari.Views
             System.Windows.Controls.Button button = sender as System.Windows.Controls.Button;
             // The row's DataContext is a PaymanKariItemFormIndexModel, read here as its
             // PaymanKariItemModel base.
-            PaymanKariItemModel cat = button.DataContext as PaymanKariItemModel;
+            PaymanKariItemModel item = button.DataContext as PaymanKariItemModel;
 
-            cat.delete();
+            item.delete();
             currentPaymanKari.onUpdateStatus();
             refreshItemsGrid();
             callbackClose();

@@ -79,9 +79,9 @@ namespace DalraVan.Modules.PeymanKari.Views.Pepole
         {
             // The new person is tied to this contract before the form opens. The form's floor list
             // and "save and new" both read peyman_kari_id from it.
-            PaymanKariPepoleModel Floor = new PaymanKariPepoleModel();
-            Floor.peyman_kari_id = formData.id;
-            PaymanKariPepoleForm form = new PaymanKariPepoleForm(Floor);
+            PaymanKariPepoleModel person = new PaymanKariPepoleModel();
+            person.peyman_kari_id = formData.id;
+            PaymanKariPepoleForm form = new PaymanKariPepoleForm(person);
             form.callbackClose = () => refreshItemsGrid();
             Dialog.Show(form, "");
         }
