@@ -21,7 +21,7 @@ namespace DalraVan.Modules.Teammate.Views
         /// <summary>
         /// Current search text. An empty string means no filter and lists every teammate.
         /// </summary>
-        public string BankSearch = "";
+        public string search = "";
         public TeammateIndex()
         {
             InitializeComponent();
@@ -34,12 +34,12 @@ namespace DalraVan.Modules.Teammate.Views
             // phone or address contains "12".
             itemsGrid.ItemsSource = new global::Modules.Teammate.Model.TeammateModel()
                 .Query()
-                .When(this.BankSearch != "", q => q.Where(w => w.WhereLike("name", "%" + this.BankSearch + "%").OrWhereLike("fmaily", "%" + this.BankSearch + "%")
-                .OrWhereLike("national_code", "%" + this.BankSearch + "%")
-                .OrWhereLike("mobile", "%" + this.BankSearch + "%")
-                .OrWhereLike("phone", "%" + this.BankSearch + "%")
+                .When(this.search != "", q => q.Where(w => w.WhereLike("name", "%" + this.search + "%").OrWhereLike("fmaily", "%" + this.search + "%")
+                .OrWhereLike("national_code", "%" + this.search + "%")
+                .OrWhereLike("mobile", "%" + this.search + "%")
+                .OrWhereLike("phone", "%" + this.search + "%")
 
-                .OrWhereLike("address", "%" + this.BankSearch + "%")))
+                .OrWhereLike("address", "%" + this.search + "%")))
                 .Get<global::Modules.Teammate.Model.TeammateModel>();
 
         }
@@ -80,7 +80,7 @@ namespace DalraVan.Modules.Teammate.Views
         private void SearchBar_OnSearchStarted(object sender, HandyControl.Data.FunctionEventArgs<string> e)
         {
             // Stores the search text, then reloads the grid with it.
-            BankSearch = e.Info;
+            search = e.Info;
             this.refreshItemsGrid();
         }
     }

@@ -19,7 +19,7 @@ namespace DalraVan.Modules.TeammateIncome.Views
     /// </summary>
     public partial class TeammateIncomeIndex : Page
     {
-        public string BankSearch = "";
+        public string search = "";
         public TeammateModel? teammateSelect = null;
         public bool isSetFilter = false;
         public TeammateIncomeIndex()
@@ -62,15 +62,15 @@ namespace DalraVan.Modules.TeammateIncome.Views
                     .Where(teammateIncomeTable + ".user_id", Auth.userId)
                     .LeftJoin(teammateTable, q => q.On(teammateTable + ".id", teammateIncomeTable + ".teammate_id"))
                     .When(teammateSelect != null, q => q.Where("teammate_id", teammateSelect.id))
-                    .When(BankSearch != "", q =>
+                    .When(search != "", q =>
                     {
                         // The three OR conditions are grouped, so the search text cannot bypass
                         // the date, user and teammate filters.
                         q.Where(q2 =>
                         {
-                            q2.OrWhereLike(teammateIncomeTable + ".amount", "%" + BankSearch + "%");
-                            q2.OrWhereLike(teammateIncomeTable + ".description", "%" + BankSearch + "%");
-                            q2.OrWhereLike(teammateTable + ".full_name", "%" + BankSearch + "%");
+                            q2.OrWhereLike(teammateIncomeTable + ".amount", "%" + search + "%");
+                            q2.OrWhereLike(teammateIncomeTable + ".description", "%" + search + "%");
+                            q2.OrWhereLike(teammateTable + ".full_name", "%" + search + "%");
                             return q2;
                         });
                         return q;
@@ -114,7 +114,7 @@ namespace DalraVan.Modules.TeammateIncome.Views
 
         private void SearchBar_OnSearchStarted(object sender, FunctionEventArgs<string> e)
         {
-            BankSearch = e.Info;
+            search = e.Info;
             refreshItemsGrid();
         }
 

@@ -69,11 +69,11 @@ namespace DalraVan.Modules.TeammatePayment.Views
         {
             // The match is by id against the loaded list; if no teammate matches, the selection
             // stays empty and saving is refused.
-            var teammatePayment = teammate_list.Items.Cast<TeammateModel>().FirstOrDefault(i => i.id == model.teammate_id);
-            if (teammatePayment != null)
+            var teammate = teammate_list.Items.Cast<TeammateModel>().FirstOrDefault(i => i.id == model.teammate_id);
+            if (teammate != null)
             {
-                teammateSelect = teammatePayment;
-                this.teammate_list.SelectedItem = teammatePayment;
+                teammateSelect = teammate;
+                this.teammate_list.SelectedItem = teammate;
             }
 
             var account = account_list.Items.Cast<BankAccountModel>().FirstOrDefault(i => i.id == model.account_id);

@@ -23,7 +23,7 @@ namespace DalraVan.Modules.TeammatePayment.Views
         /// <summary>
         /// Free-text search term; empty means no text filter.
         /// </summary>
-        public string BankSearch = "";
+        public string search = "";
         public TeammateModel teammateSelect = null;
 
         /// <summary>
@@ -72,16 +72,16 @@ namespace DalraVan.Modules.TeammatePayment.Views
             var paymentList = new TeammatePaymentModel().Query().Select(tablename + ".*").OrderByDesc(tablename + ".id").WhereBetween(tablename + ".payment_date", DalraVan.Modules.Core.Carbon.convertObjectStr(date_from.SelectedDate, "yyyy-MM-dd HH:mm:ss"), DalraVan.Modules.Core.Carbon.convertObjectStr(date_to.SelectedDate, "yyyy-MM-dd HH:mm:ss")).Where(tablename + ".user_id", Auth.userId)
                 .LeftJoin(tablenameteammate, join => join.On(tablenameteammate + ".id", tablename + ".teammate_id"))
                  .When(teammateSelect != null, q => q.Where("teammate_id", teammateSelect.id))
-                .When(BankSearch != "", q =>
+                .When(search != "", q =>
             {
                 // The search conditions are grouped so they are joined by OR among themselves but
                 // by AND with the date, user and teammate filters.
                 q.Where(q2 =>
                 {
-                    q2.OrWhereLike(tablename + ".amount", "%" + BankSearch + "%");
-                    q2.OrWhereLike(tablename + ".description", "%" + BankSearch + "%");
-                    q2.OrWhereLike(tablenameteammate + ".name", "%" + BankSearch + "%");
-                    q2.OrWhereLike(tablenameteammate + ".fmaily", "%" + BankSearch + "%");
+                    q2.OrWhereLike(tablename + ".amount", "%" + search + "%");
+                    q2.OrWhereLike(tablename + ".description", "%" + search + "%");
+                    q2.OrWhereLike(tablenameteammate + ".name", "%" + search + "%");
+                    q2.OrWhereLike(tablenameteammate + ".fmaily", "%" + search + "%");
                     return q2;
                 });
                 return q;
@@ -130,7 +130,7 @@ namespace DalraVan.Modules.TeammatePayment.Views
 
         private void SearchBar_OnSearchStarted(object sender, FunctionEventArgs<string> e)
         {
-            BankSearch = e.Info;
+            search = e.Info;
             refreshItemsGrid();
         }
 
