@@ -14,13 +14,13 @@ public class SeedZoneTable : FluentMigrator.Migration
 {
     public override void Up()
     {
-        var mo = new ZoneModel();
+        var zoneModel = new ZoneModel();
         // Read before the count check, so the file is loaded even when seeding is skipped.
-        var json = FileSystem.getContents("Modules\\Zone\\Migrations\\FileSql\\zone.sql",false);
+        var sql = FileSystem.getContents("Modules\\Zone\\Migrations\\FileSql\\zone.sql",false);
         // More than 100 rows is taken to mean the data is already seeded, so it is not inserted
         // twice.
-        if (mo.Query().Count<int>() > 100) return;
-        Execute.Sql(json);
+        if (zoneModel.Query().Count<int>() > 100) return;
+        Execute.Sql(sql);
     }
 
     public override void Down()
