@@ -69,10 +69,10 @@ namespace Modules.PhoneBook.Model
                 item = this;
             }
             values = values + item.id.ToString() + ",";
-            foreach (PhoneBookCat items in item.items)
+            foreach (PhoneBookCat child in item.items)
             {
-                values = values + items.id.ToString() + ",";
-                values += findAllCatIdItems(items);
+                values = values + child.id.ToString() + ",";
+                values += findAllCatIdItems(child);
             }
             return values;
         }

@@ -15,10 +15,10 @@ namespace DalraVan.Modules.Reminder.Tutorial
         /// </summary>
         public static Dictionary<string, List<TutorialGuide>> items()
         {
-            var tModel = new Dictionary<string, List<TutorialGuide>>();
+            var items = new Dictionary<string, List<TutorialGuide>>();
             // Three guides under one key: basics of the list, creating a reminder, and what
             // happens when one falls due.
-            tModel.Add("IndexReminder", TutorialBuilder.guides(
+            items.Add("IndexReminder", TutorialBuilder.guides(
                 TutorialBuilder.guide("base", "آشنایی با یادآورها", "فهرست، دسته‌بندی و خواندن ستون‌ها",
                     TutorialBuilder.list(
                         TutorialBuilder.step("این صفحه چه کاری می‌کند؟",
@@ -70,7 +70,7 @@ namespace DalraVan.Modules.Reminder.Tutorial
                 ));
             // The key "IndexReminder" must match the page name the tutorial lookup uses, or these
             // guides never appear.
-            return tModel;
+            return items;
         }
 
 
