@@ -108,7 +108,7 @@ namespace DalraVan.Modules.Notification
             // ارسال گروه رسانه‌های استاندارد
             if (mediaGroupItems.Count > 0)
             {
-                bool mediaGroupSuccess = SendMediaGroupAsync(mediaGroupItems, caption);
+                bool mediaGroupSuccess = SendMediaGroup(mediaGroupItems, caption);
                 allSuccess &= mediaGroupSuccess;
             }
 
@@ -119,7 +119,7 @@ namespace DalraVan.Modules.Notification
                 {
                     // The caption goes on documents only when no media group carried it; then
                     // every document gets the same caption.
-                    bool docSuccess = SendDocumentAsync(documentItems[i].FilePath, mediaGroupItems.Count == 0 ? caption : null)
+                    bool docSuccess = SendDocument(documentItems[i].FilePath, mediaGroupItems.Count == 0 ? caption : null)
                         ;
                     allSuccess &= docSuccess;
 
@@ -131,7 +131,7 @@ namespace DalraVan.Modules.Notification
             return allSuccess;
         }
 
-        private bool SendMediaGroupAsync(List<MediaInfo> medias, string caption)
+        private bool SendMediaGroup(List<MediaInfo> medias, string caption)
         {
             string url = $"{botUrl}{_botToken}/sendMediaGroup";
 
@@ -179,7 +179,7 @@ namespace DalraVan.Modules.Notification
         /// Sends one file as a document; caption and parse mode are added only when the caption is
         /// not blank.
         /// </summary>
-        private bool SendDocumentAsync(string filePath, string caption = null)
+        private bool SendDocument(string filePath, string caption = null)
         {
             string url = $"{botUrl}{_botToken}/sendDocument";
 
