@@ -78,9 +78,7 @@ namespace DalraVan.Modules.Reminder.Helper
                     .WhereTime("repeat_date", "<=", timeNow));
                     return q2;
                 });
-            var qsql = q.ToString();
-            var items = (new DB()).runSqlKata<Model.ReminderModel>(q);
-            return items;
+            return (new DB()).runSqlKata<Model.ReminderModel>(q);
         }
     }
 }

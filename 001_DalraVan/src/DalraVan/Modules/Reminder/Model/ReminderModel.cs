@@ -239,7 +239,7 @@ namespace DalraVan.Modules.Reminder.Model
             last_view = null;
             repeat_date = null;
             var now = Carbon.Now();
-            var endDate = (DateTime)end_date;
+            var endDate = end_date;
             switch (this.type)
             {
 

@@ -40,10 +40,9 @@ namespace DalraVan.Modules.RestApi.Auth
         public static ApiTokenModel FindByToken(string token)
         {
             if (string.IsNullOrWhiteSpace(token)) return null;
-            var row = new ApiTokenModel().Query()
+            return new ApiTokenModel().Query()
                         .Where("token", token)
                         .FirstOrDefault<ApiTokenModel>();
-            return row;
         }
 
         public static void Revoke(string token)
