@@ -90,35 +90,35 @@ namespace DalraVan.Modules.EmailTemplate.Classes
             var doc = DocX.Load(ms);
             // Body text plus raw header and footer XML are joined, so markers placed in headers or
             // footers are found too.
-            string body = (doc as Xceed.Document.NET.Document).Text;
-            if ((doc as Xceed.Document.NET.Document).Footers != null)
+            string body = doc.Text;
+            if (doc.Footers != null)
             {
-                if ((doc as Xceed.Document.NET.Document).Footers.Odd != null)
+                if (doc.Footers.Odd != null)
                 {
-                    body += (doc as Xceed.Document.NET.Document).Footers.Odd.Xml.Value;
+                    body += doc.Footers.Odd.Xml.Value;
                 }
-                if ((doc as Xceed.Document.NET.Document).Footers.First != null)
+                if (doc.Footers.First != null)
                 {
-                    body += (doc as Xceed.Document.NET.Document).Footers.First.Xml.Value;
+                    body += doc.Footers.First.Xml.Value;
                 }
-                if ((doc as Xceed.Document.NET.Document).Footers.Even != null)
+                if (doc.Footers.Even != null)
                 {
-                    body += (doc as Xceed.Document.NET.Document).Footers.Even.Xml.Value;
+                    body += doc.Footers.Even.Xml.Value;
                 }
             }
-            if ((doc as Xceed.Document.NET.Document).Headers != null)
+            if (doc.Headers != null)
             {
-                if ((doc as Xceed.Document.NET.Document).Headers.Odd != null)
+                if (doc.Headers.Odd != null)
                 {
-                    body += (doc as Xceed.Document.NET.Document).Headers.Odd.Xml.Value;
+                    body += doc.Headers.Odd.Xml.Value;
                 }
-                if ((doc as Xceed.Document.NET.Document).Headers.First != null)
+                if (doc.Headers.First != null)
                 {
-                    body += (doc as Xceed.Document.NET.Document).Headers.First.Xml.Value;
+                    body += doc.Headers.First.Xml.Value;
                 }
-                if ((doc as Xceed.Document.NET.Document).Headers.Even != null)
+                if (doc.Headers.Even != null)
                 {
-                    body += (doc as Xceed.Document.NET.Document).Headers.Even.Xml.Value;
+                    body += doc.Headers.Even.Xml.Value;
                 }
             }
 
