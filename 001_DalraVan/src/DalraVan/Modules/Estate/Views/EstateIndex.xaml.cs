@@ -521,10 +521,10 @@ namespace DalraVan.Modules.Estate.Views
             // Toggles between selecting all and clearing all; the flag is not reset on refresh, so
             // the first click after a refresh may clear instead of select.
             flagAllSelect = !flagAllSelect;
-            foreach (var bl in itemsGrid.Items)
+            foreach (var row in itemsGrid.Items)
             {
-                var b = (EstateFormIndexModel)bl;
-                b.isSelected = flagAllSelect;
+                var item = (EstateFormIndexModel)row;
+                item.isSelected = flagAllSelect;
             }
         }
     }
