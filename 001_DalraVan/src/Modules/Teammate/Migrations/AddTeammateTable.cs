@@ -7,7 +7,7 @@ namespace Modules.Teammate.Migrations
     /// nothing.
     /// </summary>
     [Migration(20250101010134)]
-    public class AddSettingTable : Migration
+    public class AddTeammateTable : Migration
     {
         public override void Up()
         {
