@@ -6,7 +6,6 @@ using DalraVan.Modules.Login.Model;
 using DalraVan.Modules.Login.Views.User;
 using DalraVan.Modules.Network.Classes;
 using DalraVan.Modules.Network.Views;
-using DalraVan.Modules.Permission.Classes;
 using DalraVan.Modules.Setting.Model;
 using Modules.Core;
 
@@ -67,11 +66,7 @@ public partial class OnStartupApp : Window
         Window win;
         if (noUsers) win = new UserRegisterForm();
         else if (!loginDisabled) win = new LoginForm();
-        else
-        {
-            PermissionHelper.reset();
-            win = new MainWindow();
-        }
+        else win = new MainWindow();
         win.Show();
         Close();
     }

@@ -1,4 +1,4 @@
-// IconPark's Icon control: draws the outline of its IconKind, scaled from IconPark's 48x48 grid to its size.
+// IconPark's Icon control: the kind and stroke options that IconExtension sets.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -8,8 +8,6 @@ namespace IconPark.Xaml
 {
     public class Icon : Control
     {
-        static readonly IconDataFactory factory = new IconDataFactory();
-
         public static readonly DependencyProperty KindProperty = register(nameof(Kind), typeof(IconKind), IconKind.None);
         public static readonly DependencyProperty StrokeThicknessProperty = register(nameof(StrokeThickness), typeof(double), 4.0);
         public static readonly DependencyProperty StrokeLineJoinProperty = register(nameof(StrokeLineJoin), typeof(PenLineJoin), PenLineJoin.Round);
@@ -22,18 +20,5 @@ namespace IconPark.Xaml
         public double StrokeThickness { get => (double)GetValue(StrokeThicknessProperty); set => SetValue(StrokeThicknessProperty, value); }
         public PenLineJoin StrokeLineJoin { get => (PenLineJoin)GetValue(StrokeLineJoinProperty); set => SetValue(StrokeLineJoinProperty, value); }
         public PenLineCap StrokeLineCap { get => (PenLineCap)GetValue(StrokeLineCapProperty); set => SetValue(StrokeLineCapProperty, value); }
-
-        protected override void OnRender(DrawingContext dc)
-        {
-            var data = factory.get(Kind);
-            if (data == null || ActualWidth <= 0 || ActualHeight <= 0) return;
-            var geometry = Geometry.Parse(data).Clone();
-            geometry.Transform = new ScaleTransform(ActualWidth / 48, ActualHeight / 48);
-            var pen = new Pen(Foreground, StrokeThickness * Math.Min(ActualWidth, ActualHeight) / 48)
-            {
-                LineJoin = StrokeLineJoin, StartLineCap = StrokeLineCap, EndLineCap = StrokeLineCap
-            };
-            dc.DrawGeometry(null, pen, geometry);
-        }
     }
 }

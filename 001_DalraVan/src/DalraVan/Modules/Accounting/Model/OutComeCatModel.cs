@@ -88,7 +88,7 @@ namespace DalraVan.Modules.Accounting.Model
         }
 
         /// <summary>
-        /// Deletes the entries of this category and its descendants, then this category with every descendant, and always
+        /// Deletes this category's entries, then this category with every descendant, and always
         /// returns true.
         /// </summary>
         public bool delete()
@@ -96,17 +96,11 @@ namespace DalraVan.Modules.Accounting.Model
             //delete all items 
             var catids = findAllCatIdItems().Split(',');
              
-            // Entries under this category and under every sub-category are deleted here.
-            deleteItems(this);
+            // Only entries under this category itself are deleted here; entries under
+            // sub-categories are not touched by this call.
+            this.parents().ForEach(item => item.delete());
             Query().WhereIn("id", catids).Delete();
             return true;
-        }
-
-        private void deleteItems(OutComeCatModel cat)
-        {
-            cat.parents().ForEach(item => item.delete());
-            foreach (OutComeCatModel subItem in cat.items)
-                deleteItems(subItem);
         }
 
         public OutComeCatModel parent()

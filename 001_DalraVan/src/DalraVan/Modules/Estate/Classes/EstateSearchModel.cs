@@ -370,16 +370,6 @@ namespace DalraVan.Modules.Estate.Classes
                 q.Where("estate_tel_id", estate_tel.id);
             }
 
-            // A ticked feature requires the listing to have it; an unticked one adds no condition.
-            if (estate_has_store) q.Where("estate_has_store", true);
-            if (estate_has_parking) q.Where("estate_has_parking", true);
-            if (estate_is_deadendroad) q.Where("estate_is_deadendroad", true);
-            if (estate_has_elevator) q.Where("estate_has_elevator", true);
-            if (estate_is_independent) q.Where("estate_is_independent", true);
-            if (estate_has_balcony) q.Where("estate_has_balcony", true);
-            if (estate_has_yard) q.Where("estate_has_yard", true);
-            if (estate_has_independent_entrance) q.Where("estate_has_independent_entrance", true);
-
             // The creation-date filter applies only when both dates are set. A single date is
             // ignored.
             if (date_start != null && date_end != null)

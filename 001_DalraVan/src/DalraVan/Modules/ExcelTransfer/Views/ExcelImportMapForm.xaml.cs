@@ -69,7 +69,7 @@ namespace DalraVan.Modules.ExcelTransfer.Views
         {
             // Fields missing from the new target's catalog are cleared.
             var options = ExcelFieldOption.build(ExcelFieldCatalog.items(target()));
-            foreach (var row in rows) row.setOptions(target(), options);
+            foreach (var row in rows) row.setOptions(options);
         }
 
         private void btn_map_save_click(object sender, RoutedEventArgs e)
@@ -138,7 +138,6 @@ namespace DalraVan.Modules.ExcelTransfer.Views
     public class ExcelImportMapRow : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
-        protected string target = ExcelTarget.estate;
         protected string _field = "";
 
         public string column { get; set; }
@@ -152,21 +151,14 @@ namespace DalraVan.Modules.ExcelTransfer.Views
             {
                 _field = value ?? "";
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(field)));
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(group)));
             }
         }
 
-        public string group
-        {
-            get { return ExcelFieldCatalog.find(target, field)?.group ?? ""; }
-        }
-
-        public void setOptions(string target, List<ExcelFieldOption> options)
+        public void setOptions(List<ExcelFieldOption> options)
         {
             // The kept field is set again after the list changes, since the combo box may clear it
             // while its items are replaced.
             string keep = options.Any(q => q.key == _field) ? _field : "";
-            this.target = target;
             this.options = options;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(options)));
             field = keep;

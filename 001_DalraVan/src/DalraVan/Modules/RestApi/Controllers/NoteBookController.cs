@@ -105,8 +105,7 @@ namespace DalraVan.Modules.RestApi.Controllers
         [HttpDelete, Route("{id:int}"), ApiPermission("NoteBook")]
         public IHttpActionResult Destroy(int id)
         {
-            var row = FindScoped(id);
-            if (row == null || !OwnsCat(id)) return ApiNotFound("موردی یافت نشد");
+            if (!OwnsCat(id)) return ApiNotFound("موردی یافت نشد");
 
             // یادداشت‌های این دسته نیز حذف می‌شوند
             new global::Modules.NoteBook.Model.NoteBookItem().disableCacheConnection().Query().Where("cat_id", id).Delete();
