@@ -27,15 +27,21 @@ namespace Modules.Login
 
         public static void setApiUserId(int? id) => apiUserId.Value = id;
 
-        /// <summary>
-        /// The user whose username (the mobile) and stored password match, or null. On a match he
-        /// becomes the desktop user and the permissions are read again for him.
-        /// </summary>
-        public static UserModel login(string username, string password)
+        /// <summary>The user whose username (the mobile) and stored password match, or null.</summary>
+        public static UserModel find(string username, string password)
         {
             if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(password)) return null;
             // The password is compared here, not in SQL, where the collation ignores letter case.
-            var found = new UserModel().disableCacheConnection().Query().Where("username", username).Get<UserModel>().FirstOrDefault(u => u.password == password);
+            return new UserModel().disableCacheConnection().Query().Where("username", username).Get<UserModel>().FirstOrDefault(u => u.password == password);
+        }
+
+        /// <summary>
+        /// On a match of find, the user becomes the desktop user and the permissions are read again
+        /// for him; null otherwise.
+        /// </summary>
+        public static UserModel login(string username, string password)
+        {
+            var found = find(username, password);
             if (found == null) return null;
             userId = found.id;
             DalraVan.Modules.Permission.Classes.PermissionHelper.reset();

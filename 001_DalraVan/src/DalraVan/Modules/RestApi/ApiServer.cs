@@ -46,7 +46,7 @@ namespace DalraVan.Modules.RestApi
             return urls;
         }
 
-        private static IEnumerable<string> LocalIPv4()
+        internal static IEnumerable<string> LocalIPv4()
         {
             var addresses = new List<string>();
             try

@@ -64,7 +64,7 @@ namespace DalraVan.Modules.Accounting.Views
         {
             // This check applies only when editing: the category itself, or one of its descendants,
             // cannot be its parent. With no parent chosen, catSelect is null.
-            if (formData != null && isSelfOrDescendant())
+            if (formData != null && catSelect != null && formData.findAllCatIdItems().Split(',').Contains(catSelect.id.ToString()))
             {
                 MessageBoxC.Show("نمی توانید زیر دسته را خوده دسته قرار دهید");
                 return true;
@@ -102,13 +102,6 @@ namespace DalraVan.Modules.Accounting.Views
 
             return false;
         }
-        private bool isSelfOrDescendant()
-        {
-            for (var node = catSelect; node != null; node = node.parent())
-                if (node.id == formData.id) return true;
-            return false;
-        }
-
         protected void refreshCat()
         {
             // Only categories with no parent are loaded as the tree's top level.

@@ -557,7 +557,7 @@ namespace DalraVan.Modules.Estate.Views
         protected void syncFloorNumber()
         {
             var number = input_floor.SelectedItem as EstateEnumItemModel;
-            if (number != null && double.TryParse(CoreHelper.convertToEnglishNumbers(number.name), out double f))
+            if (number != null && double.TryParse(number.name.convertToEnglishNumbers(), out double f))
             {
                 formData.estate_floor = f;
             }
@@ -600,7 +600,7 @@ namespace DalraVan.Modules.Estate.Views
                 return true;
             }
 
-            formData.code = CoreHelper.convertToEnglishNumbers(formData.code);
+            formData.code = formData.code.convertToEnglishNumbers();
 
             syncFloorNumber();
             formData.save<EstateModel>();

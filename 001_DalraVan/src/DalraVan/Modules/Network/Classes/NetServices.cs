@@ -62,9 +62,9 @@ namespace DalraVan.Modules.Network.Classes
         public static string ftpInstaller => FileSystem.pathTemp("filezilla-server.exe");
         protected EnableService win;
 
-        public NetFtpMysql(System.Windows.Window win)
+        public NetFtpMysql(EnableService win)
         {
-            this.win = win as EnableService;
+            this.win = win;
         }
 
         public static bool IsRunningAsAdministrator()
@@ -109,9 +109,9 @@ namespace DalraVan.Modules.Network.Classes
     {
         protected EnableService win;
 
-        public NetMysqlInstall(System.Windows.Window win)
+        public NetMysqlInstall(EnableService win)
         {
-            this.win = win as EnableService;
+            this.win = win;
         }
 
         public static bool isInstalled() => NetServiceChecker.isInstalled(NetServiceChecker.mysqlServiceNames);
@@ -136,9 +136,9 @@ namespace DalraVan.Modules.Network.Classes
     {
         protected EnableService win;
 
-        public NetFtpInstall(System.Windows.Window win)
+        public NetFtpInstall(EnableService win)
         {
-            this.win = win as EnableService;
+            this.win = win;
         }
 
         public static bool isInstalled() => NetServiceChecker.isInstalled(NetServiceChecker.ftpServiceNames);

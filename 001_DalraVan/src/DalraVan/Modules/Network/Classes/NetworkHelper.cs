@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using DalraVan.Modules.Setting.Model;
@@ -47,22 +46,12 @@ namespace DalraVan.Modules.Network.Classes
         {
             string? ip = SettingLocalModel.get("network_db_ip");
             if (string.IsNullOrWhiteSpace(ip) || isLoopback(ip)) return true;
-            return localIps().Contains(ip.Trim());
+            return RestApi.ApiServer.LocalIPv4().Contains(ip.Trim());
         }
 
         public static string localIp()
         {
-            return localIps().FirstOrDefault() ?? "127.0.0.1";
-        }
-
-        static List<string> localIps()
-        {
-            return NetworkInterface.GetAllNetworkInterfaces()
-                .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
-                .SelectMany(n => n.GetIPProperties().UnicastAddresses)
-                .Where(a => a.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a.Address))
-                .Select(a => a.Address.ToString())
-                .ToList();
+            return RestApi.ApiServer.LocalIPv4().FirstOrDefault() ?? "127.0.0.1";
         }
 
         /// <summary>

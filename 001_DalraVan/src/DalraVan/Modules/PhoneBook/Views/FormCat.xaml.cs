@@ -76,7 +76,7 @@ namespace DalraVan.Modules.PhoneBook.Views
         protected bool insertCat()
         {
             // Choosing the category itself, or one of its descendants, as its parent is refused.
-            if (phoneBookCat != null && (phoneBookCat.id == phoneBookCatSelectId || isSelfOrDescendant()))
+            if (phoneBookCat != null && phoneBookCat.findAllCatIdItems().Split(',').Contains(phoneBookCatSelectId.ToString()))
             {
                 Modules.Core.Classes.MessageBoxC.Show("نمی توانید زیر دسته را خوده دسته قرار دهید");
                 return false;
@@ -111,19 +111,6 @@ namespace DalraVan.Modules.PhoneBook.Views
 
             HandyControl.Interactivity.ControlCommands.Close.Execute(this, this);
             return true;
-        }
-
-        private bool isSelfOrDescendant()
-        {
-            if (phoneBookCat == null || phoneBookCatSelectId == null || phoneBookCatSelectId == 0) return false;
-            var node = new global::Modules.PhoneBook.Model.PhoneBookCat().Query().Where("id", phoneBookCatSelectId).FirstOrDefault<global::Modules.PhoneBook.Model.PhoneBookCat>();
-            while (node != null)
-            {
-                if (node.id == phoneBookCat.id) return true;
-                if (node.parent_id == null || node.parent_id == 0) return false;
-                node = node.parent();
-            }
-            return false;
         }
 
         private void cat_items_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)

@@ -1,11 +1,9 @@
 using System.Net;
 using System.Web.Http;
 using DalraVan.Modules.Core.Classes;
-using DalraVan.Modules.Login.Model;
 using DalraVan.Modules.RestApi.Auth;
 using DalraVan.Modules.RestApi.Core;
 using Newtonsoft.Json.Linq;
-using SqlKata.Execution;
 
 namespace DalraVan.Modules.RestApi.Controllers
 {
@@ -23,12 +21,10 @@ namespace DalraVan.Modules.RestApi.Controllers
         [Route("login")]
         public IHttpActionResult Login([FromBody] JObject body)
         {
-            // The password is compared here, not in SQL, so its case counts as stored.
             var username = CoreHelper.convertToEnglishNumbers((string)body?["username"] ?? "");
-            var user = new UserModel().disableCacheConnection().Query().Where("username", username).FirstOrDefault<UserModel>();
-            if (user == null || user.password != (string)body?["password"])
+            var user = global::Modules.Login.Auth.find(username, (string)body?["password"]);
+            if (user == null)
                 return ApiError("نام کاربری یا رمز عبور اشتباه است", HttpStatusCode.Unauthorized);
-            user.password = null;
             return ApiOk(new { token = ApiTokenModel.Issue(user.id, (string)body["device"]), user }, "با موفقیت وارد شدید");
         }
 
