@@ -102,10 +102,9 @@ namespace Divar
             {
                 ["list_widgets"] = new JArray(found.Skip((page - 1) * PageSize).Take(PageSize).Select(p => new JObject
                 {
-                    ["widget_type"] = "POST_ROW",
                     ["data"] = new JObject { ["action"] = new JObject { ["payload"] = new JObject { ["token"] = p["token"] } } },
                 })),
-                ["pagination"] = new JObject { ["has_next_page"] = found.Count > page * PageSize, ["data"] = new JObject { ["page"] = page + 1 } },
+                ["pagination"] = new JObject { ["has_next_page"] = found.Count > page * PageSize },
             };
         }
 

@@ -13,12 +13,11 @@ namespace NotifyServers
 {
     /// <summary>
     /// Checks the token in the path, reads form or multipart fields, refuses text whose HTML uses a
-    /// tag the HTML parse mode does not take or leaves one unclosed, and answers {ok, result.message_id}.
+    /// tag the HTML parse mode does not take or leaves one unclosed, and answers {ok}.
     /// </summary>
     public class TelegramApi : LocalServer
     {
         public string Token;
-        int lastId = 0;
         static readonly HashSet<string> tags = new HashSet<string> { "b", "strong", "i", "em", "u", "ins", "s", "strike", "del", "a", "code", "pre" };
 
         public TelegramApi(string token) { Token = token; }
@@ -57,8 +56,7 @@ namespace NotifyServers
             if (text != null && r.Fields.TryGetValue("parse_mode", out var mode) && mode == "HTML" && !validHtml(text))
                 return error(400, "Bad Request: can't parse entities");
 
-            var message = new { message_id = ++lastId, chat = new { username = chat }, text };
-            return (200, JsonSerializer.Serialize(new { ok = true, result = method == "sendMediaGroup" ? (object)new[] { message } : message }));
+            return (200, JsonSerializer.Serialize(new { ok = true }));
         }
 
         /// <summary>Every '&lt;' opens an allowed tag and every tag is closed in order.</summary>
@@ -86,7 +84,7 @@ namespace NotifyServers
                 {
                     var d = part.Headers.ContentDisposition;
                     string name = d.Name.Trim('"');
-                    if (d.FileName != null) { part.ReadAsByteArrayAsync().Wait(); r.Files[name] = d.FileName.Trim('"'); }
+                    if (d.FileName != null) r.Files[name] = d.FileName.Trim('"');
                     else r.Fields[name] = part.ReadAsStringAsync().Result;
                 }
             }

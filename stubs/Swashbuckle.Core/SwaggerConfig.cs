@@ -42,7 +42,6 @@ namespace Swashbuckle.Application
     {
         internal string Version;
         internal string Title;
-        internal bool EnumsAsStrings;
         internal readonly List<ApiKeySchemeBuilder> ApiKeys = new List<ApiKeySchemeBuilder>();
 
         public void SingleApiVersion(string version, string title)
@@ -54,7 +53,6 @@ namespace Swashbuckle.Application
         /// <summary>Enum parameters are described by their names instead of numbers (DalraVan keeps their casing).</summary>
         public void DescribeAllEnumsAsStrings(bool camelCase = false)
         {
-            EnumsAsStrings = true;
         }
 
         /// <summary>An apiKey security definition under this name.</summary>

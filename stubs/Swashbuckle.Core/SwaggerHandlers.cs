@@ -79,9 +79,7 @@ namespace Swashbuckle.Application
             type = Nullable.GetUnderlyingType(type) ?? type;
             if (type.IsEnum)
             {
-                return docs.EnumsAsStrings
-                    ? new JObject { ["type"] = "string", ["enum"] = new JArray(Enum.GetNames(type)) }
-                    : new JObject { ["type"] = "integer", ["format"] = "int32", ["enum"] = new JArray(Enum.GetValues(type).Cast<object>().Select(Convert.ToInt64)) };
+                return new JObject { ["type"] = "string", ["enum"] = new JArray(Enum.GetNames(type)) };
             }
 
             switch (Type.GetTypeCode(type))

@@ -20,10 +20,6 @@ namespace VendorApi
 
         /// <summary>Registered users and debug reports received, as the fields they carried.</summary>
         public readonly List<NameValueCollection> Registered = new List<NameValueCollection>(), Reports = new List<NameValueCollection>();
-        /// <summary>The latest version offered by /app/version, its message and download url.</summary>
-        public string Version = "1.0.0", Message = "", FileUrl = "";
-        /// <summary>News items offered by /app/news.</summary>
-        public readonly List<(string title, string link)> News = new List<(string, string)>();
 
         /// <summary>The address to put in setting vendor_api_url.</summary>
         public string Url => root + "/api/v1";
@@ -74,9 +70,9 @@ namespace VendorApi
                     lock (Reports) Reports.Add(f);
                     return (200, new { status = true, message = "گزارش ثبت شد" });
                 case "GET /api/v1/app/version":
-                    return (200, new { status = true, version = Version, message = Message, file_url = FileUrl });
+                    return (200, new { status = true, version = "1.0.0", message = "", file_url = "" });
                 case "GET /api/v1/app/news":
-                    lock (News) return (200, new { status = true, items = News.ConvertAll(n => new { n.title, n.link }) });
+                    return (200, new { status = true, items = new object[0] });
             }
             return (404, new { status = false, message = "not found" });
         }

@@ -32,7 +32,6 @@ namespace HandyControl.Controls
 
     public class TabControl : System.Windows.Controls.TabControl
     {
-        protected override DependencyObject GetContainerForItemOverride() => new TabItem();
     }
 
     public class TabItem : System.Windows.Controls.TabItem
