@@ -35,6 +35,13 @@ public class ContractsTests
     public void RentContractPrintsToWordWithItsValues()
     {
         var template = Seeded("rent");
+        // A [[marker]] without '#' names no field, and the render goes on past it.
+        using (var edited = DocX.Load(new MemoryStream(Convert.FromBase64String(template.body))))
+        {
+            edited.Paragraphs[0].Append("[[no_separator]]");
+            edited.SaveAs(Temp("no-separator.docx"));
+        }
+        template.body = Convert.ToBase64String(File.ReadAllBytes(Temp("no-separator.docx")));
         var groups = new ObservableCollection<RentSaleGroupItem>();
         new SetTemplateData().render(groups, template, new List<RentSaleVarItem>());
         var variable = groups.SelectMany(g => g.items).First(v => v.type == "text");

@@ -178,6 +178,23 @@ public class CoreTests : IClassFixture<VendorApiFixture>, IDisposable
     }
 
     [Fact]
+    public void Inserted_row_is_read_back_while_other_clients_insert()
+    {
+        var rows = new UserRoleModel[40];
+        Parallel.For(0, rows.Length, new ParallelOptions { MaxDegreeOfParallelism = 4 },
+            i => rows[i] = new UserRoleModel().disableCacheConnection().InsertGet<UserRoleModel>(new { name = "insert " + i }));
+        Assert.Equal(Enumerable.Range(0, rows.Length).Select(i => "insert " + i), rows.Select(r => r.name));
+    }
+
+    [Fact]
+    public void Persian_now_is_in_the_persian_calendar()
+    {
+        var calendar = new System.Globalization.PersianCalendar();
+        var now = Carbon.NowPersion();
+        Assert.Equal((calendar.GetYear(DateTime.Now), calendar.GetMonth(DateTime.Now)), (now.Year, now.Month));
+    }
+
+    [Fact]
     public void Trial_runs_out_and_is_extended_once()
     {
         SettingLocalModel.set("network_ftp_ip", "");

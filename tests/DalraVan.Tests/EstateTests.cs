@@ -176,6 +176,23 @@ public class EstateTests
         Assert.Empty(saleBack.customers());
     }
 
+    // Job 10: backfilling the sales' summary fields keeps each sale's own creation time.
+    [Fact]
+    public void Sale_backfill_keeps_the_creation_time()
+    {
+        var sale = (SaleModel)new SaleModel { user_id = 1, template_id = 1, created_at = new DateTime(2020, 1, 2) }.save<SaleModel>();
+        // The backfill rewrites every sale: the others are put back as they were.
+        DbFixture.Sql($"CREATE TABLE {DbFixture.Name}.sales_copy AS SELECT * FROM {DbFixture.Name}.estate_sales");
+        DateTime created;
+        try
+        {
+            new global::Modules.Estate.Migrations.SeedSaleTable().addFieldV1();
+            created = new SaleModel().find<SaleModel>(sale.id).created_at;
+        }
+        finally { DbFixture.Sql($"USE {DbFixture.Name}; DELETE FROM estate_sales; INSERT INTO estate_sales SELECT * FROM sales_copy; DROP TABLE sales_copy;"); }
+        Assert.Equal(new DateTime(2020, 1, 2), created);
+    }
+
     // Job 10: the demo contracts carry their fields under the keys the forms read.
     [Fact]
     public void Demo_contracts_carry_their_fields()

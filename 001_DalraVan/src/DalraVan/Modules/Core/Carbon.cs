@@ -56,12 +56,13 @@ namespace DalraVan.Modules.Core
             return Carbon.Parse(DateTime.Now);
         }
 
-        public static DateTime NowPersion()
+        public static MD.PersianDateTime.PersianDateTime NowPersion()
         {
             var now = Now();
 
-            // The explicit cast relies on a DateTime conversion defined on PersianDateTime.
-            return (DateTime) convertToPersion(now);
+            // Returned as the PersianDateTime itself: a cast back to DateTime would give the
+            // Gregorian now again.
+            return convertToPersion(now);
         }
 
 

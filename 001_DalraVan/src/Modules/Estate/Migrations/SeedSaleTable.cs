@@ -37,9 +37,10 @@ namespace Modules.Estate.Migrations
                 // type "buyer".
                 if (buyers.Count() != 0)
                     mod.buyer_name = buyers.Where(i => i.type == "buyer").Select(i => i.full_name).FirstOrDefault() ?? "";
-                // Every sale gets the time this migration runs as created_at, not its original
-                // creation time.
-                mod.created_at = Carbon.Now();
+                // Only a sale stored before created_at existed gets the time this migration runs;
+                // the others keep their own creation time.
+                if (mod.created_at == default)
+                    mod.created_at = Carbon.Now();
                 mod.estate_address = sales.Where(i => i.key == "ماده_2#ادرس").Select(i => i.value).FirstOrDefault();
                 mod.estate_area = sales.Where(i => i.key == "ماده_2#مساحت_(مترمربع)").Select(i => i.value).FirstOrDefault();
                 // A missing or non-numeric price makes Parse throw; the empty catch leaves

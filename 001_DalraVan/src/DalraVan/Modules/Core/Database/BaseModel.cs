@@ -96,7 +96,7 @@ public class BaseModel : BindablePropertyBase, ICloneable
         }
 
         IEnumerable<T> model = query.Get<T>();
-        // No match inserts data and returns the newest row; a match is updated with data and
+        // No match inserts data and returns the inserted row; a match is updated with data and
         // returned without its values being reloaded.
         if (model.Count() == 0)
         {
@@ -148,13 +148,13 @@ public class BaseModel : BindablePropertyBase, ICloneable
         return obj.getId();
     }
     /// <summary>
-    /// Reads back the row with the highest key after the insert, so a row inserted between the two
-    /// queries by another client would be returned instead.
+    /// Reads back the row by the id that the insert's own statement generated, so a row another
+    /// client inserts meanwhile is never returned instead.
     /// </summary>
     public T InsertGet<T>(object data)
     {
-        newDB().Insert(table, data);
-        return newDB().Query(table).OrderByDesc(tableId).First<T>();
+        long id = data is IReadOnlyDictionary<string, object> rec ? newDB().Query(table).InsertGetId<long>(rec) : newDB().Query(table).InsertGetId<long>(data);
+        return newDB().Query(table).Where(tableId, id).First<T>();
     }
 
     /// <summary>

@@ -130,8 +130,10 @@ namespace DalraVan.Modules.EmailTemplate.Classes
                 // Underscores become spaces before splitting, so "Owner_name#Full_name" gives
                 // group "Owner name" and label "Full name"; the key keeps its underscores.
                 var parts = key.Replace("_", " ").Split('#');
+                // A marker without '#' names no field and is left out.
+                if (parts.Length < 2)
+                    continue;
                 var group = parts[0];
-                // A marker without '#' has one part and throws here.
                 var label = parts[1];
                 var type = "text";
                 // An optional third part sets the type; otherwise it is "text".

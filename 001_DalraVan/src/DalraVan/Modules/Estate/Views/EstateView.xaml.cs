@@ -443,12 +443,12 @@ namespace DalraVan.Modules.Estate.Views
             {
                 if(formData.estate_total_area_type?.name == "هکتار")
                 {
-                    // One hectare is 10,000 square meters.
-                    estateArea = double.Parse(input_estate_estate_area.Text)* 10000;
+                    // One hectare is 10,000 square meters. An empty or non-numeric area counts as 0.
+                    estateArea = double.TryParse(input_estate_estate_area.Text, out var area) ? area * 10000 : 0;
                 }
                 else
                 {
-                    estateArea = double.Parse(input_estate_estate_area.Text);
+                    estateArea = double.TryParse(input_estate_estate_area.Text, out var area) ? area : 0;
                 }
             }
             else if (input_estate_foundation.Text != "")
@@ -459,10 +459,10 @@ namespace DalraVan.Modules.Estate.Views
             // Reset first so a zero or missing area leaves 0 rather than a stale result or a
             // divide by zero.
             formData.sale_price_per_meter_based_on_amount = 0;
-            if (estateArea > 0)
+            // An empty or non-numeric selling price leaves 0 too.
+            if (estateArea > 0 && double.TryParse(input_sale_selling_price.Text, out var price))
             {
-                // Throws if the selling price text is empty or not numeric.
-                formData.sale_price_per_meter_based_on_amount = Math.Round(double.Parse(input_sale_selling_price.Text) / estateArea);
+                formData.sale_price_per_meter_based_on_amount = Math.Round(price / estateArea);
             }
             input_sale_price_per_meter_based_on_amount.Text = formData.sale_price_per_meter_based_on_amount.ToString();
 

@@ -56,8 +56,9 @@ namespace DalraVan.Modules.Job.Helper
         protected void backupInServer(JobModel job)
         {
             string? databaseIp = DalraVan.Modules.Setting.Model.SettingLocalModel.get("network_db_ip");
+            // Only the network's server, whose database is on loopback, takes the job.
             if (!DalraVan.Modules.Network.Classes.NetworkHelper.isLoopback(databaseIp)
-                && !Core.Database.DB.isNetwork)
+                || !Core.Database.DB.isNetwork)
                 return;
 
                 job.delete();

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using DalraVan.Modules.Core;
 using DalraVan.Modules.Core.Classes;
 using DalraVan.Modules.Network.Views;
+using DalraVan.Modules.Setting.Model;
 
 namespace DalraVan.Modules.Network.Classes
 {
@@ -29,6 +30,21 @@ namespace DalraVan.Modules.Network.Classes
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The password a server is installed with: the one this machine already keeps under the
+        /// local setting key, else a new random one, kept there for the setup and the clients.
+        /// </summary>
+        public static string password(string key)
+        {
+            string value = SettingLocalModel.get(key);
+            if (string.IsNullOrEmpty(value))
+            {
+                value = Guid.NewGuid().ToString("N");
+                SettingLocalModel.set(key, value);
+            }
+            return value;
         }
 
         /// <summary>
@@ -103,7 +119,8 @@ namespace DalraVan.Modules.Network.Classes
     }
 
     /// <summary>
-    /// Installs MariaDB as a service with the root password the setup then connects with.
+    /// Installs MariaDB as a service with the root password the setup then connects with, kept in
+    /// the local setting network_db_password.
     /// </summary>
     public class NetMysqlInstall
     {
@@ -124,7 +141,7 @@ namespace DalraVan.Modules.Network.Classes
                 win.setLog("دیتابیس از قبل نصب است");
                 return;
             }
-            bool ok = NetServiceChecker.run("msiexec", $"/i \"{NetFtpMysql.mysqlInstaller}\" /qn SERVICENAME=MariaDB PASSWORD=123456 ALLOWREMOTEROOTACCESS=true PORT=3306 INSTALLDIR=\"C:\\MariaDB\"", win);
+            bool ok = NetServiceChecker.run("msiexec", $"/i \"{NetFtpMysql.mysqlInstaller}\" /qn SERVICENAME=MariaDB PASSWORD={NetServiceChecker.password("network_db_password")} ALLOWREMOTEROOTACCESS=true PORT=3306 INSTALLDIR=\"C:\\MariaDB\"", win);
             win.setLog(ok ? "دیتابیس نصب شد" : "نصب دیتابیس انجام نشد");
         }
     }
@@ -150,7 +167,7 @@ namespace DalraVan.Modules.Network.Classes
                 win.setLog("در حال نصب ftp");
                 if (!isInstalled())
                 {
-                    bool ok = NetServiceChecker.run(NetFtpMysql.ftpInstaller, "/S /user=amlak /password=123456 /dir=\"" + FileSystem.path("") + "\"", win);
+                    bool ok = NetServiceChecker.run(NetFtpMysql.ftpInstaller, "/S /user=amlak /password=" + NetServiceChecker.password("network_ftp_password") + " /dir=\"" + FileSystem.path("") + "\"", win);
                     win.setLog(ok ? "ftp نصب شد" : "نصب ftp انجام نشد");
                 }
                 NetServiceChecker.run("sc", "start filezilla-server", win);

@@ -206,7 +206,7 @@ namespace DalraVan.Modules.Network.Views
             SettingLocalModel.set("network_db_ip", "127.0.0.1");
             SettingLocalModel.set("network_db_username", "root");
             SettingLocalModel.set("network_db_name", "amlak");
-            SettingLocalModel.set("network_db_password", "123456");
+            SettingLocalModel.set("network_db_password", NetServiceChecker.password("network_db_password"));
 
             if (TestConnectionNetwork.testMysql())
             {
@@ -220,7 +220,7 @@ namespace DalraVan.Modules.Network.Views
 
             SettingLocalModel.set("network_ftp_ip", "127.0.0.1");
             SettingLocalModel.set("network_ftp_username", "amlak");
-            SettingLocalModel.set("network_ftp_password", "123456");
+            SettingLocalModel.set("network_ftp_password", NetServiceChecker.password("network_ftp_password"));
 
             if (TestConnectionNetwork.testFtp())
             {

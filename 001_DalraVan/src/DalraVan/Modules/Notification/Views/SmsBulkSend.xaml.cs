@@ -419,16 +419,27 @@ namespace DalraVan.Modules.Notification.Views
             // thread that made them.
             System.Threading.Tasks.Task.Run(() =>
             {
-                // The callback's sent + failed drives the bar, so it rises by one per recipient
-                // whether the send succeeded or not.
-                SmsBulkSender.run(campaign, (sent, failed, total) =>
+                // A failure outside the sends themselves (the campaign's own reads and writes)
+                // still ends the run below, with its message.
+                string error = null;
+                try
                 {
-                    CoreHelper.ui(() =>
+                    // The callback's sent + failed drives the bar, so it rises by one per recipient
+                    // whether the send succeeded or not.
+                    SmsBulkSender.run(campaign, (sent, failed, total) =>
                     {
-                        this.progress.Value = sent + failed;
-                        this.label_progress.Text = "ارسال‌شده: " + sent.ToString() + "  |  ناموفق: " + failed.ToString() + "  |  کل: " + total.ToString();
-                    });
-                }, token);
+                        CoreHelper.ui(() =>
+                        {
+                            this.progress.Value = sent + failed;
+                            this.label_progress.Text = "ارسال‌شده: " + sent.ToString() + "  |  ناموفق: " + failed.ToString() + "  |  کل: " + total.ToString();
+                        });
+                    }, token);
+                }
+                catch (Exception e)
+                {
+                    BugReport.LogError(e);
+                    error = e.Message;
+                }
 
                 CoreHelper.ui(() =>
                 {
@@ -436,7 +447,7 @@ namespace DalraVan.Modules.Notification.Views
                     this.btn_cancel.IsEnabled = false;
                     // The token tells "stopped" apart from "finished"; the final counts come from
                     // the campaign object rather than from the last progress callback.
-                    var message = token.IsCancellationRequested ? "ارسال متوقف شد" : "ارسال تمام شد";
+                    var message = error != null ? "ارسال با خطا متوقف شد: " + error : token.IsCancellationRequested ? "ارسال متوقف شد" : "ارسال تمام شد";
                     MessageBoxC.Show(message + "\nارسال‌شده: " + campaign.sent.ToString() + "\nناموفق: " + campaign.failed.ToString());
                 });
             });

@@ -85,7 +85,7 @@ namespace DalraVan.Modules.RestApi.Controllers
             bool isDefault = (bool?)input["is_default"] ?? existing?.is_default ?? false;
 
             // فقط یک پیش‌فرض در هر گروه.
-            if (isDefault && groupId > 0)
+            if (isDefault && groupId > 0 && !validator.HasErrors)
                 new EstateEnumItemModel().disableCacheConnection().Query()
                     .Where("group_id", groupId).Update(new { is_default = false });
 

@@ -4,6 +4,7 @@ using DalraVan.Modules.Estate.Model.Sale;
 using DalraVan.Modules.RestApi.Auth;
 using DalraVan.Modules.RestApi.Core;
 using Newtonsoft.Json.Linq;
+using SqlKata.Execution;
 
 namespace DalraVan.Modules.RestApi.Controllers
 {
@@ -13,6 +14,7 @@ namespace DalraVan.Modules.RestApi.Controllers
     public class SaleCustomerController : CrudApiController<SaleCustomerModel>
     {
         protected override string[] SearchColumns => new[] { "full_name", "mobile", "national_code" };
+        protected override bool ScopeToUser => true;
 
         protected override void ApplyFilters(SqlKata.Query query)
         {
@@ -40,6 +42,10 @@ namespace DalraVan.Modules.RestApi.Controllers
             var name   = (string)input["name"]  ?? existing?.name;
             var family = (string)input["family"] ?? existing?.family;
             validator.RequirePositive("sale_id", saleId, "قرارداد");
+            // A party can only be attached to a contract owned by the caller.
+            if (saleId > 0 && new SaleModel().disableCacheConnection().Query()
+                    .Where("id", saleId).Where("user_id", ApiAuth.UserId(Request)).FirstOrDefault<SaleModel>() == null)
+                validator.Add("sale_id", "قرارداد یافت نشد");
             validator.RequireString("name", name, "نام");
             validator.RequireString("family", family, "نام خانوادگی");
 

@@ -30,15 +30,15 @@ namespace DalraVan.Modules.RestApi.Controllers
         [HttpGet, Route("{id:int}")]
         public IHttpActionResult Show(int id) => FindResult(id);
 
-        [HttpPost, Route("")]
+        [HttpPost, Route(""), ApiPermission("Estate")]
         public IHttpActionResult Store([FromBody] Newtonsoft.Json.Linq.JObject body)
             => CreateResult(body);
 
-        [HttpPut, Route("{id:int}")]
+        [HttpPut, Route("{id:int}"), ApiPermission("Estate")]
         public IHttpActionResult Update(int id, [FromBody] Newtonsoft.Json.Linq.JObject body)
             => UpdateResult(id, body);
 
-        [HttpDelete, Route("{id:int}")]
+        [HttpDelete, Route("{id:int}"), ApiPermission("Estate")]
         public IHttpActionResult Destroy(int id) => DeleteResult(id);
 
         protected override object BuildData(Newtonsoft.Json.Linq.JObject input, Validator validator, ZoneModel existing)

@@ -206,7 +206,7 @@ public partial class GlobalSettingForm : Page
     private void bt_telegram_test( object sender, RoutedEventArgs e )
     {
         // The test uses the saved token and channel, so unsaved edits are not what gets tested.
-        bool sent = new Notification.TelegramBot().text( "تست پیام: " + Core.Carbon.NowPersion().ToString( "D" ) );
+        bool sent = new Notification.TelegramBot().text( "تست پیام: " + Core.Carbon.NowPersion().ToString( "yyyy-MM-dd HH:mm:ss" ) );
         Core.Classes.MessageBoxC.Show( sent ? "پیام ارسال شد" : "پیام ارسال نشد" );
     }
 
@@ -241,7 +241,7 @@ public partial class GlobalSettingForm : Page
         // Persian or Arabic digits typed in the prompt are converted to ASCII digits before
         // sending.
         phone_number      = Core.Classes.CoreHelper.convertToEnglishNumbers( phone_number );
-        var sent = Notification.FarazsmsSms.text( phone_number, "تست پیام" + "\n" + Core.Carbon.NowPersion().ToString( "D" ) );
+        var sent = Notification.FarazsmsSms.text( phone_number, "تست پیام" + "\n" + Core.Carbon.NowPersion().ToString( "yyyy-MM-dd HH:mm:ss" ) );
         if ( sent == true ) {
             Core.Classes.MessageBoxC.Show( "پیام ارسال شد" );
         }

@@ -416,11 +416,10 @@ namespace DalraVan.Modules.Estate.Views.Sale
             // The "#price" suffix is part of the key. If the template renames this field,
             // sale_amount falls back to 0.
             string price = varItems.Where(i => i.key == "ماده_3#ثمن_مورد_معامله_به_طور_مقطوع_(ریال)#price").Select(i => i.value).FirstOrDefault();
-            // An empty or missing price is stored as 0. Any other text goes to double.Parse, which
-            // throws if it is not numeric.
+            // An empty, missing or non-numeric price is stored as 0.
             if(String.IsNullOrEmpty(price))
                 price = "0";
-            this.formData.sale_amount = double.Parse(price);
+            this.formData.sale_amount = double.TryParse(price, out var amount) ? amount : 0;
             this.formData.created_at_persian = Carbon.convertToPersionFormat(this.formData.created_at, "yyyy-MM-dd HH:mm:ss");
         }
         protected void saveReminder()
